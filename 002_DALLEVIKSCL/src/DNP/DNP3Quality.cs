@@ -1,0 +1,53 @@
+namespace DALLEVIK.SCL.DNP
+{
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.ExceptionServices;
+    using System.Security;
+
+    /// <summary>
+    /// Turns the DNP3 quality flag byte into text: bit 0 selects Online or Offline, and each
+    /// further set bit adds a comma-separated label.
+    /// </summary>
+    public class DNP3Quality : DALLEVIK.SCL.DALLEVIKQuality
+    {
+        public override string ToString()
+        {
+            string text1 = "";
+            byte b = Flags;
+            if ((b & 1) != 0)
+            {
+                text1 = text1 + "Online";
+            }
+            else
+            {
+                text1 = text1 + "Offline";
+            }
+            if ((b & 2) != 0)
+            {
+                text1 = text1 + ", Restart";
+            }
+            if ((b & 4) != 0)
+            {
+                text1 = text1 + ", Comm Lost";
+            }
+            if ((b & 8) != 0)
+            {
+                text1 = text1 + ", Remote";
+            }
+            if ((b & 16) != 0)
+            {
+                text1 = text1 + ", Local";
+            }
+            if ((b & 32) != 0)
+            {
+                // Bit 5 is Chatter here; the counter and analog subclasses give that bit their own
+                // meaning.
+                text1 = text1 + ", Chatter";
+            }
+            return text1;
+        }
+
+
+    }
+}

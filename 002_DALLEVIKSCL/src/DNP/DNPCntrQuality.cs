@@ -1,0 +1,57 @@
+namespace DALLEVIK.SCL.DNP
+{
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.ExceptionServices;
+    using System.Security;
+
+    /// <summary>
+    /// Counter quality labels bit 5 as Roll Over and bit 6 as Discontinuity; bits 0 to 4 read the
+    /// same as in the base class.
+    /// </summary>
+    public sealed class DNPCntrQuality : DNP3Quality
+    {
+
+        public override sealed string ToString()
+        {
+            string text1 = "";
+            // For example, flags 0x21 give "Online, Roll Over", and 0x00 gives "Offline".
+            byte b = Flags;
+            if ((b & 1) != 0)
+            {
+                text1 = text1 + "Online";
+            }
+            else
+            {
+                text1 = text1 + "Offline";
+            }
+            if ((b & 2) != 0)
+            {
+                text1 = text1 + ", Restart";
+            }
+            if ((b & 4) != 0)
+            {
+                text1 = text1 + ", Comm Lost";
+            }
+            if ((b & 8) != 0)
+            {
+                text1 = text1 + ", Remote";
+            }
+            if ((b & 16) != 0)
+            {
+                text1 = text1 + ", Local";
+            }
+            if ((b & 32) != 0)
+            {
+                text1 = text1 + ", Roll Over";
+            }
+            if ((b & 64) != 0)
+            {
+                text1 = text1 + ", Discontinuity";
+            }
+            return text1;
+        }
+
+
+    }
+}

@@ -1,0 +1,5 @@
+namespace TaltaTec.Protocol.SLAP.Imp {
+
+	public class Debug {
+	}
+}

@@ -1,0 +1,129 @@
+using System;
+using System.IO.Ports;
+using System.Threading;
+using System.Threading.Tasks;
+using TaltaTec.Common;
+using TaltaTec.Properties;
+
+namespace TaltaTec
+{
+    public abstract class SerialPortDevice : TaltaTecTransport, IDisposable
+    {
+        public SerialPort TransportSerialPort { get; protected set; }
+
+        public override bool IsOpen
+        {
+            get { return base.IsOpen || (TransportSerialPort != null && IsValid && TransportSerialPort.IsOpen); }
+        }
+
+        public string PortName
+        {
+            get
+            {
+                if (IsValid == false || TransportSerialPort == null)
+                    return "COM Port";
+
+                return TransportSerialPort.PortName;
+            }
+        }
+
+        public bool IsValid { get { return TransportSerialPort != null; } }
+
+        public Int32 ComPortNumber
+        {
+            get
+            {
+                int retNum = 0;
+                // "COM12" strips to "12" and gives 12. Names not starting with "COM", or just
+                // "COM", give 0. The placeholder "COM Port" leaves " Port", which fails
+                // conversion, is logged and gives 0.
+                if (string.IsNullOrEmpty(PortName) == false &&
+                    PortName.Length > 3 &&
+                    PortName.StartsWith("COM", StringComparison.Ordinal))
+                {
+                    string portString = PortName.Remove(0, 3);
+                    try
+                    {
+                        retNum = Convert.ToInt32(portString);
+                    }
+                    catch (Exception ex)
+                    {
+                        TaltaTecTrace.LogException(ex, TaltaTecTrace.TraceMessageLevel.ERR, true);
+                    }
+                }
+                return retNum;
+            }
+        }
+
+        #region IDispose
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected void Dispose(bool disposing)
+        {
+            // The port is released only on an explicit Dispose; the finalizer path releases
+            // nothing.
+            if (disposing)
+            {
+                if (TransportSerialPort != null)
+                    TransportSerialPort.Dispose();
+            }
+        }
+
+        ~SerialPortDevice()
+        {
+            Dispose(false);
+        }
+
+        #endregion
+
+        #region Object Overload
+
+        public override string ToString()
+        {
+            return string.IsNullOrEmpty(PortName)
+                       ? base.ToString()
+                       : string.Format(Resources.SerialPortDevice_Generic_Transport_Name, GetType(), PortName);
+        }
+
+        #endregion
+
+        public override void Open()
+        {
+            base.Open();
+            if (TransportSerialPort == null)
+                throw new TaltaTecUnexpectedNullValueException("TransportSerialPort");
+
+            // SerialPort.Open throws on a port that is already open, so an open port is left as it
+            // is.
+            if (TransportSerialPort.IsOpen == false)
+                TransportSerialPort.Open();
+        }
+
+        public override void Close()
+        {
+            // The base runs first, so its part is done even if the null check below throws.
+            base.Close();
+            if (TransportSerialPort == null)
+                throw new TaltaTecUnexpectedNullValueException("TransportSerialPort");
+
+            if (TransportSerialPort.IsOpen)
+            {
+                //If COM Driver Buffers don't get cleared before closing the port on WIN-7, the computer CPU load will sit at 100% until cleared.
+                //http://social.msdn.microsoft.com/Forums/en-US/netfxnetcom/thread/cd969a35-c675-4f60-99df-d1ad7a794dd2
+                Thread.Sleep(1);
+                TransportSerialPort.ReadExisting();
+                Thread.Sleep(1);
+
+                // Closing on a separate task lets the caller wait with a 3000 ms limit instead of
+                // blocking directly inside SerialPort.Close.
+                Task closeSerialPortTask = Task.Factory.StartNew(TransportSerialPort.Close);
+                Utilities.WaitForTaskToComplete(closeSerialPortTask, "closeSerialPortTask", 3000);
+            }
+        }
+    }
+}

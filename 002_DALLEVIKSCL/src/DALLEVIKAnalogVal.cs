@@ -8,7 +8,7 @@ namespace DALLEVIK.SCL
     /// A buffer which can contain integers and floating point numbers in various forms, as well as
     /// pairs of a value and a state number.
     /// </summary>
-    public unsafe class DALLEVIKAnalogVal : IDisposable
+    public unsafe partial class DALLEVIKAnalogVal : IDisposable
     {
         /// <summary>
         /// Internal pointer to the value buffer

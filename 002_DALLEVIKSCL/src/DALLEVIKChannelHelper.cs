@@ -1,5 +1,4 @@
 using System;
-using DALLEVIK.SCL.XMLParser;
 
 namespace DALLEVIK.SCL
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using DALLEVIK.SCL.Common;
-using DALLEVIK.SCL.XMLParser;
 
 namespace DALLEVIK.SCL
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.ExceptionServices;
+using DALLEVIKDefsTimeFormat = DALLEVIK.SCL.DALLEVIKTime.TIME_FORMAT;
 
 namespace DALLEVIK.SCL
 {
@@ -7,7 +8,7 @@ namespace DALLEVIK.SCL
     * DALLEVIKTime provides a central mechanism for getting and setting time.
     * The time data is held in native memory.
     */
-    public class DALLEVIKTime : IDisposable
+    public partial class DALLEVIKTime : IDisposable
     {
         /// <summary>
         /// Native 24-byte block: offset 0 ushort seconds*1000+milliseconds, 2 minute, 3 hour, 4 day
@@ -338,6 +339,7 @@ namespace DALLEVIK.SCL
 		public enum TIME_FORMAT : int
 		{
 			FORMAT_NONE,
+			TMWDEFS_TIME_FORMAT_NONE = FORMAT_NONE,
 			FORMAT_24,
 			FORMAT_32,
 			FORMAT_40,

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
-using DALLEVIK.SCL.XMLParser;
 namespace DALLEVIK.SCL.DNP
 {
     /// <summary>
@@ -10,7 +9,7 @@ namespace DALLEVIK.SCL.DNP
     /// writes those structures directly, so a property used after disposal dereferences a null
     /// pointer.
     /// </summary>
-    public sealed class DNPChannel : DALLEVIKChannel
+    public sealed partial class DNPChannel : DALLEVIKChannel
     {
         private unsafe DNPCHNL_CONFIG* m_pDNPChnlConfig;
         private unsafe dnplinkConfig* m_pLinkConfig;

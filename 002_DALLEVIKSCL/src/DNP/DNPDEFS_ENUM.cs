@@ -82,7 +82,11 @@ namespace DALLEVIK.SCL.DNP
 		INT	= 3,
 		FLT	= 4,
 		OSTR	= 5,
-		BSTR	= 6
+		BSTR	= 6,
+		VisibleString	= VSTR,
+		Unsigned	= UINT,
+		Signed	= INT,
+		FloatingPoint	= FLT
 	}
 
 

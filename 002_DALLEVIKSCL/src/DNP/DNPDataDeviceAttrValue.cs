@@ -10,7 +10,7 @@ namespace DALLEVIK.SCL.DNP
     /// Wraps one native DNP3 device attribute value; m_pAttrValue must point at a live struct for
     /// every member, and Dispose sets it to null.
     /// </summary>
-    public sealed class DNPDataDeviceAttrValue : IDisposable
+    public sealed partial class DNPDataDeviceAttrValue : IDisposable
     {
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SetValue(string value)

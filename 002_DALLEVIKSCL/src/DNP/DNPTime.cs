@@ -4,6 +4,7 @@ namespace DALLEVIK.SCL.DNP
     using System.Runtime.InteropServices;
     using System.Runtime.ExceptionServices;
     using System.Security;
+    using TMWTYPES_DATETIME = DALLEVIK.SCL.DALLEVIKDateTime;
 
     /// <summary>
     /// Holds a DNP3 time stamp as a 48-bit millisecond count split into a 32-bit high part and a

@@ -1,5 +1,8 @@
 using System;
 using System.Security.Cryptography;
+using static NativeMethods;
+using DNPAuthHMACAlgorithm = DALLEVIK.SCL.DNP.DNPAUTH_HMAC;
+using DNPAuthKeyWrapAlgorithm = DALLEVIK.SCL.DNP.DNPAUTH_KEYWRAP;
 
 namespace DALLEVIK.SCL.DNP.Master
 {

@@ -1,0 +1,61 @@
+// Stand-in for the native layer's statistics event enums (values line up with 002's STAT_TYPE casts).
+namespace DALLEVIK.SCL
+{
+    public enum TMWCHNL_STAT_EVENT_ENUM : int
+    {
+        TMWCHNL_STAT_CHANNEL_ERROR = 0,
+        TMWCHNL_STAT_CHANNEL_CONNECTED = 1,
+        TMWCHNL_STAT_CHANNEL_DISCONNECTED = 2,
+        TMWCHNL_STAT_CHANNEL_TX_BYTES = 3,
+        TMWCHNL_STAT_CHANNEL_RX_BYTES = 4,
+        TMWCHNL_STAT_CHANNEL_TX_FRAME = 5,
+        TMWCHNL_STAT_CHANNEL_RX_FRAME = 6,
+        TMWCHNL_STAT_CHANNEL_TX_FRAGMENT = 7,
+        TMWCHNL_STAT_CHANNEL_RX_FRAGMENT = 8,
+        TMWCHNL_STAT_CHANNEL_TX_TIMEOUT = 9,
+        TMWCHNL_STAT_CHANNEL_BUFFER_OVERRUN = 11,
+        TMWCHNL_STAT_UNKNOWN_SESSION = 12
+    }
+
+    public enum TMWSESN_STAT_EVENT_ENUM : int
+    {
+        TMWSESN_STAT_ERROR = 0,
+        TMWSESN_STAT_ONLINE = 1,
+        TMWSESN_STAT_OFFLINE = 2,
+        TMWSESN_STAT_ASDU_SENT = 3,
+        TMWSESN_STAT_ASDU_RECEIVED = 4,
+        TMWSESN_STAT_EVENT_OVERFLOW = 5,
+        TMWSESN_STAT_UPDATE_TYPE_SENT = 6,
+        TMWSESN_STAT_UPDATE_TYPE_RECEIVED = 7,
+        TMWSESN_STAT_CHANGE_EVENT = 8,
+        TMWSESN_STAT_REQUEST_TIMER_EXPIRED = 9,
+        TMWSESN_STAT_REQUEST_FAILED = 10,
+        TMWSESN_STAT_UNKNOWN_ADDRESS = 11,
+        TMWSESN_STAT_PROTOCOL_ERROR = 12,
+        TMWSESN_STAT_VALUE_DELAY = 13,
+        TMWSESN_STAT_AUTH_SENT = 14,
+        TMWSESN_STAT_AUTH_RCVD = 15,
+        TMWSESN_STAT_AUTH_RESP_TIMEOUT = 16,
+        TMWSESN_STAT_AUTH_KEY_CHG = 17
+    }
+
+    public enum TMWSCTR_STAT_EVENT_ENUM : int
+    {
+        TMWSCTR_STAT_EVENT_ADDED = 0,
+        TMWSCTR_STAT_EVENT_REMOVED = 1,
+        TMWSCTR_STAT_EVENT_OVERFLOW = 2,
+        TMWSCTR_STAT_EVENT_SENT = 3,
+        TMWSCTR_STAT_EVENT_CONFIRM = 4,
+        TMWSCTR_STAT_EVENT_NOT_FULL = 5
+    }
+
+    /// <summary>Why a simulated point changed (the native name of 002's DALLEVIK_CHANGE_REASON, plus SELF).</summary>
+    public enum DALLEVIKDefsChangeReason : int
+    {
+        NONE = 0,
+        LOCAL_OP = 1,
+        REMOTE_OP = 2,
+        SPONTANEOUS = 3,
+        SELF = 4
+    }
+}

@@ -52,6 +52,15 @@ namespace TaltaTec {
             private set;
         }
 
+        /// <summary>
+        /// Gets how many deep discoveries in a row found no instrument behind the adapter (0 once
+        /// one is found).
+        /// </summary>
+        public int NumberOfDiscoveryFailures {
+            get;
+            private set;
+        }
+
         public override string Name {
             get {
                 if (String.IsNullOrEmpty(this.PortName)) {
@@ -73,8 +82,11 @@ namespace TaltaTec {
             if (deepDiscover && this.IrInstrument.Instrument == null) {
                 this.IrInstrument.Instrument = RecorderInstrument.DiscoverInstrument(this);
                 if (this.IrInstrument.Instrument != null) {
+                    this.NumberOfDiscoveryFailures = 0;
                     this.AddInstrument(this.IrInstrument.Instrument);
                     TaltaTecTrace.TraceInformation(String.Format("Added {0}", this.IrInstrument.Instrument.GetType()));
+                } else {
+                    this.NumberOfDiscoveryFailures++;
                 }
             }
         }

@@ -2,6 +2,7 @@ namespace TaltaTec {
     using JetBrains.Annotations;
     using System;
     using System.Collections.Generic;
+    using System.Collections.Specialized;
     using System.Diagnostics.CodeAnalysis;
     using System.IO.Ports;
     using System.Linq;
@@ -11,6 +12,19 @@ namespace TaltaTec {
     /// </summary>
     public class SerialPortDeviceManager : TransportManager {
         private readonly List<Type> availableDeviceTypes = new List<Type>();
+
+        /// <summary>
+        /// Ports where a device was found before (e.g. saved from an earlier run); they are probed
+        /// first, and every port where a device is found joins them.
+        /// </summary>
+        public SerialPortDeviceManager([CanBeNull] StringCollection knownGoodComPorts) {
+            this.KnownGoodComPorts = knownGoodComPorts ?? new StringCollection();
+        }
+
+        public StringCollection KnownGoodComPorts {
+            get;
+            private set;
+        }
         public event EventHandler PortAdded;
 
         public event EventHandler PortRemoved;
@@ -25,6 +39,8 @@ namespace TaltaTec {
             var portNames = SerialPort.GetPortNames();
             // Ports are sorted without regard to case so they are probed in a fixed order.
             Array.Sort(portNames, StringComparer.InvariantCultureIgnoreCase);
+            // Known-good ports go first, in the same order among themselves.
+            portNames = portNames.OrderBy(portName => this.KnownGoodComPorts.Contains(portName) ? 0 : 1).ToArray();
 
             TaltaTecTrace.TraceInformation("DiscoverTransports: Scanning ports...");
 
@@ -73,6 +89,9 @@ namespace TaltaTec {
                             if (newTransport.IsValid) {
                                 TaltaTecTrace.TraceInformation("Found {0}", newTransport);
                                 this.AddTransport(newTransport);
+                                if (!this.KnownGoodComPorts.Contains(portName)) {
+                                    this.KnownGoodComPorts.Add(portName);
+                                }
 
                                 if (this.PortAdded != null) {
                                     this.PortAdded(this, new SerialPortDeviceManagerEventArgs(newTransport));

@@ -30,7 +30,7 @@ namespace TaltaTec {
             }
         }
 
-        protected bool CancelOperation {
+        public bool CancelOperation {
             get {
                 return this.cancelOperation;
             }

@@ -77,7 +77,7 @@ namespace TaltaTec.Common
         /// <param name="defaultValue">The default value.</param>
         /// <returns>The default value if <paramref name="val"/> is null.</returns>
         [Pure]
-        public static double DoubleOrDefault([CanBeNull] double? val, double defaultValue)
+        public static double DoubleOrDefault([CanBeNull] this double? val, double defaultValue = 0)
         {
             if (val == null)
             {
@@ -140,7 +140,7 @@ namespace TaltaTec.Common
         }
 
         public static void SetThreadName(
-            [NotNull] Thread thread,
+            [NotNull] this Thread thread,
             [NotNull] string threadName)
         {
             if (thread == null)
@@ -309,13 +309,13 @@ namespace TaltaTec.Common
                 string unitOfTime = parts[1].ToLowerInvariant();
 
                 int divisor = 1;
-                // The unit is lowercased but the resource text is not, so a match depends on the
-                // resource casing. An unrecognised unit falls back to seconds.
-                if (unitOfTime.Contains(Properties.Resources.Utilities_Interval_unit_of_time_Minute))
+                // The unit and the resource text are both lowercased before they are compared. An
+                // unrecognised unit falls back to seconds.
+                if (unitOfTime.Contains(Properties.Resources.Utilities_Interval_unit_of_time_Minute.ToLowerInvariant()))
                 {
                     divisor = 60;
                 }
-                else if (unitOfTime.Contains(Properties.Resources.Utilities_Interval_unit_of_time_Hour))
+                else if (unitOfTime.Contains(Properties.Resources.Utilities_Interval_unit_of_time_Hour.ToLowerInvariant()))
                 {
                     divisor = 3600;
                 }
@@ -335,7 +335,7 @@ namespace TaltaTec.Common
         /// Produces the bracketed suffix that ParseClockStatus looks for. An enum value outside the
         /// listed cases throws.
         /// </summary>
-        public static string ClockStatusToString(InstrumentClockStatus status)
+        public static string ClockStatusToString(this InstrumentClockStatus status)
         {
             string statusString;
             switch (status)
@@ -451,7 +451,7 @@ namespace TaltaTec.Common
         /// example 1 day 30 minutes has Hours 0, so it prints "1470 minutes". 90 minutes prints
         /// "1.5 hours".
         /// </summary>
-        public static string GetTimeSpanString(TimeSpan timeSpan)
+        public static string GetTimeSpanString(this TimeSpan timeSpan)
         {
             string spanString;
 
@@ -482,7 +482,7 @@ namespace TaltaTec.Common
 
         [Pure]
         [NotNull]
-        public static string ObjectOrNull([CanBeNull] object o)
+        public static string ObjectOrNull([CanBeNull] this object o)
         {
             // Gives a printable "null" for log text instead of an empty string.
             if (o == null)
@@ -493,6 +493,36 @@ namespace TaltaTec.Common
             {
                 return o.ToString();
             }
+        }
+
+        /// <summary>Rounds to the given number of decimals and shows it with group separators, e.g. 1234.56 with 1 gives "1,234.6".</summary>
+        [Pure]
+        [NotNull]
+        public static string DoubleToRoundedString(this double val, int decimals)
+        {
+            return Math.Round(val, decimals, MidpointRounding.AwayFromZero).ToString("N" + decimals, CultureInfo.CurrentCulture);
+        }
+
+        [Pure]
+        [NotNull]
+        public static string GetStringOrEmpty([CanBeNull] string s)
+        {
+            return s ?? string.Empty;
+        }
+
+        /// <summary>The local time in one sortable form that also fits in file names, e.g. "2024-03-05_14-07-09".</summary>
+        [NotNull]
+        public static string GetStandardizedTimestamp()
+        {
+            return DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The local time zone's name, in its daylight-saving form while that applies.</summary>
+        [NotNull]
+        public static string GetTimeZoneName()
+        {
+            var zone = TimeZoneInfo.Local;
+            return zone.IsDaylightSavingTime(DateTime.Now) ? zone.DaylightName : zone.StandardName;
         }
     }
 }

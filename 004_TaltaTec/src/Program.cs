@@ -33,6 +33,7 @@ namespace TaltaTec
 
         public static bool SteelheadOnly { get; set; }
         public static bool RadioOhmstikOnly { get; set; }
+        public static bool Activated { get; set; }
         public static string SlapLogfilePath { get; private set; }
         public static string LogfilePath { get; private set; }
 

@@ -205,7 +205,9 @@ namespace TaltaTec
 
         private static RecorderReadings GetSimulatedReadings(InstrumentType instrumentType)
         {
-            RecorderReadings recorderReadings = null;
+            RecorderReadings recorderReadings = instrumentType == InstrumentType.Varcorder9100
+                ? TestData.VarcorderTestReadings
+                : TestData.AmcorderTestReadings;
 
             return recorderReadings;
         }
@@ -1023,11 +1025,15 @@ namespace TaltaTec
 
         private void RecorderDisplayForm_Load(object sender, EventArgs e)
         {
-            // workerThread exists only when InstrumentUiInfo is set, so an empty Data is expected
-            // only from that constructor.
+            // An empty Data is expected only from the download constructor (InstrumentUiInfo set)
+            // and from the debug menu's simulated download, which replays test readings.
             if (InstrumentUiInfo != null)
             {
                 workerThread = new System.Threading.Thread(DownloadReadings);
+            }
+            else
+            {
+                workerThread = new System.Threading.Thread(AddSimulatedRealTimeReadings);
             }
 
             SetTitle();

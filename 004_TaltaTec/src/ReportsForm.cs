@@ -15,6 +15,7 @@ using Telerik.WinControls;
 using Telerik.WinControls.Paint;
 using Telerik.WinControls.Primitives;
 using Telerik.WinControls.UI;
+using SLP = TaltaTec.Protocol.SLAP;
 using Timer = System.Windows.Forms.Timer;
 
 namespace TaltaTec

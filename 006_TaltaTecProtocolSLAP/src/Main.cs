@@ -122,7 +122,7 @@ namespace TaltaTec.Protocol.SLAP
         /// <summary>
         /// Blocks with no time limit, so it only ever returns true.
         /// </summary>
-        private static bool AcquireLock()
+        public static bool AcquireLock()
         {
             DateTime attempt_time = DateTime.Now;
             string message = "AcquireLock...";
@@ -142,7 +142,7 @@ namespace TaltaTec.Protocol.SLAP
         /// <summary>
         /// Must run on the thread that entered the lock, once per successful acquire.
         /// </summary>
-        private static void ReleaseLock()
+        public static void ReleaseLock()
         {
             string message = "ReleaseLock";
             Trace.WriteLine(LOGGING_PREFIX + message);

@@ -1281,9 +1281,11 @@ namespace TaltaTec
 
                 IEnumerable<CsvDataRow> dataRows = context.Read<CsvDataRow>(fileName, inputFileDescription);
                 CsvDataRow[] dataRowsArray = dataRows as CsvDataRow[] ?? dataRows.ToArray();
-                // More than six rows are needed, so a file with a header and no readings is
-                // rejected as an invalid header.
-                if (dataRowsArray.Count() > 6)
+                // The export writes four header rows (five for a Varcorder, with the voltage) and
+                // the column titles; the readings start at the first row that begins with a time.
+                // A file with a header and no readings is rejected as an invalid header.
+                int firstReadingRow = Array.FindIndex(dataRowsArray, row => row.Count > 1 && DateTime.TryParse(row[0].Value, out _));
+                if (firstReadingRow > 4)
                 {
                     // Parsing uses the current culture, so dates and decimals must match the
                     // user's regional settings.
@@ -1293,17 +1295,18 @@ namespace TaltaTec
                     InstrumentType instrument = (instrumentType.Contains("Amcorder")) ? InstrumentType.Amcorder : InstrumentType.Varcorder;
                     string instrumentName = dataRowsArray.ElementAt(2)[1].Value;
                     string instrumentDescription = dataRowsArray.ElementAt(3)[1].Value;
-                    double instrumentVoltage = double.Parse(dataRowsArray.ElementAt(4)[1].Value);
+                    double? instrumentVoltage = instrument == InstrumentType.Varcorder ? double.Parse(dataRowsArray.ElementAt(4)[1].Value) : (double?)null;
 
                     var readings = new RecorderInstrument.RecorderReadings();
 
-                    for (int i = 6; i < dataRowsArray.Count(); i++)
+                    for (int i = firstReadingRow; i < dataRowsArray.Count(); i++)
                     {
                         DateTime timestamp = DateTime.Parse(dataRowsArray.ElementAt(i)[0].Value);
                         double current = double.Parse(dataRowsArray.ElementAt(i)[1].Value);
-                        // A five-column row is taken as Varcorder with lead in column 2 and lag in
-                        // column 3; every other width is read as Amcorder current only.
-                        if (dataRowsArray.ElementAt(i).Count == 5)
+                        // A row of five or more columns is taken as Varcorder with lead in column 2,
+                        // lag in column 3 and kWh, when present, in column 5; a shorter row is read
+                        // as Amcorder current only.
+                        if (dataRowsArray.ElementAt(i).Count >= 5)
                         {
                             string pfl = dataRowsArray.ElementAt(i)[2].Value;
                             string pf = dataRowsArray.ElementAt(i)[3].Value;
@@ -1311,7 +1314,10 @@ namespace TaltaTec
                             // gives -0.85.
                             double powerFactor = String.IsNullOrEmpty(pfl) ? double.Parse(pf) * -1 : double.Parse(pfl);
 
-                            readings.Data.Add(new VarcorderInstrument.VarcorderReading(timestamp, current, powerFactor, null));
+                            string kwh = dataRowsArray.ElementAt(i).Count > 5 ? dataRowsArray.ElementAt(i)[5].Value : null;
+
+                            readings.Data.Add(new VarcorderInstrument.VarcorderReading(timestamp, current, powerFactor,
+                                String.IsNullOrWhiteSpace(kwh) ? (double?)null : double.Parse(kwh)));
                         }
                         else
                         {

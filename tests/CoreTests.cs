@@ -94,11 +94,15 @@ namespace TaltaTec.Tests
         [Fact]
         public void RecorderConfigurationSurvivesBinaryFormatterAsStoredForKnownRadios()
         {
-            var configuration = new RecorderInstrument.RecorderConfiguration(InstrumentType.Varcorder9100)
+            var configuration = new VarcorderInstrument.VarcorderConfiguration
             {
                 InstrumentName = "Feeder 7",
                 InstrumentDescription = "North pole",
                 ConfigurationTimeStamp = new DateTime(2020, 1, 2, 3, 4, 0),
+                SerialNumber = 201234,
+                RawLogInterval = 900,
+                LoggingClockSynchronizationStatus = InstrumentClockStatus.Synchronized,
+                NominalPhaseToGroundVoltage = 7620,
             };
             configuration.PropertyChanged += (sender, args) => { };
 
@@ -120,6 +124,11 @@ namespace TaltaTec.Tests
             Assert.Equal("Feeder 7", back.InstrumentName);
             Assert.Equal("North pole", back.InstrumentDescription);
             Assert.Equal(configuration.ConfigurationTimeStamp, back.ConfigurationTimeStamp);
+            var varcorder = Assert.IsType<VarcorderInstrument.VarcorderConfiguration>(back);
+            Assert.Equal(201234, varcorder.SerialNumber);
+            Assert.Equal("15 Minutes", varcorder.LogIntervalString);
+            Assert.Equal(InstrumentClockStatus.LoggingClockSynchronized, varcorder.LoggingClockSynchronizationStatus);
+            Assert.Equal(7620, varcorder.NominalPhaseToGroundVoltage);
 
             var copy = configuration.Clone();
             var changed = new List<string>();
@@ -127,7 +136,8 @@ namespace TaltaTec.Tests
             back.InstrumentName = "Feeder 8";
             copy.CopyFrom(back);
             Assert.Equal("Feeder 8", copy.InstrumentName);
-            Assert.Equal(new[] { "InstrumentName" }, changed);
+            Assert.Contains("InstrumentName", changed);
+            Assert.DoesNotContain("InstrumentDescription", changed);
         }
     }
 

@@ -1,4 +1,4 @@
-using TaltaTec.Common.RecorderInstrument;
+using RecorderReadings = TaltaTec.RecorderInstrument.RecorderReadings;
 
 namespace TaltaTec.Common
 {

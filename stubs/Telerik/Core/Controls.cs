@@ -98,8 +98,8 @@ namespace Telerik.WinControls.UI
     public class RadTrackBarElement : RadElement
     {
         public Font Font { get; set; }
-        public float Minimum { get; set; }
-        public float Maximum { get; set; }
+        public double Minimum { get; set; }
+        public double Maximum { get; set; }
         public double Value { get; set; }
         public TrackBarPrimitive TrackPrimitive { get; } = new TrackBarPrimitive();
     }

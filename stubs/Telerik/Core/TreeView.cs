@@ -7,14 +7,9 @@ using System.Linq;
 using System.Windows.Forms;
 using Telerik.WinControls.Primitives;
 
-namespace Telerik.WinControls.Enumerations
-{
-    public enum CheckType { None, CheckBox, RadioButton }
-}
-
 namespace Telerik.WinControls.UI
 {
-    using Telerik.WinControls.Enumerations;
+    public enum CheckType { None, CheckBox, RadioButton }
 
     public class RadTreeNodeCollection : Collection<RadTreeNode>
     {

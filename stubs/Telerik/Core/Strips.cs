@@ -51,13 +51,17 @@ namespace Telerik.WinControls.UI
 
     public class RadLabelElement : RadItem
     {
-        public ContentAlignment TextAlignment { get; set; }
+        private ContentAlignment textAlignment = ContentAlignment.MiddleLeft;
+
+        public ContentAlignment TextAlignment { get => textAlignment; set => Set(ref textAlignment, value); }
         public bool TextWrap { get; set; }
 
         internal override ToolStripItem CreateToolStripItem()
         {
-            var item = new ToolStripStatusLabel { TextAlign = TextAlignment };
+            var item = new ToolStripStatusLabel();
             BindToolStripItem(item);
+            item.TextAlign = textAlignment;
+            Changed += (s, e) => item.TextAlign = textAlignment;
             return item;
         }
     }

@@ -95,9 +95,7 @@ namespace FlexCel.XlsAdapter
                     return cell.NumericCellValue;
                 case CellType.String:
                     var text = cell.RichStringCellValue;
-                    if (text.NumFormattingRuns > 0)
-                        return new TRichString(text.String);
-                    return string.IsNullOrEmpty(text.String) ? null : text.String;
+                    return text.NumFormattingRuns > 0 ? new TRichString(text.String) : (object)text.String;
                 case CellType.Boolean:
                     return cell.BooleanCellValue;
                 case CellType.Error:
@@ -107,7 +105,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        /// <summary>Writes a number, text or bool; null empties the cell and keeps its format.</summary>
+        /// <summary>Writes a number or text; null empties the cell and keeps its format.</summary>
         public void SetCellValue(int row, int col, object value)
         {
             var cell = GetOrCreateCell(row, col);
@@ -115,10 +113,6 @@ namespace FlexCel.XlsAdapter
                 cell.SetBlank();
             else if (value is string)
                 cell.SetCellValue((string)value);
-            else if (value is bool)
-                cell.SetCellValue((bool)value);
-            else if (value is DateTime)
-                cell.SetCellValue(((DateTime)value).ToOADate());
             else
                 cell.SetCellValue(Convert.ToDouble(value));
         }

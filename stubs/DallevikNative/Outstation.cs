@@ -43,6 +43,7 @@ namespace DALLEVIK.SCL
         private static readonly Dictionary<IntPtr, Session> sessions = new Dictionary<IntPtr, Session>();
         private static readonly Dictionary<IntPtr, Request> requests = new Dictionary<IntPtr, Request>();
         private static BlockingCollection<Request> queue;
+        private static Thread processor;
         private static int nextId = 1;
 
         private sealed class Channel
@@ -94,16 +95,16 @@ namespace DALLEVIK.SCL
                 }
 
                 queue = new BlockingCollection<Request>();
-                var thread = new Thread(() =>
+                processor = new Thread(() =>
                 {
                     foreach (Request r in queue.GetConsumingEnumerable())
                     {
                         Run(r);
                     }
                 });
-                thread.IsBackground = true;
-                thread.Name = "DNP event processor";
-                thread.Start();
+                processor.IsBackground = true;
+                processor.Name = "DNP event processor";
+                processor.Start();
             }
         }
 
@@ -167,6 +168,22 @@ namespace DALLEVIK.SCL
             return true;
         }
 
+        private static bool HasRequests(IntPtr session)
+        {
+            lock (channels)
+            {
+                foreach (Request r in requests.Values)
+                {
+                    if (r.Session == session)
+                    {
+                        return true;
+                    }
+                }
+
+                return false;
+            }
+        }
+
         private static Channel FindChannel(DALLEVIKChannelStruct* p)
         {
             lock (channels)
@@ -196,6 +213,10 @@ namespace DALLEVIK.SCL
             return p;
         }
 
+        /// <summary>
+        /// Closes a session: its outstanding requests end as CANCELED (their last responses are
+        /// delivered before this returns), then its database is closed.
+        /// </summary>
         public static bool CloseSession(DALLEVIKSessionStruct* p)
         {
             Session s;
@@ -206,6 +227,23 @@ namespace DALLEVIK.SCL
                     return false;
                 }
 
+                foreach (Request r in requests.Values)
+                {
+                    if (r.Session == (IntPtr)p)
+                    {
+                        r.Canceled = true;
+                    }
+                }
+            }
+
+            var deadline = DateTime.Now.AddMinutes(1);
+            while (Thread.CurrentThread != processor && DateTime.Now < deadline && HasRequests((IntPtr)p))
+            {
+                Thread.Sleep(10);
+            }
+
+            lock (channels)
+            {
                 sessions.Remove((IntPtr)p);
             }
 
@@ -301,17 +339,23 @@ namespace DALLEVIK.SCL
                     status = r.Canceled ? CANCELED : SUCCESS;
                 }
             }
-            catch (IOException)
+            catch (Exception e)
             {
+                System.Diagnostics.Trace.TraceError("DNP request failed: {0}", e);
                 status = FAILURE;
             }
 
-            lock (channels)
+            try
             {
-                requests.Remove(r.Handle);
+                Respond(r, status, true, started);
             }
-
-            Respond(r, status, true, started);
+            finally
+            {
+                lock (channels)
+                {
+                    requests.Remove(r.Handle);
+                }
+            }
         }
 
         private static Channel FindChannelLocked(IntPtr p)
@@ -460,7 +504,14 @@ namespace DALLEVIK.SCL
             response.status = status;
             response.responseTime = (uint)(DateTime.Now - started).TotalMilliseconds;
             response.last = (byte)(last ? 1 : 0);
-            r.Callback(&response);
+            try
+            {
+                r.Callback(&response);
+            }
+            catch (Exception e)
+            {
+                System.Diagnostics.Trace.TraceError("DNP response handler failed: {0}", e);
+            }
         }
     }
 }

@@ -11,6 +11,8 @@ namespace DALLEVIK.SCL.DNP
     /// </summary>
     public class DNP3Quality : DALLEVIK.SCL.DALLEVIKQuality
     {
+        internal unsafe DNP3Quality(TMWSIMPointStruct* p) : base(p) { }
+
         public override string ToString()
         {
             string text1 = "";

@@ -11,6 +11,7 @@ namespace DALLEVIK.SCL.DNP
     /// </summary>
     public sealed class DNPAnlgQuality : DNP3Quality
     {
+        internal unsafe DNPAnlgQuality(TMWSIMPointStruct* p) : base(p) { }
 
         public override sealed string ToString()
         {

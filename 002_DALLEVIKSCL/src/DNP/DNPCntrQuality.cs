@@ -11,6 +11,7 @@ namespace DALLEVIK.SCL.DNP
     /// </summary>
     public sealed class DNPCntrQuality : DNP3Quality
     {
+        internal unsafe DNPCntrQuality(TMWSIMPointStruct* p) : base(p) { }
 
         public override sealed string ToString()
         {

@@ -293,4 +293,13 @@ namespace DALLEVIK.SCL.DNP
 		AUTH_SEC_STAT_EVENTS = 122
 	}
 
+	/*
+	 * 	dnpdefs_eDNP_DOUBLEPOINT_STATE: a double-bit input's two bits */
+	public enum DNP_DOUBLEPOINT_STATE : int
+	{
+		dnp_DoublePoint_Intermediate	= 0,
+		dnp_DoublePoint_Off	= 1,
+		dnp_DoublePoint_On	= 2,
+		dnp_DoublePoint_Undefined	= 3
+	}
 }

@@ -10,6 +10,8 @@ namespace DALLEVIK.SCL.DNP
     /// </summary>
     public sealed class DNPDoublePointValue : DALLEVIK.SCL.DALLEVIKPointValue
     {
+        internal DNPDoublePointValue(DALLEVIK.SCL.DALLEVIKSimPoint owner) : base(owner) { }
+
         public byte Value
         {
             get

@@ -9,6 +9,8 @@ namespace DALLEVIK.SCL.DNP
     /// </summary>
     public sealed class FrozenCounterPointValue : DALLEVIK.SCL.DALLEVIKPointValue
     {
+        internal FrozenCounterPointValue(DALLEVIK.SCL.DALLEVIKSimPoint owner) : base(owner) { }
+
         public uint Value
         {
             get

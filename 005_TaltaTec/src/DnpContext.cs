@@ -205,7 +205,7 @@ namespace TaltaTec
                 // The cast assumes the data bit count maps directly onto the library enum values.
                 channel.Win232numDataBits =
                     (DALLEVIK.SCL.RS232_DATA_BITS)ft4232SerialPorts.TransportSerialPort.DataBits;
-                channel.Win232numStopBits = ft4232SerialPorts.TransportSerialPort.StopBits;
+                channel.Win232numStopBits = (DALLEVIK.SCL.RS232_STOP_BITS)ft4232SerialPorts.TransportSerialPort.StopBits;
 
                 switch (ft4232SerialPorts.TransportSerialPort.Parity)
                 {

@@ -155,6 +155,40 @@ namespace TaltaTec
             return tmsConfiguration;
         }
 
+        /// <summary>
+        /// Downloads the configuration again and keeps it; the one held stays if the download
+        /// fails. Returns whether a new one was read.
+        /// </summary>
+        /// <param name="lockAcquired">The caller already holds the transport lock.</param>
+        public bool RefreshConfiguration(bool lockAcquired)
+        {
+            if (!lockAcquired && !Transport.AcquireLockWithTimeout(10000))
+            {
+                return false;
+            }
+
+            try
+            {
+                var configuration = DownloadConfiguration(Transport) as TmsConfiguration;
+                if (configuration == null)
+                {
+                    TaltaTecTrace.TraceWarning("RefreshConfiguration: download failed, keeping the old configuration");
+                    return false;
+                }
+
+                base.Configuration = configuration;
+                OnPropertyChanged("Configuration");
+                return true;
+            }
+            finally
+            {
+                if (!lockAcquired)
+                {
+                    Transport.ReleaseLock();
+                }
+            }
+        }
+
         public override RecorderReadings DownloadReadings(bool lockAcquired)
         {
             TaltaTecTrace.TraceInformation("DownloadReadings");
@@ -572,6 +606,27 @@ namespace TaltaTec
                 }
             }
 
+            /// <summary>Gets the model number: the product code of the product string.</summary>
+            public string ModelNumber
+            {
+                get
+                {
+                    return ProductCode;
+                }
+            }
+
+            /// <summary>
+            /// Gets the line frequency the recorder is built for, in Hz: 50 for a product code
+            /// ending in "50", otherwise 60.
+            /// </summary>
+            public int Frequency
+            {
+                get
+                {
+                    return ProductCode != null && ProductCode.EndsWith("50", StringComparison.Ordinal) ? 50 : 60;
+                }
+            }
+
             public string SerialNumber
             {
                 get
@@ -758,6 +813,7 @@ namespace TaltaTec
             private ulong totalKwhChannelARaw;
             private ulong totalKwhChannelBRaw;
             private double? totalKwhCalculated;
+            private DateTime? totalKwhTimestamp;
 
             public TmsConfiguration([NotNull] TmsCalibrationInformation tmsCalibrationInformation, [CanBeNull] byte[] data = null)
                 : base(InstrumentType.TmsRecorder)
@@ -781,6 +837,36 @@ namespace TaltaTec
                 : base(InstrumentType.TmsRecorder)
             {
                 TmsCalibration = new TmsCalibrationInformation();
+                SystemInformation = new TmsSystemInformation();
+            }
+
+            /// <summary>Gets the interval between two readings, in seconds.</summary>
+            public int LogInterval
+            {
+                get
+                {
+                    return TimeInterval * 60;
+                }
+            }
+
+            /// <summary>
+            /// Gets or sets when the kWh totals started: the device time stored with its
+            /// configuration (null while unknown).
+            /// </summary>
+            public DateTime? TotalKwhTimestamp
+            {
+                get
+                {
+                    return totalKwhTimestamp;
+                }
+                set
+                {
+                    if (value != totalKwhTimestamp)
+                    {
+                        totalKwhTimestamp = value;
+                        OnPropertyChanged("TotalKwhTimestamp");
+                    }
+                }
             }
 
             public double TotalKwh
@@ -944,6 +1030,7 @@ namespace TaltaTec
                 // clock.
                 TmsTimestamp = new TmsTimeInformation(bytes, actualTotalByteCount);
                 ConfigurationTimeStamp = TmsTimestamp.Timestamp;
+                TotalKwhTimestamp = TmsTimestamp.Timestamp;
 
                 actualTotalByteCount += 5;
 
@@ -1559,6 +1646,9 @@ namespace TaltaTec
             Undefined,
             NeutralToLine,
             LineToLine,
+
+            /// <summary>What a reading read back from a file gets: the file doesn't hold the line condition.</summary>
+            LineGood = Undefined,
         }
 
         public class TmsNewReadingEventArgs : EventArgs
@@ -1614,7 +1704,47 @@ namespace TaltaTec
                 SystemInformation = new TmsSystemInformation();
             }
 
+            public TmsReading([NotNull] TmsCalibrationInformation calibrationInformation, LineConditionCode lineCondition)
+                : this(calibrationInformation)
+            {
+                SystemInformation.LineCondition = lineCondition;
+            }
+
             public TmsCalibrationInformation CalibrationInformation { get; private set; }
+
+            /// <summary>
+            /// Returns a copy of the reading (same calibration, values and times, its own system
+            /// information), e.g. to sum readings into a longer interval.
+            /// </summary>
+            public static TmsReading FromReading([NotNull] TmsReading reading)
+            {
+                if (reading == null)
+                {
+                    throw new ArgumentNullException("reading");
+                }
+
+                return new TmsReading(reading.CalibrationInformation)
+                {
+                    TmsTimestamp = reading.TmsTimestamp ?? new TmsTimeInformation(),
+                    Timestamp = reading.Timestamp,
+                    activeEnergyChannelARaw = reading.ActiveEnergyChannelARaw,
+                    activeEnergyChannelBRaw = reading.ActiveEnergyChannelBRaw,
+                    rmsCurrentChannelARaw = reading.RmsCurrentChannelARaw,
+                    rmsCurrentChannelBRaw = reading.RmsCurrentChannelBRaw,
+                    rmsVoltageChannelRaw = reading.RmsVoltageChannelRaw,
+                    ActiveEnergyChannelA = reading.ActiveEnergyChannelA,
+                    ActiveEnergyChannelB = reading.ActiveEnergyChannelB,
+                    RmsCurrentChannelA = reading.RmsCurrentChannelA,
+                    RmsCurrentChannelB = reading.RmsCurrentChannelB,
+                    RmsVoltageChannel = reading.RmsVoltageChannel,
+                    SystemInformation = new TmsSystemInformation
+                    {
+                        BatteryCondition = reading.SystemInformation.BatteryCondition,
+                        LineCondition = reading.SystemInformation.LineCondition,
+                        PowerRestored = reading.SystemInformation.PowerRestored,
+                    },
+                };
+            }
 
             [LINQtoCSV.CsvColumn(Name = "RmsVoltageChannel", FieldIndex = 2)]
             public double RmsVoltageChannel
@@ -2082,6 +2212,38 @@ namespace TaltaTec
                         rawSystemInformationFlags = value;
                         OnPropertyChanged("RawSystemInformationFlags");
                     }
+                }
+            }
+
+            /// <summary>The text shown and saved for a battery condition; ParseBatteryConditionCode reads it back.</summary>
+            [NotNull]
+            public static string BatteryConditionToString(BatteryConditionCode batteryCondition)
+            {
+                switch (batteryCondition)
+                {
+                    case BatteryConditionCode.Good:
+                        return "Good";
+                    case BatteryConditionCode.Low:
+                        return "Low";
+                    case BatteryConditionCode.Bad:
+                        return "Bad";
+                    default:
+                        return "Unknown";
+                }
+            }
+
+            /// <summary>The text shown and saved for a line condition; ParseLineConditionCode reads it back.</summary>
+            [NotNull]
+            public static string LineConditionToString(LineConditionCode lineCondition)
+            {
+                switch (lineCondition)
+                {
+                    case LineConditionCode.NeutralToLine:
+                        return "NeutralToLine";
+                    case LineConditionCode.LineToLine:
+                        return "LineToLine";
+                    default:
+                        return "Undefined";
                 }
             }
 

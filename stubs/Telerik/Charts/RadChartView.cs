@@ -224,9 +224,23 @@ namespace Telerik.WinControls.UI
             {
                 document.AssociatedObject = this;
             }
-            using (var dialog = new PrintPreviewDialog { Document = document })
+            if (System.Drawing.Printing.PrinterSettings.InstalledPrinters.Count > 0)
             {
-                dialog.ShowDialog(FindForm());
+                using (var dialog = new PrintPreviewDialog { Document = document })
+                {
+                    dialog.ShowDialog(FindForm());
+                }
+                return;
+            }
+
+            // Without a printer the page can't be laid out by the print system, so a letter-size
+            // page (hundredths of an inch, one-inch margins) is drawn here and shown as a picture.
+            using (var page = new Bitmap(850, 1100))
+            using (var form = new Form { Text = document.DocumentName, Size = new Size(640, 800), StartPosition = FormStartPosition.CenterParent })
+            {
+                document.RenderPage(page);
+                form.Controls.Add(new PictureBox { Dock = DockStyle.Fill, Image = page, SizeMode = PictureBoxSizeMode.Zoom });
+                form.ShowDialog(FindForm());
             }
         }
 

@@ -12,6 +12,17 @@ namespace Telerik.WinControls.UI
         public Font FooterFont { get; set; }
         public RadPrintWatermark Watermark { get; set; }
 
+        /// <summary>Draws the page on a bitmap, one pixel to a hundredth of an inch, with one-inch margins.</summary>
+        internal void RenderPage(Bitmap page)
+        {
+            using (Graphics g = Graphics.FromImage(page))
+            {
+                g.Clear(Color.White);
+                var bounds = new Rectangle(0, 0, page.Width, page.Height);
+                OnPrintPage(new PrintPageEventArgs(g, Rectangle.Inflate(bounds, -100, -100), bounds, null));
+            }
+        }
+
         protected override void OnPrintPage(PrintPageEventArgs e)
         {
             base.OnPrintPage(e);

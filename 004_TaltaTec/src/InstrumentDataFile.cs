@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Forms;
 using JetBrains.Annotations;
 using TaltaTec.Common;
-using TaltaTec.DeviceManager;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using TaltaTec.Properties;

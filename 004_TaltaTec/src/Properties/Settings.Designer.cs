@@ -24,7 +24,7 @@ namespace TaltaTec.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute(@"Office2010Blue")]
+        [global::System.Configuration.DefaultSettingValueAttribute(@"Ocean")]
         public string TelerikThemeName {
             get {
                 return ((string)(this["TelerikThemeName"]));

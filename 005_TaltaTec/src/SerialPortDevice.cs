@@ -34,14 +34,13 @@ namespace TaltaTec
             get
             {
                 int retNum = 0;
-                // "COM12" strips to "12" and gives 12. Names not starting with "COM", or just
-                // "COM", give 0. The placeholder "COM Port" leaves " Port", which fails
-                // conversion, is logged and gives 0.
+                // The trailing number of the name: "COM12" and "/dev/ttyUSB12" give 12. Names
+                // without one, such as "COM" or the placeholder "COM Port", give 0.
                 if (string.IsNullOrEmpty(PortName) == false &&
                     PortName.Length > 3 &&
-                    PortName.StartsWith("COM", StringComparison.Ordinal))
+                    char.IsDigit(PortName[PortName.Length - 1]))
                 {
-                    string portString = PortName.Remove(0, 3);
+                    string portString = PortName.Substring(PortName.TrimEnd("0123456789".ToCharArray()).Length);
                     try
                     {
                         retNum = Convert.ToInt32(portString);

@@ -262,7 +262,7 @@ namespace DeviceStandIns
                     var start = BitConverter.ToUInt32(range, 0);
                     var logged = Readings();
                     var count = (int)Math.Min(Math.Min((int)U16(range, 4), 200), Math.Max(0, logged.Length - (long)start));
-                    Segment(0x2090, BitConverter.GetBytes(start).Concat(logged.Skip((int)start).Take(count)));
+                    Segment(0x2090, BitConverter.GetBytes(start).Concat(new ArraySegment<byte>(logged, (int)Math.Min(start, logged.Length), count)));
                     break;
                 default:
                     Ack(8);
@@ -287,9 +287,16 @@ namespace DeviceStandIns
             return frame;
         }
 
-        /// <summary>The logged bytes: Varcorder float amps and float power factor, Amcorder 12.4 fixed-point amps.</summary>
+        private byte[] loggedBytes;
+
+        /// <summary>The logged bytes: Varcorder float amps and float power factor, Amcorder 12.4 fixed-point amps.
+        /// Made again when the number of readings changes.</summary>
         private byte[] Readings()
         {
+            if (loggedBytes != null && loggedBytes.Length == Setup.Amps.Count * Setup.BytesPerReading)
+            {
+                return loggedBytes;
+            }
             var bytes = new List<byte>();
             for (var i = 0; i < Setup.Amps.Count; i++)
             {
@@ -303,7 +310,7 @@ namespace DeviceStandIns
                     bytes.AddRange(BitConverter.GetBytes((ushort)Math.Round(Setup.Amps[i] * 16)));
                 }
             }
-            return bytes.ToArray();
+            return loggedBytes = bytes.ToArray();
         }
     }
 }

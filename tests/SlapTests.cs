@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using DeviceStandIns;
 using TaltaTec.Protocol.SLAP;
@@ -7,44 +9,150 @@ using Xunit;
 
 namespace TaltaTec.Tests
 {
+    /// <summary>SLAP recorders through 005 and the engine, against the recorder stand-in behind an IR adapter on a pty.</summary>
     public class SlapTests
     {
-        private static SlapRecorderSetup Varcorder() => new SlapRecorderSetup
+        /// <summary>A serial port transport on a pty link, as the IR transport is for SlapRecorderInstrument.</summary>
+        private sealed class PtyPortDevice : SerialPortDevice
         {
-            Type = 910, Handle = 1234, Name = "Feeder 7", Description = "North substation", LogInterval = 900, SampleInterval = 60,
-            SyncStatus = 2, Firmware = "VC 8.1", LogStart = new DateTime(2026, 3, 1, 10, 0, 0),
-            Amps = Enumerable.Range(0, 60).Select(i => 100.0 + i).ToList(),
-            PowerFactors = Enumerable.Range(0, 60).Select(i => i % 2 == 0 ? 0.9 : -0.8).ToList()
+            public PtyPortDevice(string portName)
+            {
+                TransportSerialPort = new System.IO.Ports.SerialPort(portName);
+            }
+
+            protected override void DiscoverInstruments(bool deepDiscover = false)
+            {
+            }
+        }
+
+        /// <summary>The IR adapter for these tests: answers the handshake, passes everything else to the recorder (if any), slowly if asked.</summary>
+        private sealed class IrLink : IDisposable
+        {
+            private readonly PseudoTerminal pty;
+
+            public IrLink(int port, SlapRecorderStandIn recorder, int delayMs = 0)
+            {
+                pty = new PseudoTerminal(port);
+                new Thread(() =>
+                {
+                    var buffer = new byte[512];
+                    int n;
+                    while ((n = pty.Read(buffer, 50)) >= 0)
+                    {
+                        var text = Encoding.ASCII.GetString(buffer, 0, n);
+                        if (text.Contains("\u001b224"))
+                        {
+                            pty.Write(Encoding.ASCII.GetBytes("IR224\r"), 0, 6);
+                        }
+                        var reply = recorder == null ? new byte[0] : recorder.Receive(buffer, 0, n);
+                        Thread.Sleep(reply.Length > 0 ? delayMs : 0);
+                        pty.Write(reply, 0, reply.Length);
+                    }
+                }) { IsBackground = true }.Start();
+                Device = new PtyPortDevice(pty.LinkPath);
+            }
+
+            public SerialPortDevice Device { get; }
+
+            public void Dispose()
+            {
+                Device.Dispose();
+                pty.Dispose();
+            }
+        }
+
+        private static SlapRecorderSetup Recorder(InstrumentType type, int readings) => new SlapRecorderSetup
+        {
+            Type = (int)type, Version = 9, Handle = 1234, Name = "Feeder 7", Description = "North substation", LogInterval = 900, SampleInterval = 60,
+            SyncStatus = 2, Firmware = "FW 9.1", LogStart = new DateTime(2026, 3, 1, 10, 0, 0),
+            Amps = Enumerable.Range(0, readings).Select(i => 100.5 + i).ToList(),
+            PowerFactors = Enumerable.Range(0, readings).Select(i => i % 2 == 0 ? 0.75 : -0.5).ToList()
         };
 
-        private static short WaitDone(Main slap)
+        [Fact]
+        public void VarcorderConfigurationAndReadingsDownload()
         {
-            var end = DateTime.Now.AddSeconds(30);
-            while (!slap.areCommunicationsCompleteRequest() && DateTime.Now < end) Thread.Sleep(20);
-            return slap.getCommunicationStatusRequest();
+            using (var link = new IrLink(41, new SlapRecorderStandIn(Recorder(InstrumentType.Varcorder, 5))))
+            {
+                var configuration = Assert.IsType<VarcorderInstrument.VarcorderConfiguration>(SlapRecorderInstrument.DownloadConfiguration(link.Device));
+                Assert.Equal(new object[] { "Feeder 7", "North substation", 201234, 900, 60, InstrumentClockStatus.LoggingClockSet, "FW 9.1", (short)9 },
+                    new object[] { configuration.InstrumentName, configuration.InstrumentDescription, configuration.SerialNumber, (int)configuration.RawLogInterval,
+                        (int)configuration.RawSampleInterval, configuration.LoggingClockSynchronizationStatus, configuration.FirmwareVersionString, configuration.InstrumentVersion });
+
+                var readings = new VarcorderInstrument(link.Device, configuration).DownloadReadings(false);
+
+                Assert.Equal(RecorderStatusCode.Success, readings.Status);
+                var last = Assert.IsType<VarcorderInstrument.VarcorderReading>(readings.Data.Last());
+                Assert.Equal(5, readings.Data.Count);
+                Assert.Equal(new object[] { new DateTime(2026, 3, 1, 11, 15, 0), 104.5, 0.75 }, new object[] { last.Timestamp, last.Reading, last.RawPowerFactor });
+            }
         }
 
         [Fact]
-        public void EngineDownloadsVarcorderReadings()
+        public void AmcorderReadingsDownload()
         {
-            using (var pty = new PseudoTerminal(41))
+            using (var link = new IrLink(42, new SlapRecorderStandIn(Recorder(InstrumentType.Amcorder, 3))))
             {
-                var recorder = new SlapRecorderStandIn(Varcorder());
-                recorder.ServeInBackground(pty);
-                var slap = new Main();
-                slap.setLogFilePath("/tmp/slaptry/slap.log");
-                slap.initializeDocumentRequest();
-                slap.SetUsingXBee(false);
-                slap.setSerialPortRequest(41);
-                Assert.Equal(1, slap.getCommunicationStatusRequest());
-                slap.downloadDataRequest();
-                Assert.Equal(1, WaitDone(slap));
-                Assert.Equal("Feeder 7", slap.getNameRequest());
-                Assert.Equal(480u, slap.getNumOfDownloadedRecordsRequest());
-                Assert.Equal(159f, slap.getRecordFromRealRequest(8 * 59));
-                Assert.Equal(-0.8f, slap.getRecordFromRealRequest(8 * 59 + 4));
-                Assert.Equal(new DateTime(2026, 3, 1, 10, 15, 0), DateTime.FromOADate(slap.getTimeRequest(1)));
-                slap.closeSerial();
+                var configuration = Assert.IsType<AmcorderInstrument.AmcorderConfiguration>(SlapRecorderInstrument.DownloadConfiguration(link.Device));
+
+                var readings = new AmcorderInstrument(link.Device, configuration).DownloadReadings(false);
+
+                Assert.Equal(RecorderStatusCode.Success, readings.Status);
+                Assert.Equal(new[] { 100.5, 101.5, 102.5 }, readings.Data.Cast<AmcorderInstrument.AmcorderReading>().Select(r => r.Reading));
+                Assert.Equal(new DateTime(2026, 3, 1, 10, 15, 0), ((AmcorderInstrument.AmcorderReading)readings.Data[0]).Timestamp);
+            }
+        }
+
+        [Fact]
+        public void UploadConfigurationWithErase()
+        {
+            var recorder = new SlapRecorderStandIn(Recorder(InstrumentType.Varcorder, 5));
+            using (var link = new IrLink(43, recorder))
+            {
+                var configuration = (VarcorderInstrument.VarcorderConfiguration)SlapRecorderInstrument.DownloadConfiguration(link.Device);
+                configuration.InstrumentName = "Feeder 8";
+                configuration.InstrumentDescription = "South";
+                configuration.RawLogInterval = 300;
+                configuration.RawSampleInterval = 30;
+
+                Assert.Equal(RecorderStatusCode.Success, SlapRecorderInstrument.UploadConfiguration(link.Device, configuration, true));
+
+                var setup = recorder.Setup;
+                Assert.Equal(new object[] { "Feeder 8", "South", (ushort)300, (ushort)30, 0, (byte)1, 0, 0 },
+                    new object[] { setup.Name, setup.Description, setup.LogInterval, setup.SampleInterval, setup.Amps.Count, setup.SyncStatus, setup.LogStart.Minute, setup.LogStart.Second });
+            }
+        }
+
+        [Fact]
+        public void CancelStopsTheTransfer()
+        {
+            var recorder = new SlapRecorderStandIn(Recorder(InstrumentType.Varcorder, 2000));
+            using (var link = new IrLink(44, recorder, 20))
+            {
+                var configuration = (VarcorderInstrument.VarcorderConfiguration)SlapRecorderInstrument.DownloadConfiguration(link.Device);
+                var instrument = new VarcorderInstrument(link.Device, configuration);
+                instrument.ReadingsAdded += (sender, e) => link.Device.CancelOperation = true;
+
+                var readings = instrument.DownloadReadings(false);
+
+                Assert.Equal(RecorderStatusCode.Cancel, readings.Status);
+                var answered = recorder.RequestsAnswered;
+                Thread.Sleep(300);
+                Assert.Equal(answered, recorder.RequestsAnswered);
+                Assert.True(answered < 2000 * 8 / 192, "pages asked for after the cancel: " + answered);
+            }
+        }
+
+        [Fact]
+        public void NothingAnswering()
+        {
+            using (var link = new IrLink(45, null))
+            using (var empty = new PseudoTerminal(46))
+            {
+                Assert.Equal(new[] { 45, 0 }, new[] { new Main().Test224(45), new Main().Test224(46) });
+
+                Assert.Equal(RecorderStatusCode.TimedOut,
+                    SlapRecorderInstrument.UploadConfiguration(link.Device, new VarcorderInstrument.VarcorderConfiguration { InstrumentName = "x" }));
             }
         }
     }

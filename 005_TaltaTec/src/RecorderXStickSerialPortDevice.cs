@@ -88,6 +88,22 @@ namespace TaltaTec
             return readings;
         }
 
+        /// <summary>Aims the stick at the radio of a recorder found behind it.</summary>
+        /// <param name="instrument">The recorder.</param>
+        /// <param name="commandModeEnabled">A flag indicating whether the command mode was enabled before this operation.</param>
+        /// <returns>A flag indicating a successful operation.</returns>
+        public bool SetTargetInstrument([NotNull] RecorderInstrument instrument, bool commandModeEnabled)
+        {
+            RadioInstrument radioInstrument = this.radioInstruments.Find(r => r.Instrument == instrument);
+            if (radioInstrument == null)
+            {
+                TaltaTecTrace.TraceError(string.Format("SetTargetInstrument: no radio for {0}", instrument));
+                return false;
+            }
+
+            return this.SetDestinationRadio(radioInstrument.Radio, commandModeEnabled);
+        }
+
         #endregion
 
         /// <summary>

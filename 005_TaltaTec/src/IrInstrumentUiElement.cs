@@ -1,0 +1,54 @@
+namespace TaltaTec
+{
+    using System.Drawing;
+
+    using JetBrains.Annotations;
+
+    using TaltaTec.Properties;
+
+    /// <summary>The recorder in front of an IR adapter, once known.</summary>
+    public class IrInstrumentUiElement : InstrumentUiElement
+    {
+        public IrInstrumentUiElement([CanBeNull] RecorderInstrument instrument, [NotNull] IrSerialPortDevice transport)
+            : base(instrument, transport)
+        {
+        }
+
+        public override string Name
+        {
+            get { return this.Instrument != null ? base.Name : Resources.TaltaTecProductTypeIrInstrument; }
+        }
+
+        public override Image Image
+        {
+            get { return this.Instrument != null ? base.Image : Resources.TaltaTecTransportTypeIrImage; }
+        }
+
+        /// <summary>Downloads the configuration of the recorder in front of the adapter.</summary>
+        public override RecorderInstrument ResolveInstrument(bool lockAcquired, bool forceRefresh = false)
+        {
+            if (this.Instrument != null && !forceRefresh)
+            {
+                return this.Instrument;
+            }
+
+            if (!lockAcquired && !this.Transport.AcquireLockWithTimeout(60000, this))
+            {
+                TaltaTecTrace.TraceWarning("ResolveInstrument: {0} is busy", this.Transport);
+                return null;
+            }
+
+            try
+            {
+                return RecorderInstrument.DiscoverInstrument((SerialPortDevice)this.Transport);
+            }
+            finally
+            {
+                if (!lockAcquired)
+                {
+                    this.Transport.ReleaseLock();
+                }
+            }
+        }
+    }
+}

@@ -30,8 +30,10 @@ namespace TaltaTec.Tests
         {
             private readonly PseudoTerminal pty;
 
-            public IrLink(int port, SlapRecorderStandIn recorder, int delayMs = 0)
+            /// <param name="damagedReply">number of the recorder's reply (1 is the first) whose last byte is changed on the way</param>
+            public IrLink(int port, SlapRecorderStandIn recorder, int delayMs = 0, int damagedReply = 0)
             {
+                var replies = 0;
                 pty = new PseudoTerminal(port);
                 new Thread(() =>
                 {
@@ -45,6 +47,10 @@ namespace TaltaTec.Tests
                             pty.Write(Encoding.ASCII.GetBytes("IR224\r"), 0, 6);
                         }
                         var reply = recorder == null ? new byte[0] : recorder.Receive(buffer, 0, n);
+                        if (reply.Length > 0 && ++replies == damagedReply)
+                        {
+                            reply[reply.Length - 1] ^= 0x40;
+                        }
                         Thread.Sleep(reply.Length > 0 ? delayMs : 0);
                         pty.Write(reply, 0, reply.Length);
                     }
@@ -72,7 +78,8 @@ namespace TaltaTec.Tests
         [Fact]
         public void VarcorderConfigurationAndReadingsDownload()
         {
-            using (var link = new IrLink(41, new SlapRecorderStandIn(Recorder(InstrumentType.Varcorder, 5))))
+            // The data page comes damaged the first time (third reply): the engine must refuse it and ask again.
+            using (var link = new IrLink(41, new SlapRecorderStandIn(Recorder(InstrumentType.Varcorder, 5)), damagedReply: 3))
             {
                 var configuration = Assert.IsType<VarcorderInstrument.VarcorderConfiguration>(SlapRecorderInstrument.DownloadConfiguration(link.Device));
                 Assert.Equal(new object[] { "Feeder 7", "North substation", 201234, 900, 60, InstrumentClockStatus.LoggingClockSet, "FW 9.1", (short)9 },

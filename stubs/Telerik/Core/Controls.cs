@@ -187,10 +187,15 @@ namespace Telerik.WinControls.UI
         public void EndInit() { }
     }
 
-    /// <summary>Lays its split panels side by side (Vertical) or one above the other (Horizontal), each taking an even share changed by its AutoSizeScale.</summary>
+    /// <summary>
+    /// Lays its split panels side by side (Vertical) or one above the other (Horizontal), each taking an even share
+    /// changed by its AutoSizeScale; dragging the gap between two panels moves share from one to the other.
+    /// </summary>
     public class RadSplitContainer : Panel, ISupportInitialize
     {
         private RootRadElement root;
+        private int dragged = -1, dragStart;
+
         public RootRadElement RootElement => root ?? (root = RadControlHelper.CreateRoot(this));
         public bool EnableCodedUITests { get; set; }
         public string ThemeName { get; set; }
@@ -199,25 +204,64 @@ namespace Telerik.WinControls.UI
         public void BeginInit() { }
         public void EndInit() { }
 
+        private bool SideBySide => Orientation == Orientation.Vertical;
+        private System.Collections.Generic.List<SplitPanel> Panels => Controls.OfType<SplitPanel>().Where(p => p.Visible).ToList();
+        private int Total(int count) => (SideBySide ? DisplayRectangle.Width : DisplayRectangle.Height) - SplitterWidth * (count - 1);
+
         protected override void OnLayout(LayoutEventArgs levent)
         {
             base.OnLayout(levent);
-            var panels = Controls.OfType<SplitPanel>().Where(p => p.Visible).ToList();
+            var panels = Panels;
             if (panels.Count == 0) return;
             Rectangle area = DisplayRectangle;
-            bool sideBySide = Orientation == Orientation.Vertical;
-            int total = (sideBySide ? area.Width : area.Height) - SplitterWidth * (panels.Count - 1);
-            int pos = sideBySide ? area.Left : area.Top;
+            int total = Total(panels.Count);
+            int pos = SideBySide ? area.Left : area.Top;
             for (int i = 0; i < panels.Count; i++)
             {
                 SizeF scale = panels[i].SizeInfo.AutoSizeScale;
                 int length = i == panels.Count - 1
-                    ? (sideBySide ? area.Right : area.Bottom) - pos
-                    : (int)(total * (1f / panels.Count + (sideBySide ? scale.Width : scale.Height)));
+                    ? (SideBySide ? area.Right : area.Bottom) - pos
+                    : (int)(total * (1f / panels.Count + (SideBySide ? scale.Width : scale.Height)));
                 length = Math.Max(0, length);
-                panels[i].Bounds = sideBySide ? new Rectangle(pos, area.Top, length, area.Height) : new Rectangle(area.Left, pos, area.Width, length);
+                panels[i].Bounds = SideBySide ? new Rectangle(pos, area.Top, length, area.Height) : new Rectangle(area.Left, pos, area.Width, length);
                 pos += length + SplitterWidth;
             }
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            var panels = Panels;
+            int at = SideBySide ? e.X : e.Y;
+            dragged = panels.FindIndex(p => (SideBySide ? p.Right : p.Bottom) <= at && at < (SideBySide ? p.Right : p.Bottom) + SplitterWidth);
+            if (dragged == panels.Count - 1) dragged = -1;
+            dragStart = at;
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            Cursor = SideBySide ? Cursors.VSplit : Cursors.HSplit;
+            if (dragged < 0 || e.Button != MouseButtons.Left) return;
+            var panels = Panels;
+            int at = SideBySide ? e.X : e.Y;
+            float moved = (float)(at - dragStart) / Math.Max(1, Total(panels.Count));
+            dragStart = at;
+            Move(panels[dragged].SizeInfo, moved);
+            Move(panels[dragged + 1].SizeInfo, -moved);
+            PerformLayout();
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            dragged = -1;
+        }
+
+        private void Move(SplitPanelSizeInfo info, float moved)
+        {
+            SizeF scale = info.AutoSizeScale;
+            info.AutoSizeScale = SideBySide ? new SizeF(scale.Width + moved, scale.Height) : new SizeF(scale.Width, scale.Height + moved);
         }
     }
 

@@ -154,6 +154,42 @@ namespace Telerik.WinControls.UI
             set => base.AutoSizeColumnsMode = value == GridViewAutoSizeColumnsMode.Fill ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
         }
 
+        private System.Collections.IList dataSource;
+
+        /// <summary>
+        /// The rows, read through the columns' FieldName from each item's own properties (a list of plain objects
+        /// binds too, even while empty); a list that tells of its changes keeps the rows current.
+        /// </summary>
+        public new object DataSource
+        {
+            get => dataSource;
+            set
+            {
+                if (dataSource is IBindingList old) old.ListChanged -= OnListChanged;
+                dataSource = value as System.Collections.IList;
+                VirtualMode = dataSource != null;
+                if (dataSource is IBindingList list) list.ListChanged += OnListChanged;
+                ShowRows();
+            }
+        }
+
+        private void OnListChanged(object sender, ListChangedEventArgs e) => RadControlHelper.OnUiThread(this, ShowRows);
+
+        private void ShowRows()
+        {
+            RowCount = dataSource?.Count ?? 0;
+            Invalidate();
+        }
+
+        protected override void OnCellValueNeeded(DataGridViewCellValueEventArgs e)
+        {
+            base.OnCellValueNeeded(e);
+            if (dataSource == null || e.RowIndex >= dataSource.Count) return;
+            object item = dataSource[e.RowIndex];
+            string field = Columns[e.ColumnIndex].DataPropertyName;
+            if (item != null && !string.IsNullOrEmpty(field)) e.Value = TypeDescriptor.GetProperties(item)[field]?.GetValue(item);
+        }
+
         /// <summary>Raised for each cell shown or exported, with its raw value; a BackColor set on the cell colours it.</summary>
         public new event CellFormattingEventHandler CellFormatting;
 

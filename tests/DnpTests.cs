@@ -113,6 +113,14 @@ namespace TaltaTec.Tests
         }
 
         [Fact]
+        public void DownloadConfigurationWithoutCalibrationFileGivesNone()
+        {
+            File.Delete(Path.Combine(folder, "mcal"));
+
+            Assert.Null(TmsInstrument.DownloadConfiguration(new TmsPort(portName)));
+        }
+
+        [Fact]
         public void DownloadReadingsReadsEveryRecordOfTheDataFile()
         {
             File.WriteAllBytes(Path.Combine(folder, "data"), Data(150));

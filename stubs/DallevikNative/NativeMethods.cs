@@ -283,7 +283,11 @@ public static unsafe class NativeMethods
         }
 
         var bytes = new byte[nBytes];
-        Marshal.Copy((IntPtr)pData, bytes, 0, nBytes);
+        if (nBytes > 0)
+        {
+            Marshal.Copy((IntPtr)pData, bytes, 0, nBytes);
+        }
+
         f.Write(bytes, 0, nBytes);
         f.Flush();
         return true;

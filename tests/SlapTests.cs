@@ -9,22 +9,9 @@ using Xunit;
 
 namespace TaltaTec.Tests
 {
-    /// <summary>SLAP recorders through 005 and the engine, against the recorder stand-in behind an IR adapter on a pty.</summary>
+    /// <summary>SLAP recorders through 005's IR transport and the engine, against the recorder stand-in behind an IR adapter on a pty.</summary>
     public class SlapTests
     {
-        /// <summary>A serial port transport on a pty link, as the IR transport is for SlapRecorderInstrument.</summary>
-        private sealed class PtyPortDevice : SerialPortDevice
-        {
-            public PtyPortDevice(string portName)
-            {
-                TransportSerialPort = new System.IO.Ports.SerialPort(portName);
-            }
-
-            protected override void DiscoverInstruments(bool deepDiscover = false)
-            {
-            }
-        }
-
         /// <summary>The IR adapter for these tests: answers the handshake, passes everything else to the recorder (if any), slowly if asked.</summary>
         private sealed class IrLink : IDisposable
         {
@@ -55,10 +42,10 @@ namespace TaltaTec.Tests
                         pty.Write(reply, 0, reply.Length);
                     }
                 }) { IsBackground = true }.Start();
-                Device = new PtyPortDevice(pty.LinkPath);
+                Device = new IrSerialPortDevice(pty.LinkPath);
             }
 
-            public SerialPortDevice Device { get; }
+            public IrSerialPortDevice Device { get; }
 
             public void Dispose()
             {
@@ -81,6 +68,7 @@ namespace TaltaTec.Tests
             // The data page comes damaged the first time (third reply): the engine must refuse it and ask again.
             using (var link = new IrLink(41, new SlapRecorderStandIn(Recorder(InstrumentType.Varcorder, 5)), damagedReply: 3))
             {
+                Assert.True(link.Device.IsValid);
                 var configuration = Assert.IsType<VarcorderInstrument.VarcorderConfiguration>(SlapRecorderInstrument.DownloadConfiguration(link.Device));
                 Assert.Equal(new object[] { "Feeder 7", "North substation", 201234, 900, 60, InstrumentClockStatus.LoggingClockSet, "FW 9.1", (short)9 },
                     new object[] { configuration.InstrumentName, configuration.InstrumentDescription, configuration.SerialNumber, (int)configuration.RawLogInterval,
@@ -156,7 +144,7 @@ namespace TaltaTec.Tests
             using (var link = new IrLink(45, null))
             using (var empty = new PseudoTerminal(46))
             {
-                Assert.Equal(new[] { 45, 0 }, new[] { new Main().Test224(45), new Main().Test224(46) });
+                Assert.False(new IrSerialPortDevice(empty.LinkPath).IsValid);
 
                 Assert.Equal(RecorderStatusCode.TimedOut,
                     SlapRecorderInstrument.UploadConfiguration(link.Device, new VarcorderInstrument.VarcorderConfiguration { InstrumentName = "x" }));

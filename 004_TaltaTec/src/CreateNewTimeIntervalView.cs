@@ -132,7 +132,7 @@ namespace TaltaTec
             // 
             // presetsLabel
             // 
-            presetsLabel.Location = new System.Drawing.Point(32, 471);
+            presetsLabel.Location = new System.Drawing.Point(15, 33);
             presetsLabel.Name = "radLabel1";
             presetsLabel.Size = new System.Drawing.Size(44, 18);
             presetsLabel.TabIndex = 8;
@@ -154,7 +154,7 @@ namespace TaltaTec
             this.LogIntervalGroupBox.Controls.Add(this.LogIntervalTrackLabel);
             this.LogIntervalGroupBox.Controls.Add(this.LogIntervalTrackBar);
             this.LogIntervalGroupBox.HeaderText = "New Interval";
-            this.LogIntervalGroupBox.Location = new System.Drawing.Point(17, 507);
+            this.LogIntervalGroupBox.Location = new System.Drawing.Point(15, 75);
             this.LogIntervalGroupBox.Name = "LogIntervalGroupBox";
             this.LogIntervalGroupBox.Padding = new Padding(10);
             this.LogIntervalGroupBox.Size = new System.Drawing.Size(469, 117);
@@ -226,7 +226,7 @@ namespace TaltaTec
             // 
             this.okButton.Anchor = AnchorStyles.None;
             this.okButton.DialogResult = DialogResult.OK;
-            this.okButton.Location = new System.Drawing.Point(262, 348);
+            this.okButton.Location = new System.Drawing.Point(321, 205);
             this.okButton.Name = "okButton";
             this.okButton.Size = new System.Drawing.Size(163, 30);
             this.okButton.TabIndex = 12;
@@ -237,7 +237,7 @@ namespace TaltaTec
             // 
             this.cancelButton.Anchor = AnchorStyles.None;
             this.cancelButton.DialogResult = DialogResult.Cancel;
-            this.cancelButton.Location = new System.Drawing.Point(-42, 348);
+            this.cancelButton.Location = new System.Drawing.Point(15, 205);
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.Size = new System.Drawing.Size(163, 30);
             this.cancelButton.TabIndex = 13;
@@ -248,7 +248,7 @@ namespace TaltaTec
             // 
             this.AcceptButton = this.okButton;
             this.CancelButton = this.cancelButton;
-            this.ClientSize = new System.Drawing.Size(388, 95);
+            this.ClientSize = new System.Drawing.Size(500, 250);
             this.Controls.Add(this.cancelButton);
             this.Controls.Add(this.okButton);
             this.Controls.Add(headerLabel);

@@ -1,0 +1,43 @@
+using System.Linq;
+using TaltaTec;
+using Xunit;
+
+// The discovery probes every listed serial port and the SLAP engine is one per process: no two tests at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TaltaTec.Tests
+{
+    public class DiscoveryTests
+    {
+        [Fact]
+        public void DiscoveryFindsStickAndRadiosAndResolvesRecorders()
+        {
+            var ports = DeviceStandIns.Program.Start(new[]
+            {
+                "[slap-stick 71]",
+                "[slap-recorder 13A200 406E4FC4 VC1]", "type = 910", "handle = 7", "name = Feeder 9", "start = 2026-12-01 08:00:00", "reading = 120, 0.9",
+                "[slap-recorder 13A200 406E5A11 AC1]", "type = 920", "handle = 8", "name = Tap 3", "start = 2026-12-01 08:00:00", "reading = 60",
+            });
+            try
+            {
+                var portManager = new SerialPortDeviceManager(null);
+                portManager.AvailableDeviceTypes.Add(typeof(SlapRecorderXStickSerialPortDevice));
+                var manager = new InstrumentManager(portManager);
+
+                manager.DiscoverTransports();
+                var stick = portManager.Transports.OfType<SlapRecorderXStickSerialPortDevice>().Single(t => t.PortName == "/dev/ttyUSB71");
+                manager.DiscoverInstruments(true);
+
+                Assert.Equal(2, stick.RadioInstruments.Count);
+                var tap = stick.RadioInstruments.Single(r => r.Radio.DestinationLow == 0x406E5A11);
+                Assert.IsType<AmcorderInstrument>(tap.Instrument);
+                Assert.Equal("Tap 3", tap.Instrument.Configuration.InstrumentName);
+                Assert.Equal(2, stick.Instruments.Count);
+            }
+            finally
+            {
+                ports.ForEach(p => p.Dispose());
+            }
+        }
+    }
+}

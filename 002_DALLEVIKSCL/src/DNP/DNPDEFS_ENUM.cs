@@ -82,7 +82,11 @@ namespace DALLEVIK.SCL.DNP
 		INT	= 3,
 		FLT	= 4,
 		OSTR	= 5,
-		BSTR	= 6
+		BSTR	= 6,
+		VisibleString	= VSTR,
+		Unsigned	= UINT,
+		Signed	= INT,
+		FloatingPoint	= FLT
 	}
 
 
@@ -289,4 +293,13 @@ namespace DALLEVIK.SCL.DNP
 		AUTH_SEC_STAT_EVENTS = 122
 	}
 
+	/*
+	 * 	dnpdefs_eDNP_DOUBLEPOINT_STATE: a double-bit input's two bits */
+	public enum DNP_DOUBLEPOINT_STATE : int
+	{
+		dnp_DoublePoint_Intermediate	= 0,
+		dnp_DoublePoint_Off	= 1,
+		dnp_DoublePoint_On	= 2,
+		dnp_DoublePoint_Undefined	= 3
+	}
 }

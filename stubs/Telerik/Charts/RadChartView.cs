@@ -153,7 +153,7 @@ namespace Telerik.WinControls.UI
             AreaDesign = new CartesianArea();
         }
 
-        public ChartView View { get; }
+        internal ChartView View { get; }
         public ChartArea Area => area;
         public AxisCollection Axes { get; } = new AxisCollection();
         public ChartSeriesCollection Series { get; }

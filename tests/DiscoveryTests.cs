@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Runtime.InteropServices;
 using TaltaTec;
 using Xunit;
 
@@ -7,11 +9,41 @@ using Xunit;
 
 namespace TaltaTec.Tests
 {
+    /// <summary>
+    /// A machine-wide lock for tests that probe the serial ports: the discovery opens every /dev/ttyUSB* listed, so two test
+    /// runs on one machine would talk to each other's pseudo-terminals.
+    /// </summary>
+    internal static class PortsLock
+    {
+        [DllImport("libc")] private static extern int open(string path, int flags, int mode);
+        [DllImport("libc")] private static extern int flock(int fd, int operation);
+        [DllImport("libc")] private static extern int close(int fd);
+
+        public static IDisposable Take()
+        {
+            int fd = open("/tmp/taltatec-ports.lock", 0x42, 0x1B6);
+            flock(fd, 2);
+            return new Releaser { Fd = fd };
+        }
+
+        private sealed class Releaser : IDisposable
+        {
+            public int Fd;
+
+            public void Dispose()
+            {
+                close(this.Fd);
+            }
+        }
+    }
+
     public class DiscoveryTests
     {
         [Fact]
         public void DiscoveryFindsStickAndRadiosAndResolvesRecorders()
         {
+            using (PortsLock.Take())
+            {
             var ports = DeviceStandIns.Program.Start(new[]
             {
                 "[slap-stick 71]",
@@ -37,6 +69,7 @@ namespace TaltaTec.Tests
             finally
             {
                 ports.ForEach(p => p.Dispose());
+            }
             }
         }
     }

@@ -29,8 +29,8 @@ namespace TaltaTec {
                 var session = new Main();
                 var comPortNumber = this.ComPortNumber;
                 // The probe counts as a match only when Test224 hands back the same port number it
-                // was given.
-                portFound = session.Test224(comPortNumber) == comPortNumber;
+                // was given; Test224 answers 0 for no adapter, so port 0 can never match.
+                portFound = comPortNumber > 0 && session.Test224(comPortNumber) == comPortNumber;
             } catch (TimeoutException) {
                 // Ignored
             } catch (UnauthorizedAccessException) {

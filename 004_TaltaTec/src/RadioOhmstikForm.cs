@@ -166,6 +166,7 @@ namespace TaltaTec
                 // Attached only after a successful Open, so closing the form before a connection
                 // exists does not unsubscribe, close the device or stop the timers here.
                 this.FormClosing += this.RadioOhmstikForm_FormClosing;
+                noSignalTimer.Start();
             }
             catch (Exception ex)
             {
@@ -504,9 +505,9 @@ namespace TaltaTec
                 if (!showingNoSignalImage)
                 {
                     // DateTime.MinValue is taken to mean nothing has been heard from the device
-                    // yet. Otherwise the Seconds component of the elapsed time is compared with 4.
+                    // yet. Otherwise the elapsed time is compared with 4 seconds.
                     if ((this.radioOhmStik.LastActivityTimestamp == DateTime.MinValue) ||
-                        (DateTime.Now.Subtract(this.radioOhmStik.LastActivityTimestamp).Seconds >= 4))
+                        (DateTime.Now.Subtract(this.radioOhmStik.LastActivityTimestamp).TotalSeconds >= 4))
                     {
                         showingNoSignalImage = true;
 
@@ -681,7 +682,7 @@ namespace TaltaTec
             // 
             this.gpsActivityPictureBox.Anchor = AnchorStyles.Left;
             this.gpsActivityPictureBox.Image = Resources.Common_led_rounded_h_grey_clker_com;
-            this.gpsActivityPictureBox.InitialImage = ((Image) (resources.GetObject("gpsActivityPictureBox.InitialImage")));
+            this.gpsActivityPictureBox.InitialImage = Resources.Common_led_rounded_h_grey_clker_com;
             this.gpsActivityPictureBox.Location = new Point(27, 24);
             this.gpsActivityPictureBox.Name = "gpsActivityPictureBox";
             this.gpsActivityPictureBox.Size = new Size(30, 15);
@@ -693,7 +694,7 @@ namespace TaltaTec
             // 
             this.xstickActivityPictureBox.Anchor = AnchorStyles.Left;
             this.xstickActivityPictureBox.Image = Resources.Common_led_rounded_h_grey_clker_com;
-            this.xstickActivityPictureBox.InitialImage = ((Image) (resources.GetObject("xstickActivityPictureBox.InitialImage")));
+            this.xstickActivityPictureBox.InitialImage = Resources.Common_led_rounded_h_grey_clker_com;
             this.xstickActivityPictureBox.Location = new Point(27, 24);
             this.xstickActivityPictureBox.Name = "xstickActivityPictureBox";
             this.xstickActivityPictureBox.Size = new Size(30, 15);

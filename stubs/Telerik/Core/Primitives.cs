@@ -136,11 +136,19 @@ namespace Telerik.WinControls.UI
             Bind(view, toolTip, () =>
             {
                 view.Text = Text;
-                view.Image = Image;
+                view.Image = Fit(Image, Size);
                 view.AutoSize = Size.IsEmpty;
                 if (!Size.IsEmpty) view.Size = Size;
             });
             return view;
+        }
+
+        /// <summary>The image, scaled down to fit the size when it is larger.</summary>
+        private static Image Fit(Image image, Size size)
+        {
+            if (image == null || size.IsEmpty || (image.Width <= size.Width && image.Height <= size.Height)) return image;
+            float scale = Math.Min((float)size.Width / image.Width, (float)size.Height / image.Height);
+            return new Bitmap(image, Math.Max(1, (int)(image.Width * scale)), Math.Max(1, (int)(image.Height * scale)));
         }
     }
 }

@@ -9,29 +9,18 @@ using Xunit;
 
 namespace TaltaTec.Tests
 {
-    /// <summary>SLAP recorders through 005 and the engine, against the recorder stand-in behind an IR adapter on a pty.</summary>
+    /// <summary>SLAP recorders through 005's IR transport and the engine, against the recorder stand-in behind an IR adapter on a pty.</summary>
     public class SlapTests
     {
-        /// <summary>A serial port transport on a pty link, as the IR transport is for SlapRecorderInstrument.</summary>
-        private sealed class PtyPortDevice : SerialPortDevice
-        {
-            public PtyPortDevice(string portName)
-            {
-                TransportSerialPort = new System.IO.Ports.SerialPort(portName);
-            }
-
-            protected override void DiscoverInstruments(bool deepDiscover = false)
-            {
-            }
-        }
-
         /// <summary>The IR adapter for these tests: answers the handshake, passes everything else to the recorder (if any), slowly if asked.</summary>
         private sealed class IrLink : IDisposable
         {
             private readonly PseudoTerminal pty;
 
-            public IrLink(int port, SlapRecorderStandIn recorder, int delayMs = 0)
+            /// <param name="damagedReply">number of the recorder's reply (1 is the first) whose last byte is changed on the way</param>
+            public IrLink(int port, SlapRecorderStandIn recorder, int delayMs = 0, int damagedReply = 0)
             {
+                var replies = 0;
                 pty = new PseudoTerminal(port);
                 new Thread(() =>
                 {
@@ -45,14 +34,18 @@ namespace TaltaTec.Tests
                             pty.Write(Encoding.ASCII.GetBytes("IR224\r"), 0, 6);
                         }
                         var reply = recorder == null ? new byte[0] : recorder.Receive(buffer, 0, n);
+                        if (reply.Length > 0 && ++replies == damagedReply)
+                        {
+                            reply[reply.Length - 1] ^= 0x40;
+                        }
                         Thread.Sleep(reply.Length > 0 ? delayMs : 0);
                         pty.Write(reply, 0, reply.Length);
                     }
                 }) { IsBackground = true }.Start();
-                Device = new PtyPortDevice(pty.LinkPath);
+                Device = new IrSerialPortDevice(pty.LinkPath);
             }
 
-            public SerialPortDevice Device { get; }
+            public IrSerialPortDevice Device { get; }
 
             public void Dispose()
             {
@@ -72,8 +65,10 @@ namespace TaltaTec.Tests
         [Fact]
         public void VarcorderConfigurationAndReadingsDownload()
         {
-            using (var link = new IrLink(41, new SlapRecorderStandIn(Recorder(InstrumentType.Varcorder, 5))))
+            // The data page comes damaged the first time (third reply): the engine must refuse it and ask again.
+            using (var link = new IrLink(41, new SlapRecorderStandIn(Recorder(InstrumentType.Varcorder, 5)), damagedReply: 3))
             {
+                Assert.True(link.Device.IsValid);
                 var configuration = Assert.IsType<VarcorderInstrument.VarcorderConfiguration>(SlapRecorderInstrument.DownloadConfiguration(link.Device));
                 Assert.Equal(new object[] { "Feeder 7", "North substation", 201234, 900, 60, InstrumentClockStatus.LoggingClockSet, "FW 9.1", (short)9 },
                     new object[] { configuration.InstrumentName, configuration.InstrumentDescription, configuration.SerialNumber, (int)configuration.RawLogInterval,
@@ -149,7 +144,7 @@ namespace TaltaTec.Tests
             using (var link = new IrLink(45, null))
             using (var empty = new PseudoTerminal(46))
             {
-                Assert.Equal(new[] { 45, 0 }, new[] { new Main().Test224(45), new Main().Test224(46) });
+                Assert.False(new IrSerialPortDevice(empty.LinkPath).IsValid);
 
                 Assert.Equal(RecorderStatusCode.TimedOut,
                     SlapRecorderInstrument.UploadConfiguration(link.Device, new VarcorderInstrument.VarcorderConfiguration { InstrumentName = "x" }));

@@ -127,11 +127,8 @@ namespace Telerik.WinControls.UI
         public string ThemeName { get; set; }
         public bool TextWrap { get; set; }
 
-        public override string Text
-        {
-            get => ButtonElement?.Text ?? base.Text;
-            set { if (ButtonElement == null) base.Text = value; else ButtonElement.Text = value; }
-        }
+        /// <summary>The element's text; the button paints it only when the display style shows text.</summary>
+        public new string Text { get => ButtonElement.Text; set => ButtonElement.Text = value; }
         public new Image Image { get => ButtonElement.Image; set => ButtonElement.Image = value; }
         public ContentAlignment ImageAlignment { get => ButtonElement.ImageAlignment; set => ButtonElement.ImageAlignment = value; }
         public DisplayStyle DisplayStyle { get => ButtonElement.DisplayStyle; set => ButtonElement.DisplayStyle = value; }

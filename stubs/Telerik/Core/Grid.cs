@@ -168,6 +168,7 @@ namespace Telerik.WinControls.UI
                 if (dataSource is IBindingList old) old.ListChanged -= OnListChanged;
                 dataSource = value as System.Collections.IList;
                 VirtualMode = dataSource != null;
+                if (dataSource == null) RowCount = 0;
                 if (dataSource is IBindingList list) list.ListChanged += OnListChanged;
                 ShowRows();
             }
@@ -175,10 +176,18 @@ namespace Telerik.WinControls.UI
 
         private void OnListChanged(object sender, ListChangedEventArgs e) => RadControlHelper.OnUiThread(this, ShowRows);
 
+        /// <summary>Rows can only stand once there are columns; adding a column shows them.</summary>
         private void ShowRows()
         {
-            RowCount = dataSource?.Count ?? 0;
+            if (dataSource == null || ColumnCount == 0) return;
+            if (RowCount != dataSource.Count) RowCount = dataSource.Count;
             Invalidate();
+        }
+
+        protected override void OnColumnAdded(DataGridViewColumnEventArgs e)
+        {
+            base.OnColumnAdded(e);
+            ShowRows();
         }
 
         protected override void OnCellValueNeeded(DataGridViewCellValueEventArgs e)

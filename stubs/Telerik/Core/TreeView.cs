@@ -159,9 +159,10 @@ namespace Telerik.WinControls.UI
     {
         public TreeNodeElement NodeElement { get; internal set; }
 
-        /// <summary>Takes the node's values into the elements. By default there is nothing to take: the tree draws the node's Text after the elements.</summary>
+        /// <summary>Takes the node's values into the elements; by default the node's Text.</summary>
         public virtual void Synchronize()
         {
+            Text = NodeElement.Data.Text;
         }
     }
 
@@ -184,7 +185,7 @@ namespace Telerik.WinControls.UI
 
     /// <summary>
     /// A WinForms tree view with check boxes. Each node gets a node element (CreateNodeElement may give its own);
-    /// the node's line shows the content element's colour boxes and texts, then the node's Text.
+    /// the node's line shows the content element's colour boxes and texts.
     /// </summary>
     public class RadTreeView : TreeView, ISupportInitialize
     {
@@ -237,7 +238,7 @@ namespace Telerik.WinControls.UI
             {
                 if (node.View == null) return;
                 node.Element.ContentElement.Synchronize();
-                node.View.Text = new string(' ', 6) + string.Join("  ", ShownTexts(node.Element.ContentElement).Concat(new[] { node.Text }));
+                node.View.Text = new string(' ', 6) + string.Join("  ", ShownTexts(node.Element.ContentElement));
                 Invalidate();
             });
         }
@@ -270,9 +271,6 @@ namespace Telerik.WinControls.UI
             Color fore = selected ? SystemColors.HighlightText : node.Enabled ? ForeColor : SystemColors.GrayText;
             int x = bounds.Left + 2;
             Paint(e.Graphics, node.Element.ContentElement, ref x, bounds, fore);
-            if (!string.IsNullOrEmpty(node.Text))
-                TextRenderer.DrawText(e.Graphics, node.Text, Font, new Rectangle(x, bounds.Top, Math.Max(0, bounds.Right - x), bounds.Height), fore,
-                    TextFormatFlags.Right | TextFormatFlags.VerticalCenter);
         }
 
         /// <summary>Draws the shown elements left to right: fills as boxes, texts as text.</summary>

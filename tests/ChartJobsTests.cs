@@ -241,7 +241,9 @@ namespace TaltaTec.Tests
             string home = Path.Combine(Path.GetTempPath(), "taltatec-home-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             var start = new ProcessStartInfo("mono", $"\"{exe}\"") { UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(exe) };
+            // Its own home and temp folder: the log goes under home, the one-instance lock under temp.
             start.EnvironmentVariables["HOME"] = home;
+            start.EnvironmentVariables["TMPDIR"] = home;
             using (Process program = Process.Start(start))
             {
                 try

@@ -1,0 +1,22 @@
+#!/bin/bash
+# Starts the program (TaltaTec.exe) under Mono with the device stand-ins; under Xvfb when there is no display.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build -v q -nologo 004_TaltaTec/TaltaTec.csproj
+dotnet build -v q -nologo stubs/DeviceStandIns/DeviceStandIns.csproj
+mkdir -p stubs/ptyshim/bin
+gcc -shared -fPIC -O2 -o stubs/ptyshim/bin/ptyshim.so stubs/ptyshim/ptyshim.c -ldl
+export LD_PRELOAD="$PWD/stubs/ptyshim/bin/ptyshim.so"
+export MONO_IOMAP=all
+
+# Device stand-ins: simulated instruments on pseudo-terminals, stopped when the program ends.
+mono stubs/DeviceStandIns/bin/Debug/net48/DeviceStandIns.exe &
+standins=$!
+trap 'kill $standins 2>/dev/null || true' EXIT
+
+cd 004_TaltaTec/bin/Debug/net48
+if [ -n "${DISPLAY:-}" ]; then
+    mono TaltaTec.exe "$@"
+else
+    xvfb-run -a -s "-screen 0 1280x1024x24" mono TaltaTec.exe "$@"
+fi

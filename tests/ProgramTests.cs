@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+using Xunit;
+
+namespace TaltaTec.Tests
+{
+    public class ProgramTests
+    {
+        [Fact]
+        public void RememberedRadiosSurviveSaveAndLoad()
+        {
+            var configuration = new RecorderInstrument.RecorderConfiguration(Protocol.SLAP.InstrumentType.Varcorder) { InstrumentName = "Feeder 7" };
+            string base64Config;
+            using (var mem = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(mem, configuration);
+                base64Config = Convert.ToBase64String(mem.ToArray());
+            }
+            RadioInstrument.KnownRadioInstruments = new StringDictionary { { "0013A200408B1234", base64Config } };
+
+            Program.SaveSettings();
+            RadioInstrument.KnownRadioInstruments = null;
+            typeof(Program).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+            Assert.Equal(base64Config, RadioInstrument.KnownRadioInstruments["0013A200408B1234"]);
+        }
+
+        [Fact]
+        public void LicenceCheckTellsTheUserAndRefuses()
+        {
+            var shown = new List<string>();
+            using (var closer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                closer.Tick += (sender, args) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        shown.Add(form.Text);
+                        form.Close();
+                    }
+                };
+                closer.Start();
+                Assert.Throws<TaltaTecException>(() => TaltaTecLicenser.Check(null));
+            }
+            Assert.NotEmpty(shown);
+        }
+    }
+}

@@ -9,6 +9,11 @@ gcc -shared -fPIC -O2 -o stubs/ptyshim/bin/ptyshim.so stubs/ptyshim/ptyshim.c -l
 export LD_PRELOAD="$PWD/stubs/ptyshim/bin/ptyshim.so"
 export MONO_IOMAP=all
 
+# One run at a time on this machine (the tests that probe ports take the same lock): the /dev/ttyUSB<N> links
+# and the port probes are machine-wide.
+exec 9>/tmp/taltatec-ports.lock
+flock 9
+
 # Device stand-ins: simulated instruments on pseudo-terminals, stopped when the program ends.
 mono stubs/DeviceStandIns/bin/Debug/net48/DeviceStandIns.exe &
 standins=$!

@@ -121,7 +121,7 @@ namespace TaltaTec.Tests
                 }
                 finally
                 {
-                    form.Dispose();
+                    form.Close();
                 }
             });
         }
@@ -170,7 +170,7 @@ namespace TaltaTec.Tests
                 Assert.Contains(lines, line => line.Contains("VC reports") && line.EndsWith($": {0.8:N1}"));
                 Assert.True(ChartUi.ColouredPixels(ChartUi.Snapshot(chart)) > 100);
 
-                recorder.Dispose();
+                recorder.Close();
             });
         }
 
@@ -211,7 +211,7 @@ namespace TaltaTec.Tests
                 {
                     Assert.True(ChartUi.ColouredPixels(page) > 100);
                 }
-                recorder.Dispose();
+                recorder.Close();
             });
         }
 

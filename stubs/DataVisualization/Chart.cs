@@ -56,10 +56,10 @@ namespace System.Windows.Forms.DataVisualization.Charting
         /// <summary>Raised before drawing, after each axis' labels are in its CustomLabels.</summary>
         public event EventHandler Customize;
 
+        /// <summary>Redraws the chart at its next paint; callers may be on any thread (settings changes).</summary>
         public new void Update()
         {
             Invalidate();
-            base.Update();
         }
 
         public void BeginInit()

@@ -212,10 +212,10 @@ namespace Telerik.WinControls.UI
             OnDataChanged();
         }
 
+        /// <summary>Redraws the chart at its next paint; callers may be on any thread (settings changes).</summary>
         public new void Update()
         {
             Invalidate();
-            base.Update();
         }
 
         public void PrintPreview(RadPrintDocument document)

@@ -1,6 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using FlexCel.Core;
+using TaltaTec.Common;
+using Telerik.WinControls.UI;
 using Xunit;
 using ProductType = TaltaTec.TaltaTecInstrument.TaltaTecProductType;
 using Header = TaltaTec.InstrumentDataFile.InstrumentDataFileHeader;
@@ -8,7 +13,7 @@ using Reading = TaltaTec.InstrumentDataFile.InstrumentDataFileReading;
 
 namespace TaltaTec.Tests
 {
-    /// <summary>Readings saved to .xlsx/.xls from the templates and opened again.</summary>
+    /// <summary>Readings saved to .xlsx/.xls from the templates and opened again, and a CSV export opened.</summary>
     public class DataFileTests
     {
         [Theory]
@@ -48,6 +53,61 @@ namespace TaltaTec.Tests
             for (var i = 0; i < 3; i++)
                 Assert.Equal(Text(ReadingOf(product, i)), Text(opened.GetReading(i)));
             Assert.Null(opened.GetReading(3));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CsvExportOpensAgain(bool varcorder)
+        {
+            // Written by the recorder window's CSV export, opened as the main window's Open opens a .csv.
+            var readings = varcorder ? TestData.VarcorderTestReadings : TestData.AmcorderTestReadings;
+            var csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            using (var recorder = new RecorderDisplayForm(readings, (Header)null))
+            {
+                recorder.Show();
+                Application.DoEvents();
+                Call(recorder, "SaveDataToCsv", csv);
+                recorder.Close();
+            }
+
+            using (var main = new InstrumentDisplayForm())
+            using (var closeMessages = new Timer { Interval = 200, Enabled = true })
+            {
+                string message = null;
+                closeMessages.Tick += (s, e) =>
+                {
+                    if (RadMessageBox.Instance.Visible)
+                    {
+                        message = RadMessageBox.Instance.Controls[0].Controls[0].Controls.OfType<Label>().Single().Text;
+                        RadMessageBox.Instance.Close();
+                    }
+                };
+                main.Show();
+                Call(main, "LoadCsvFile", csv);
+                File.Delete(csv);
+
+                Assert.Null(message);
+                var opened = main.MdiChildren.OfType<RecorderDisplayForm>().Single().InstrumentReadings;
+                Assert.Equal(readings.ReadingsInstrumentType, opened.ReadingsInstrumentType);
+                Assert.Equal(readings.ReadingsInstrumentName, opened.ReadingsInstrumentName);
+                Assert.Equal(readings.Data.Select(CsvText), opened.Data.Select(CsvText));
+            }
+        }
+
+        private static void Call(Form form, string method, string fileName)
+        {
+            form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { fileName });
+        }
+
+        /// <summary>A reading as far as the export shows it: time to the minute, amperes N1, power factor N2.</summary>
+        private static string CsvText(object data)
+        {
+            var reading = (RecorderInstrument.AmpereRecorderReading)data;
+            var text = reading.Timestamp.ToString("yyyy-MM-dd HH:mm") + " " + reading.Reading.ToString("N1");
+            var varcorderReading = reading as VarcorderInstrument.VarcorderReading;
+            return varcorderReading == null ? text
+                : text + " " + varcorderReading.PowerFactorLead?.ToString("N2") + " " + varcorderReading.PowerFactorLag?.ToString("N2");
         }
 
         private static Reading ReadingOf(ProductType product, int i)

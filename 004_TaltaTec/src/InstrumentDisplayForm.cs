@@ -1303,9 +1303,9 @@ namespace TaltaTec
                     {
                         DateTime timestamp = DateTime.Parse(dataRowsArray.ElementAt(i)[0].Value);
                         double current = double.Parse(dataRowsArray.ElementAt(i)[1].Value);
-                        // A row of five or more columns is taken as Varcorder with lead in column 2,
-                        // lag in column 3 and kWh, when present, in column 5; a shorter row is read
-                        // as Amcorder current only.
+                        // A row of five or more columns (kWh came sixth) is taken as Varcorder with
+                        // lead in column 2 and lag in column 3; a shorter row is read as Amcorder
+                        // current only.
                         if (dataRowsArray.ElementAt(i).Count >= 5)
                         {
                             string pfl = dataRowsArray.ElementAt(i)[2].Value;
@@ -1314,10 +1314,7 @@ namespace TaltaTec
                             // gives -0.85.
                             double powerFactor = String.IsNullOrEmpty(pfl) ? double.Parse(pf) * -1 : double.Parse(pfl);
 
-                            string kwh = dataRowsArray.ElementAt(i).Count > 5 ? dataRowsArray.ElementAt(i)[5].Value : null;
-
-                            readings.Data.Add(new VarcorderInstrument.VarcorderReading(timestamp, current, powerFactor,
-                                String.IsNullOrWhiteSpace(kwh) ? (double?)null : double.Parse(kwh)));
+                            readings.Data.Add(new VarcorderInstrument.VarcorderReading(timestamp, current, powerFactor, null));
                         }
                         else
                         {
@@ -1342,6 +1339,8 @@ namespace TaltaTec
                     readings.ReadingsInstrumentName = instrumentName;
                     readings.ReadingsInstrumentDescription = instrumentDescription;
                     readings.ReadingsNominalPhaseToGroundVoltage = instrumentVoltage;
+                    // As for a spreadsheet, the count is what was read; Reports refuses a session without it.
+                    readings.TotalReadings = (uint)readings.Data.Count;
 
                     if (InvokeRequired)
                     {

@@ -2189,7 +2189,11 @@ namespace TaltaTec
 
             closeHandled = true;
 
-            InstrumentDisplayForm.GetInstance?.SetEnableStateForInstrumentsOnTransport(InstrumentUiInfo, null, null);
+            // A window opened from a file has no instrument row to release.
+            if (InstrumentUiInfo != null)
+            {
+                InstrumentDisplayForm.GetInstance?.SetEnableStateForInstrumentsOnTransport(InstrumentUiInfo, null, null);
+            }
 
             // Settings.Default is static. Without unsubscribing, it would keep this form reachable
             // and keep calling HandleSettingsChange on it after closing.

@@ -44,14 +44,43 @@ namespace TaltaTec.Tests
             {
                 try
                 {
+                    ReleaseReports();
                     action();
                 }
                 catch (Exception ex)
                 {
                     failure = ExceptionDispatchInfo.Capture(ex);
                 }
+                finally
+                {
+                    ReleaseReports();
+                }
             }));
             failure?.Throw();
+        }
+
+        /// <summary>
+        /// Lets go of the shared Reports form, so that each test (and each test class on its own thread)
+        /// gets one made on its own thread; one made here is disposed.
+        /// </summary>
+        private static void ReleaseReports()
+        {
+            FieldInfo instance = typeof(ReportsForm).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            var reports = instance.GetValue(null) as ReportsForm;
+            instance.SetValue(null, null);
+            if (reports != null && !reports.InvokeRequired)
+            {
+                // Disposed, not closed: closing saves its place in the settings, which reaches the
+                // settings handlers of forms other tests left open.
+                reports.Dispose();
+            }
+        }
+
+        public static ReportsForm ShowReports()
+        {
+            ReportsForm.ShowReportsForm();
+            Application.DoEvents();
+            return Application.OpenForms.OfType<ReportsForm>().Single();
         }
 
         public static T Field<T>(object owner, string name) =>
@@ -134,9 +163,7 @@ namespace TaltaTec.Tests
                 var recorder = new RecorderDisplayForm(ChartUi.VarcorderReadings("VC reports", 96));
                 recorder.Show();
                 Application.DoEvents();
-                ReportsForm.ShowReportsForm();
-                ReportsForm reports = Application.OpenForms.OfType<ReportsForm>().Single();
-                Application.DoEvents();
+                ReportsForm reports = ChartUi.ShowReports();
 
                 var chart = ChartUi.Field<RadChartView>(reports, "MainChartView");
                 var tree = ChartUi.Field<RadTreeView>(reports, "SessionTreeView");
@@ -182,8 +209,7 @@ namespace TaltaTec.Tests
                 var recorder = new RecorderDisplayForm(ChartUi.VarcorderReadings("VC print", 20));
                 recorder.Show();
                 Application.DoEvents();
-                ReportsForm.ShowReportsForm();
-                ReportsForm reports = Application.OpenForms.OfType<ReportsForm>().Single();
+                ReportsForm reports = ChartUi.ShowReports();
 
                 string title = null;
                 Bitmap page = null;

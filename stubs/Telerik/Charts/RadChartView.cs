@@ -215,7 +215,10 @@ namespace Telerik.WinControls.UI
         /// <summary>Redraws the chart at its next paint; callers may be on any thread (settings changes).</summary>
         public new void Update()
         {
-            Invalidate();
+            if (!IsDisposed)
+            {
+                Invalidate();
+            }
         }
 
         public void PrintPreview(RadPrintDocument document)

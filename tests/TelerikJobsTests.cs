@@ -71,23 +71,34 @@ namespace TaltaTec.Tests
         {
             var gps = new GpsInstrument(new GpsSerialPortDevice("ttyTelerikJobsTest"));
             var item = new InstrumentUiDataItem(gps) { Tag = gps };
-            using (var form = new InstrumentDisplayForm())
+            // No transport kinds: the window's discovery opens no serial port that other tests use.
+            var transports = Properties.Settings.Default.TransportsToLoad;
+            string[] kinds = transports.Cast<string>().ToArray();
+            transports.Clear();
+            try
             {
-                form.Show();
-                form.InstrumentListView.Items.Add(item);
-                WaitForm.StopWaiting();
-                Pump();
+                using (var form = new InstrumentDisplayForm())
+                {
+                    form.Show();
+                    form.InstrumentListView.Items.Add(item);
+                    WaitForm.StopWaiting();
+                    Pump();
 
-                Control row = form.InstrumentListView.Controls.Cast<Control>().Single();
-                Assert.Contains(All(row).OfType<Label>(), label => label.Text == item.Text && label.Visible);
-                Assert.Contains(All(row).OfType<Label>(), label => label.Image != null);
-                Button[] buttons = All(row).OfType<Button>().ToArray();
-                Assert.Equal(3, buttons.Length);
+                    Control row = form.InstrumentListView.Controls.Cast<Control>().Single();
+                    Assert.Contains(All(row).OfType<Label>(), label => label.Text == item.Text && label.Visible);
+                    Assert.Contains(All(row).OfType<Label>(), label => label.Image != null);
+                    Button[] buttons = All(row).OfType<Button>().ToArray();
+                    Assert.Equal(3, buttons.Length);
 
-                // A GPS row has no display of its own: the download action says so.
-                var error = Assert.Throws<TaltaTecException>(() => buttons[1].PerformClick());
-                Assert.Contains("HandleListDownloadAction", error.Message);
-                form.Close();
+                    // A GPS row has no display of its own: the download action says so.
+                    var error = Assert.Throws<TaltaTecException>(() => buttons[1].PerformClick());
+                    Assert.Contains("HandleListDownloadAction", error.Message);
+                    form.Close();
+                }
+            }
+            finally
+            {
+                transports.AddRange(kinds);
             }
         }
 

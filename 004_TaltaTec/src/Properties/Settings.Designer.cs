@@ -85,7 +85,7 @@ namespace TaltaTec.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute(@"Medium")]
+        [global::System.Configuration.DefaultSettingValueAttribute(@"Information")]
         public string LoggingLevel {
             get {
                 return ((string)(this["LoggingLevel"]));

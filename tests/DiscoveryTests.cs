@@ -72,5 +72,20 @@ namespace TaltaTec.Tests
             }
             }
         }
+
+        [Fact]
+        public void RememberedRadioShowsItsRecorderBeforeItIsAskedAgain()
+        {
+            // No port behind this name: nothing can be asked, only remembered.
+            var stick = new SlapRecorderXStickSerialPortDevice("/dev/ttyUSB-none");
+            var configuration = new VarcorderInstrument.VarcorderConfiguration { InstrumentName = "Feeder 7" };
+            new RadioInstrument(new VarcorderInstrument(stick, configuration), stick, new XBeeRadio(0x13A200, 0x40AA0001)).SynchRadioInstrumentDatabase();
+
+            var again = new RadioInstrument(null, stick, new XBeeRadio(0x13A200, 0x40AA0001));
+
+            Assert.IsType<VarcorderInstrument>(again.Instrument);
+            Assert.Equal("Feeder 7", again.Instrument.Configuration.InstrumentName);
+            Assert.Null(new RadioInstrument(null, stick, new XBeeRadio(0x13A200, 0x40AA0002)).Instrument);
+        }
     }
 }

@@ -43,6 +43,31 @@ namespace TaltaTec.Tests
         }
 
         [Fact]
+        public void ThemeSelectorListsTheShippedThemeAndSettingItColoursTheFormsThatLoad()
+        {
+            string directory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            try
+            {
+                string theme = Program.GetAvailableThemes().Single();
+                Program.SetApplicationTheme(theme);
+
+                using (var view = new CreateNewTimeIntervalView(300))
+                {
+                    view.Show();
+                    Assert.Equal(theme, Telerik.WinControls.ThemeResolutionService.ApplicationThemeName);
+                    Assert.NotEqual(System.Drawing.SystemColors.Control, view.BackColor);
+                    view.Close();
+                }
+            }
+            finally
+            {
+                Telerik.WinControls.ThemeResolutionService.ApplicationThemeName = null;
+                Environment.CurrentDirectory = directory;
+            }
+        }
+
+        [Fact]
         public void NewTimeIntervalViewGivesBackTheIntervalTimesTheChosenMultiple()
         {
             using (var view = new CreateNewTimeIntervalView(300))

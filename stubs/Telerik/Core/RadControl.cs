@@ -83,9 +83,11 @@ namespace Telerik.WinControls.UI
     {
         private RootRadElement root;
 
-        public RadForm()
+        /// <summary>The application theme colours the form as it loads.</summary>
+        protected override void OnLoad(System.EventArgs e)
         {
             ThemeResolutionService.Apply(this);
+            base.OnLoad(e);
         }
 
         public RootRadElement RootElement => root ?? (root = RadControlHelper.CreateRoot(this));

@@ -152,6 +152,26 @@ namespace Telerik.WinControls.UI
         public int Value1 { get => Value; set => Value = Math.Max(Minimum, Math.Min(Maximum, value)); }
         public void BeginInit() { }
         public void EndInit() { }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            Invalidate();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            PaintText(this, e.Graphics);
+        }
+
+        /// <summary>Draws the bar's text across its middle.</summary>
+        internal static void PaintText(ProgressBar bar, Graphics g)
+        {
+            if (string.IsNullOrEmpty(bar.Text)) return;
+            TextRenderer.DrawText(g, bar.Text, bar.Font, bar.ClientRectangle, bar.ForeColor,
+                TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
+        }
     }
 
     public class RadWaitingBar : ProgressBar, ISupportInitialize
@@ -165,6 +185,18 @@ namespace Telerik.WinControls.UI
         public void StopWaiting() => Style = ProgressBarStyle.Blocks;
         public void BeginInit() { }
         public void EndInit() { }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            Invalidate();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (ShowText) RadProgressBar.PaintText(this, e.Graphics);
+        }
     }
 
     public enum SplitPanelSizeMode { Auto, Absolute, Relative, Fill }

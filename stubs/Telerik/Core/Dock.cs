@@ -71,17 +71,26 @@ namespace Telerik.WinControls.UI.Docking
             PlaceMdiClient();
         }
 
+        private Form watchedForm;
+
+        /// <summary>Puts the form's MDI client over the dock, now and whenever the form lays out or gets a control.</summary>
         private void PlaceMdiClient()
         {
             Form form = FindForm();
             if (form == null || !form.IsMdiContainer) return;
+            if (watchedForm != form)
+            {
+                watchedForm = form;
+                form.Layout += (s, e) => PlaceMdiClient();
+                form.ControlAdded += (s, e) => PlaceMdiClient();
+            }
             MdiClient client = form.Controls.OfType<MdiClient>().FirstOrDefault();
             if (client == null) return;
             Point offset = Point.Empty;
             for (Control c = this; c != null && c != form; c = c.Parent) offset.Offset(c.Left, c.Top);
             client.Dock = DockStyle.None;
-            client.Bounds = new Rectangle(offset, Size);
-            client.BringToFront();
+            if (client.Bounds != new Rectangle(offset, Size)) client.Bounds = new Rectangle(offset, Size);
+            if (form.Controls.GetChildIndex(client) != 0) client.BringToFront();
         }
     }
 }

@@ -57,6 +57,7 @@ namespace TaltaTec
         {
             var device = (SerialPortDevice)this.Transport;
             device.Open();
+            device.TransportSerialPort.DiscardInBuffer();
             this.closing = false;
             this.readThread = new Thread(() => this.ReadLines(device)) { IsBackground = true, Name = "GpsInstrument" };
             this.readThread.Start();

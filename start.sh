@@ -17,7 +17,8 @@ flock 9
 # Device stand-ins: simulated instruments on pseudo-terminals, stopped when the program ends.
 mono stubs/DeviceStandIns/bin/Debug/net48/DeviceStandIns.exe &
 standins=$!
-trap 'kill $standins 2>/dev/null || true' EXIT
+# A killed stand-in leaves its /dev/ttyUSB<N> links pointing at closed ptys: those broken links are removed.
+trap 'kill $standins 2>/dev/null; wait $standins 2>/dev/null; find /dev -maxdepth 1 -name "ttyUSB*" -xtype l -delete || true' EXIT
 
 cd 004_TaltaTec/bin/Debug/net48
 if [ -n "${DISPLAY:-}" ]; then

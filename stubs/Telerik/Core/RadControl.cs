@@ -90,6 +90,21 @@ namespace Telerik.WinControls.UI
             base.OnLoad(e);
         }
 
+        /// <summary>
+        /// Under Mono a form disabled before it was first shown keeps its native window disabled when it is
+        /// enabled again, so its controls take no clicks: the native window is enabled along with the form.
+        /// </summary>
+        protected override void OnEnabledChanged(System.EventArgs e)
+        {
+            base.OnEnabledChanged(e);
+            if (Enabled && IsHandleCreated && System.Type.GetType("Mono.Runtime") != null)
+            {
+                typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI")
+                    ?.GetMethod("EnableWindow", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+                    ?.Invoke(null, new object[] { Handle, true });
+            }
+        }
+
         public RootRadElement RootElement => root ?? (root = RadControlHelper.CreateRoot(this));
         public bool EnableCodedUITests { get; set; }
         public string ThemeName { get; set; }

@@ -83,9 +83,26 @@ namespace Telerik.WinControls.UI
     {
         private RootRadElement root;
 
-        public RadForm()
+        /// <summary>The application theme colours the form as it loads.</summary>
+        protected override void OnLoad(System.EventArgs e)
         {
             ThemeResolutionService.Apply(this);
+            base.OnLoad(e);
+        }
+
+        /// <summary>
+        /// Under Mono a form disabled before it was first shown keeps its native window disabled when it is
+        /// enabled again, so its controls take no clicks: the native window is enabled along with the form.
+        /// </summary>
+        protected override void OnEnabledChanged(System.EventArgs e)
+        {
+            base.OnEnabledChanged(e);
+            if (Enabled && IsHandleCreated && System.Type.GetType("Mono.Runtime") != null)
+            {
+                typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI")
+                    ?.GetMethod("EnableWindow", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+                    ?.Invoke(null, new object[] { Handle, true });
+            }
         }
 
         public RootRadElement RootElement => root ?? (root = RadControlHelper.CreateRoot(this));

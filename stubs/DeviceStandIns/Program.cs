@@ -96,6 +96,7 @@ namespace DeviceStandIns
                     case "tms-recorder":
                         var tms = Named(Tms(body), head);
                         tms.WriteFiles(DnpFolder(ports.Last()));
+                        tms.ApplyUploads(DnpFolder(ports.Last()));
                         stick.Add(tms);
                         break;
                     case "ohmstik":

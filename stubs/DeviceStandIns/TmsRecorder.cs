@@ -6,6 +6,7 @@ namespace DeviceStandIns
     using System.Globalization;
     using System.IO;
     using System.Text;
+    using System.Threading;
 
     internal sealed class TmsRecorder : RadioNode
     {
@@ -73,6 +74,42 @@ namespace DeviceStandIns
             }
 
             File.WriteAllBytes(Path.Combine(folder, "data"), data.ToArray());
+        }
+
+        /// <summary>
+        /// Applies what the program uploads to conf (its upload form: a length byte counting itself, 7 date bytes, name,
+        /// location, 0x05) as the recorder does when it restarts: keeps the new name and location and writes its files again.
+        /// </summary>
+        public void ApplyUploads(string folder)
+        {
+            string path = Path.Combine(folder, "conf");
+            new Thread(() =>
+            {
+                while (Directory.Exists(folder))
+                {
+                    Thread.Sleep(100);
+                    byte[] conf;
+                    try
+                    {
+                        conf = File.ReadAllBytes(path);
+                    }
+                    catch (IOException)
+                    {
+                        continue;
+                    }
+
+                    if (conf.Length < 12 || conf[0] != conf.Length || conf[1] != 7)
+                    {
+                        continue;
+                    }
+
+                    int at = 9;
+                    this.Name = Encoding.UTF8.GetString(conf, at + 1, conf[at]);
+                    at += 1 + conf[at];
+                    this.Location = Encoding.UTF8.GetString(conf, at + 1, conf[at]);
+                    this.WriteFiles(folder);
+                }
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>Five BCD bytes: year of the century, month, day, hour, minute.</summary>

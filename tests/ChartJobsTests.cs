@@ -68,6 +68,8 @@ namespace TaltaTec.Tests
             FieldInfo instance = typeof(ReportsForm).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
             var reports = instance.GetValue(null) as ReportsForm;
             instance.SetValue(null, null);
+            // A test of the program's exit may have closed Reports for the rest of the process.
+            typeof(ReportsForm).GetField("isClosed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             if (reports != null && !reports.InvokeRequired)
             {
                 // Disposed, not closed: closing saves its place in the settings, which reaches the

@@ -262,6 +262,7 @@ namespace TaltaTec
                     InstrumentReadings.ReadingsInstrumentName = recorderReadings.ReadingsInstrumentName;
                     InstrumentReadings.ReadingsInstrumentDescription = recorderReadings.ReadingsInstrumentDescription;
                     InstrumentReadings.ReadingsInstrumentType = recorderReadings.ReadingsInstrumentType;
+                    InitializeLiveChart(recorderReadings.ReadingsInstrumentType);
                     InstrumentReadings.ReadingsNominalPhaseToGroundVoltage
                         = TaltaTec.Properties.Settings.Default.NominalPhaseToGroundVoltage;
                     InstrumentReadings.DownloadStartTime = DateTime.Now;

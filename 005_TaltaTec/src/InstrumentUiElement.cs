@@ -52,7 +52,35 @@ namespace TaltaTec
         /// <param name="lockAcquired">The caller already holds the transport's lock.</param>
         /// <param name="forceRefresh">Ask the instrument even if the recorder is known.</param>
         [CanBeNull]
-        public abstract RecorderInstrument ResolveInstrument(bool lockAcquired, bool forceRefresh = false);
+        public RecorderInstrument ResolveInstrument(bool lockAcquired, bool forceRefresh = false)
+        {
+            if (this.Instrument != null && !forceRefresh)
+            {
+                return this.Instrument;
+            }
+
+            if (!lockAcquired && !this.Transport.AcquireLockWithTimeout(60000, this))
+            {
+                TaltaTecTrace.TraceWarning("ResolveInstrument: {0} is busy", this.Transport);
+                return null;
+            }
+
+            try
+            {
+                return this.DownloadInstrument();
+            }
+            finally
+            {
+                if (!lockAcquired)
+                {
+                    this.Transport.ReleaseLock();
+                }
+            }
+        }
+
+        /// <summary>Asks the instrument for the recorder; the caller holds the transport's lock.</summary>
+        [CanBeNull]
+        protected abstract RecorderInstrument DownloadInstrument();
 
         public override string ToString()
         {

@@ -25,30 +25,9 @@ namespace TaltaTec
         }
 
         /// <summary>Downloads the configuration of the recorder in front of the adapter.</summary>
-        public override RecorderInstrument ResolveInstrument(bool lockAcquired, bool forceRefresh = false)
+        protected override RecorderInstrument DownloadInstrument()
         {
-            if (this.Instrument != null && !forceRefresh)
-            {
-                return this.Instrument;
-            }
-
-            if (!lockAcquired && !this.Transport.AcquireLockWithTimeout(60000, this))
-            {
-                TaltaTecTrace.TraceWarning("ResolveInstrument: {0} is busy", this.Transport);
-                return null;
-            }
-
-            try
-            {
-                return RecorderInstrument.DiscoverInstrument((SerialPortDevice)this.Transport);
-            }
-            finally
-            {
-                if (!lockAcquired)
-                {
-                    this.Transport.ReleaseLock();
-                }
-            }
+            return RecorderInstrument.DiscoverInstrument((SerialPortDevice)this.Transport);
         }
     }
 }

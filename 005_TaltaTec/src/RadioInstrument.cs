@@ -60,48 +60,27 @@ namespace TaltaTec
         }
 
         /// <summary>Aims the stick at the radio and downloads the recorder's configuration (SLAP or DNP by the stick), then remembers it.</summary>
-        public override RecorderInstrument ResolveInstrument(bool lockAcquired, bool forceRefresh = false)
+        protected override RecorderInstrument DownloadInstrument()
         {
-            if (this.Instrument != null && !forceRefresh)
+            RecorderInstrument instrument = null;
+            if (this.Transport.SetDestinationRadio(this.Radio))
             {
-                return this.Instrument;
-            }
-
-            if (!lockAcquired && !this.Transport.AcquireLockWithTimeout(60000, this))
-            {
-                TaltaTecTrace.TraceWarning("ResolveInstrument: {0} is busy", this.Transport);
-                return null;
-            }
-
-            try
-            {
-                RecorderInstrument instrument = null;
-                if (this.Transport.SetDestinationRadio(this.Radio))
+                if (this.Transport is DnpRecorderXStickSerialPortDevice)
                 {
-                    if (this.Transport is DnpRecorderXStickSerialPortDevice)
-                    {
-                        DownloadTmsInstrument(this.Transport, ref instrument);
-                    }
-                    else
-                    {
-                        instrument = RecorderInstrument.DiscoverInstrument(this.Transport);
-                    }
+                    DownloadTmsInstrument(this.Transport, ref instrument);
                 }
-
-                if (instrument != null)
+                else
                 {
-                    Remember(this.Radio, instrument.Configuration);
-                }
-
-                return instrument;
-            }
-            finally
-            {
-                if (!lockAcquired)
-                {
-                    this.Transport.ReleaseLock();
+                    instrument = RecorderInstrument.DiscoverInstrument(this.Transport);
                 }
             }
+
+            if (instrument != null)
+            {
+                Remember(this.Radio, instrument.Configuration);
+            }
+
+            return instrument;
         }
 
         /// <summary>Remembers the configuration the recorder has now (it may have been changed since it was found).</summary>

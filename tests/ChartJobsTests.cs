@@ -15,7 +15,10 @@ using Xunit;
 
 namespace TaltaTec.Tests
 {
-    /// <summary>All chart forms live on one UI thread, as in the program (Reports is one shared form).</summary>
+    /// <summary>
+    /// Every form of the tests lives on one UI thread, as in the program (Reports is one shared form). Under Mono a
+    /// second thread showing forms can take the X events that this one waits for, and both stop.
+    /// </summary>
     internal static class ChartUi
     {
         private static readonly Control Invoker;
@@ -59,9 +62,24 @@ namespace TaltaTec.Tests
             failure?.Throw();
         }
 
+        /// <summary>Runs a main-window test with no transport kinds: its discovery opens no serial port that other tests use.</summary>
+        public static void RunWithoutPorts(Action action)
+        {
+            var transports = Properties.Settings.Default.TransportsToLoad;
+            string[] kinds = transports.Cast<string>().ToArray();
+            transports.Clear();
+            try
+            {
+                Run(action);
+            }
+            finally
+            {
+                transports.AddRange(kinds);
+            }
+        }
+
         /// <summary>
-        /// Lets go of the shared Reports form, so that each test (and each test class on its own thread)
-        /// gets one made on its own thread; one made here is disposed.
+        /// Lets go of the shared Reports form, so that each test gets one of its own; one made here is disposed.
         /// </summary>
         private static void ReleaseReports()
         {
@@ -257,6 +275,43 @@ namespace TaltaTec.Tests
                     Assert.Equal(5, ChartUi.Field<LineSeries>(form, "lineSeries2").BorderWidth);
                     Assert.True(ChartUi.ColouredPixels(ChartUi.Snapshot(chart)) > 50);
                     form.Hide();
+                }
+            });
+        }
+
+        [Fact]
+        public void DebugMenuSimulatedDownloadChartsReadingsUntilStopped()
+        {
+            ChartUi.RunWithoutPorts(() =>
+            {
+                using (var main = new InstrumentDisplayForm())
+                using (var closeMessages = new System.Windows.Forms.Timer { Interval = 200, Enabled = true })
+                {
+                    // The save prompt on close is answered No.
+                    closeMessages.Tick += (s, e) => { if (RadMessageBox.Instance.Visible) RadMessageBox.Instance.Close(); };
+                    main.Show();
+                    WaitForm.StopWaiting();
+                    typeof(InstrumentDisplayForm).GetMethod("simulateAmcorderDownloadToolStripMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(main, new object[] { null, EventArgs.Empty });
+                    var recorder = main.MdiChildren.OfType<RecorderDisplayForm>().Single();
+                    var worker = ChartUi.Field<Thread>(recorder, "workerThread");
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (recorder.InstrumentReadings.Data.Count < 5 && watch.Elapsed.TotalSeconds < 30)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(10);
+                    }
+                    ChartUi.Field<RadButton>(recorder, "stopButton").PerformClick();
+                    while (worker.IsAlive && watch.Elapsed.TotalSeconds < 40)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(10);
+                    }
+
+                    int count = recorder.InstrumentReadings.Data.Count;
+                    Assert.InRange(count, 5, 100);
+                    Assert.Equal(count, ChartUi.Field<Series>(recorder, "liveChartSeries1").Points.Count);
+                    main.Close();
                 }
             });
         }

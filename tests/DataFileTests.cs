@@ -63,36 +63,41 @@ namespace TaltaTec.Tests
             // Written by the recorder window's CSV export, opened as the main window's Open opens a .csv.
             var readings = varcorder ? TestData.VarcorderTestReadings : TestData.AmcorderTestReadings;
             var csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
-            using (var recorder = new RecorderDisplayForm(readings, (Header)null))
+            ChartUi.RunWithoutPorts(() =>
             {
-                recorder.Show();
-                Application.DoEvents();
-                Call(recorder, "SaveDataToCsv", csv);
-                recorder.Close();
-            }
-
-            using (var main = new InstrumentDisplayForm())
-            using (var closeMessages = new Timer { Interval = 200, Enabled = true })
-            {
-                string message = null;
-                closeMessages.Tick += (s, e) =>
+                using (var recorder = new RecorderDisplayForm(readings, (Header)null))
                 {
-                    if (RadMessageBox.Instance.Visible)
-                    {
-                        message = RadMessageBox.Instance.Controls[0].Controls[0].Controls.OfType<Label>().Single().Text;
-                        RadMessageBox.Instance.Close();
-                    }
-                };
-                main.Show();
-                Call(main, "LoadCsvFile", csv);
-                File.Delete(csv);
+                    recorder.Show();
+                    Application.DoEvents();
+                    Call(recorder, "SaveDataToCsv", csv);
+                    recorder.Close();
+                }
 
-                Assert.Null(message);
-                var opened = main.MdiChildren.OfType<RecorderDisplayForm>().Single().InstrumentReadings;
-                Assert.Equal(readings.ReadingsInstrumentType, opened.ReadingsInstrumentType);
-                Assert.Equal(readings.ReadingsInstrumentName, opened.ReadingsInstrumentName);
-                Assert.Equal(readings.Data.Select(CsvText), opened.Data.Select(CsvText));
-            }
+                using (var main = new InstrumentDisplayForm())
+                using (var closeMessages = new Timer { Interval = 200, Enabled = true })
+                {
+                    string message = null;
+                    closeMessages.Tick += (s, e) =>
+                    {
+                        if (RadMessageBox.Instance.Visible)
+                        {
+                            message = RadMessageBox.Instance.Controls[0].Controls[0].Controls.OfType<Label>().Single().Text;
+                            RadMessageBox.Instance.Close();
+                        }
+                    };
+                    main.Show();
+                    WaitForm.StopWaiting();
+                    Call(main, "LoadCsvFile", csv);
+                    File.Delete(csv);
+
+                    Assert.Null(message);
+                    var opened = main.MdiChildren.OfType<RecorderDisplayForm>().Single().InstrumentReadings;
+                    Assert.Equal(readings.ReadingsInstrumentType, opened.ReadingsInstrumentType);
+                    Assert.Equal(readings.ReadingsInstrumentName, opened.ReadingsInstrumentName);
+                    Assert.Equal(readings.Data.Select(CsvText), opened.Data.Select(CsvText));
+                    main.Close();
+                }
+            });
         }
 
         private static void Call(Form form, string method, string fileName)

@@ -35,19 +35,22 @@ namespace TaltaTec.Tests
         public void LicenceCheckTellsTheUserAndRefuses()
         {
             var shown = new List<string>();
-            using (var closer = new System.Windows.Forms.Timer { Interval = 200 })
+            ChartUi.Run(() =>
             {
-                closer.Tick += (sender, args) =>
+                using (var closer = new System.Windows.Forms.Timer { Interval = 200 })
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    closer.Tick += (sender, args) =>
                     {
-                        shown.Add(form.Text);
-                        form.Close();
-                    }
-                };
-                closer.Start();
-                Assert.Throws<TaltaTecException>(() => TaltaTecLicenser.Check(null));
-            }
+                        foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                        {
+                            shown.Add(form.Text);
+                            form.Close();
+                        }
+                    };
+                    closer.Start();
+                    Assert.Throws<TaltaTecException>(() => TaltaTecLicenser.Check(null));
+                }
+            });
             Assert.NotEmpty(shown);
         }
     }

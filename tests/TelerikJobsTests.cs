@@ -45,42 +45,48 @@ namespace TaltaTec.Tests
         [Fact]
         public void ThemeSelectorListsTheShippedThemeAndSettingItColoursTheFormsThatLoad()
         {
-            string directory = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            try
+            ChartUi.Run(() =>
             {
-                string theme = Program.GetAvailableThemes().Single();
-                Program.SetApplicationTheme(theme);
-
-                using (var view = new CreateNewTimeIntervalView(300))
+                string directory = Environment.CurrentDirectory;
+                Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                try
                 {
-                    view.Show();
-                    Assert.Equal(theme, Telerik.WinControls.ThemeResolutionService.ApplicationThemeName);
-                    Assert.NotEqual(System.Drawing.SystemColors.Control, view.BackColor);
-                    view.Close();
+                    string theme = Program.GetAvailableThemes().Single();
+                    Program.SetApplicationTheme(theme);
+
+                    using (var view = new CreateNewTimeIntervalView(300))
+                    {
+                        view.Show();
+                        Assert.Equal(theme, Telerik.WinControls.ThemeResolutionService.ApplicationThemeName);
+                        Assert.NotEqual(System.Drawing.SystemColors.Control, view.BackColor);
+                        view.Close();
+                    }
                 }
-            }
-            finally
-            {
-                Telerik.WinControls.ThemeResolutionService.ApplicationThemeName = null;
-                Environment.CurrentDirectory = directory;
-            }
+                finally
+                {
+                    Telerik.WinControls.ThemeResolutionService.ApplicationThemeName = null;
+                    Environment.CurrentDirectory = directory;
+                }
+            });
         }
 
         [Fact]
         public void NewTimeIntervalViewGivesBackTheIntervalTimesTheChosenMultiple()
         {
-            using (var view = new CreateNewTimeIntervalView(300))
+            ChartUi.Run(() =>
             {
-                view.Shown += (s, e) =>
+                using (var view = new CreateNewTimeIntervalView(300))
                 {
-                    Field<RadTrackBar>(view, "LogIntervalTrackBar").Value = 4;
-                    Field<RadButton>(view, "okButton").PerformClick();
-                };
+                    view.Shown += (s, e) =>
+                    {
+                        Field<RadTrackBar>(view, "LogIntervalTrackBar").Value = 4;
+                        Field<RadButton>(view, "okButton").PerformClick();
+                    };
 
-                Assert.Equal(DialogResult.OK, view.ShowDialog());
-                Assert.Equal(1200, view.NewTimeIntervalInSeconds);
-            }
+                    Assert.Equal(DialogResult.OK, view.ShowDialog());
+                    Assert.Equal(1200, view.NewTimeIntervalInSeconds);
+                }
+            });
         }
 
         private static System.Collections.Generic.IEnumerable<Control> All(Control control)
@@ -96,11 +102,7 @@ namespace TaltaTec.Tests
         {
             var gps = new GpsInstrument(new GpsSerialPortDevice("ttyTelerikJobsTest"));
             var item = new InstrumentUiDataItem(gps) { Tag = gps };
-            // No transport kinds: the window's discovery opens no serial port that other tests use.
-            var transports = Properties.Settings.Default.TransportsToLoad;
-            string[] kinds = transports.Cast<string>().ToArray();
-            transports.Clear();
-            try
+            ChartUi.RunWithoutPorts(() =>
             {
                 using (var form = new InstrumentDisplayForm())
                 {
@@ -120,11 +122,7 @@ namespace TaltaTec.Tests
                     Assert.Contains("HandleListDownloadAction", error.Message);
                     form.Close();
                 }
-            }
-            finally
-            {
-                transports.AddRange(kinds);
-            }
+            });
         }
 
         [Fact]
@@ -132,16 +130,19 @@ namespace TaltaTec.Tests
         {
             RecorderInstrument.RecorderReadings readings = TestData.VarcorderTestReadings;
             string csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
-            using (var form = new RecorderDisplayForm(readings, (InstrumentDataFile.InstrumentDataFileHeader)null))
+            ChartUi.Run(() =>
             {
-                form.Show();
-                Pump();
-                var grid = Field<RadGridView>(form, "gridView");
-                Assert.Equal(readings.Data.Count, grid.Rows.Count);
+                using (var form = new RecorderDisplayForm(readings, (InstrumentDataFile.InstrumentDataFileHeader)null))
+                {
+                    form.Show();
+                    Pump();
+                    var grid = Field<RadGridView>(form, "gridView");
+                    Assert.Equal(readings.Data.Count, grid.Rows.Count);
 
-                form.GetType().GetMethod("SaveDataToCsv", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { csv });
-                form.Close();
-            }
+                    form.GetType().GetMethod("SaveDataToCsv", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { csv });
+                    form.Close();
+                }
+            });
 
             string[] lines = File.ReadAllLines(csv);
             File.Delete(csv);

@@ -1,4 +1,4 @@
-// Stand-in for the control library's dock: the main window's MDI children shown as tabs of a document container.
+// Stand-in for the control library's dock: the main window's MDI children shown filling the dock's area, one in front.
 using System;
 using System.Drawing;
 using System.Linq;
@@ -50,6 +50,8 @@ namespace Telerik.WinControls.UI.Docking
         {
             if (form == null || form.IsDisposed) return;
             PlaceMdiClient();
+            // A window the dock takes in fills its area, as a docked window does.
+            if (AutoDetectMdiChildren) form.WindowState = FormWindowState.Maximized;
             form.Activate();
         }
 

@@ -13,9 +13,6 @@ namespace TaltaTec.Tests
     /// <summary>Jobs that the control-library stand-in carries, through the program's own forms and code.</summary>
     public class TelerikJobsTests
     {
-        private static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-
         private static void Pump()
         {
             for (int i = 0; i < 20; i++)
@@ -79,8 +76,8 @@ namespace TaltaTec.Tests
                 {
                     view.Shown += (s, e) =>
                     {
-                        Field<RadTrackBar>(view, "LogIntervalTrackBar").Value = 4;
-                        Field<RadButton>(view, "okButton").PerformClick();
+                        ChartUi.Field<RadTrackBar>(view, "LogIntervalTrackBar").Value = 4;
+                        ChartUi.Field<RadButton>(view, "okButton").PerformClick();
                     };
 
                     Assert.Equal(DialogResult.OK, view.ShowDialog());
@@ -136,7 +133,7 @@ namespace TaltaTec.Tests
                 {
                     form.Show();
                     Pump();
-                    var grid = Field<RadGridView>(form, "gridView");
+                    var grid = ChartUi.Field<RadGridView>(form, "gridView");
                     Assert.Equal(readings.Data.Count, grid.Rows.Count);
 
                     form.GetType().GetMethod("SaveDataToCsv", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { csv });

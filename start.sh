@@ -18,7 +18,7 @@ flock 9
 mono stubs/DeviceStandIns/bin/Debug/net48/DeviceStandIns.exe &
 standins=$!
 # A killed stand-in leaves its /dev/ttyUSB<N> links pointing at closed ptys: those broken links are removed.
-trap 'kill $standins 2>/dev/null; wait $standins 2>/dev/null; find /dev -maxdepth 1 -name "ttyUSB*" -xtype l -delete || true' EXIT
+trap 'set +e; kill $standins 2>/dev/null; wait $standins 2>/dev/null; find /dev -maxdepth 1 -name "ttyUSB*" -xtype l -delete' EXIT
 
 cd 004_TaltaTec/bin/Debug/net48
 if [ -n "${DISPLAY:-}" ]; then

@@ -100,6 +100,83 @@ namespace TaltaTec.Tests
             });
         }
 
+        [Fact]
+        public void DownloadedVarcorderSavedAndOpenedAgainKeepsTheAnsweredVoltageAndItsHeader()
+        {
+            // Downloaded from the row's Download button with 240 V answered (the configuration holds 120), saved as
+            // .xlsx and opened again: the same kWh and each header value under its own title.
+            using (PortsLock.Take())
+            {
+                var ports = DeviceStandIns.Program.Start(new[]
+                {
+                    "[slap-stick 73]",
+                    "[slap-recorder 13A200 40A7E016 VC1]", "type = 910", "handle = 1201", "name = Feeder 7", "description = North bay 2",
+                    "start = 2026-12-01 08:00:00", "reading = 180.0, -0.85", "reading = 189.9, 0.92", "reading = 199.2, 0.92",
+                });
+                var xlsx = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+                double voltage = TaltaTecConfiguration.NominalPhaseToGroundVoltage;
+                try
+                {
+                    TaltaTecConfiguration.NominalPhaseToGroundVoltage = 120;
+                    var stick = new SlapRecorderXStickSerialPortDevice("/dev/ttyUSB73");
+                    stick.Discover(true);
+                    ChartUi.RunWithoutPorts(() =>
+                    {
+                        using (var main = new InstrumentDisplayForm())
+                        using (var user = new Timer { Interval = 200, Enabled = true })
+                        {
+                            user.Tick += (s, e) =>
+                            {
+                                var request = Application.OpenForms.OfType<VoltageRequestForm>().FirstOrDefault();
+                                if (request != null)
+                                {
+                                    ChartUi.Field<RadSpinEditor>(request, "NominalPhaseToGroundVoltageControl").Value = 240;
+                                    ChartUi.Field<RadButton>(request, "OkButton").PerformClick();
+                                }
+                                if (RadMessageBox.Instance.Visible)
+                                    RadMessageBox.Instance.Close();
+                            };
+                            main.Show();
+                            WaitForm.StopWaiting();
+                            ChartUi.Field<InstrumentManager>(main, "instrumentManager").TransportManager.AddTransport(stick);
+                            main.InvokeUpdateInstrumentList();
+                            TelerikJobsTests.Pump();
+                            TelerikJobsTests.All(main.InstrumentListView).OfType<Button>().ToArray()[1].PerformClick();
+                            var downloaded = main.MdiChildren.OfType<RecorderDisplayForm>().Single();
+                            var worker = ChartUi.Field<System.Threading.Thread>(downloaded, "workerThread");
+                            var watch = System.Diagnostics.Stopwatch.StartNew();
+                            while (worker.IsAlive && watch.Elapsed.TotalSeconds < 60)
+                            {
+                                Application.DoEvents();
+                                System.Threading.Thread.Sleep(10);
+                            }
+                            Application.DoEvents();
+                            Call(downloaded, "SaveDataToXls", xlsx);
+                            Call(main, "LoadXlsFile", xlsx);
+
+                            var opened = main.MdiChildren.OfType<RecorderDisplayForm>().Single(f => f != downloaded);
+                            Assert.Equal(3, downloaded.InstrumentReadings.Data.Count);
+                            Assert.Equal(240, opened.InstrumentReadings.ReadingsNominalPhaseToGroundVoltage);
+                            Assert.Equal(Kwh(downloaded), Kwh(opened));
+                            foreach (var label in new[] { "infoPanelLabel2", "infoPanelLabel3" })
+                                Assert.Equal(ChartUi.Field<RadLabel>(downloaded, label).Text, ChartUi.Field<RadLabel>(opened, label).Text);
+                            Assert.Equal("North bay 2", ChartUi.Field<RadLabel>(opened, "infoPanelLabel2").Text);
+                            main.Close();
+                        }
+                    });
+                }
+                finally
+                {
+                    TaltaTecConfiguration.NominalPhaseToGroundVoltage = voltage;
+                    ports.ForEach(p => p.Dispose());
+                    File.Delete(xlsx);
+                }
+            }
+        }
+
+        private static string Kwh(RecorderDisplayForm form) =>
+            string.Join("|", form.InstrumentReadings.Data.Cast<VarcorderInstrument.VarcorderReading>().Select(r => r.Kwh?.ToString("N2")));
+
         private static void Call(Form form, string method, string fileName)
         {
             form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { fileName });

@@ -32,6 +32,20 @@ namespace TaltaTec.Tests
         }
 
         [Fact]
+        public void EveryResourceTheProgramAndItsLibraryAskForIsThere()
+        {
+            // Each Resources.Designer.cs property reads its key from its own .resx (004's and 005's).
+            foreach (Assembly assembly in new[] { typeof(Program).Assembly, typeof(TaltaTecInstrument).Assembly })
+            {
+                foreach (PropertyInfo resource in assembly.GetType("TaltaTec.Properties.Resources").GetProperties(BindingFlags.NonPublic | BindingFlags.Static)
+                    .Where(p => p.PropertyType != typeof(System.Resources.ResourceManager) && p.PropertyType != typeof(System.Globalization.CultureInfo)))
+                {
+                    Assert.True(resource.GetValue(null) != null, assembly.GetName().Name + ": " + resource.Name);
+                }
+            }
+        }
+
+        [Fact]
         public void LicenceCheckTellsTheUserAndRefuses()
         {
             var shown = new List<string>();

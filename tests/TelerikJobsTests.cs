@@ -13,7 +13,7 @@ namespace TaltaTec.Tests
     /// <summary>Jobs that the control-library stand-in carries, through the program's own forms and code.</summary>
     public class TelerikJobsTests
     {
-        private static void Pump()
+        internal static void Pump()
         {
             for (int i = 0; i < 20; i++)
             {
@@ -86,7 +86,7 @@ namespace TaltaTec.Tests
             });
         }
 
-        private static System.Collections.Generic.IEnumerable<Control> All(Control control)
+        internal static System.Collections.Generic.IEnumerable<Control> All(Control control)
         {
             yield return control;
             foreach (Control child in control.Controls)

@@ -264,7 +264,7 @@ namespace TaltaTec
                     InstrumentReadings.ReadingsInstrumentType = recorderReadings.ReadingsInstrumentType;
                     InitializeLiveChart(recorderReadings.ReadingsInstrumentType);
                     InstrumentReadings.ReadingsNominalPhaseToGroundVoltage
-                        = TaltaTec.Properties.Settings.Default.NominalPhaseToGroundVoltage;
+                        = TaltaTecConfiguration.NominalPhaseToGroundVoltage;
                     InstrumentReadings.DownloadStartTime = DateTime.Now;
                 }
                 catch(Exception ex)
@@ -422,7 +422,7 @@ namespace TaltaTec
 
             ((RadLabel) this.infoPanelLabel6).Text = InstrumentReadings.Data.Count.ToString("#,##0");
             ((RadLabel) this.infoPanelLabel1).Text = InstrumentReadings.ReadingsInstrumentName ?? string.Empty;
-            ((RadLabel) this.infoPanelLabel3).Text = InstrumentReadings.ReadingsInstrumentDescription ?? string.Empty;
+            ((RadLabel) this.infoPanelLabel2).Text = InstrumentReadings.ReadingsInstrumentDescription ?? string.Empty;
 
             string name = InstrumentReadings.ReadingsInstrumentName ?? string.Empty;
             string interval = Utilities.CreateIntervalString((int)newTimeInterval.TotalSeconds);
@@ -436,10 +436,10 @@ namespace TaltaTec
 
             ((RadLabel) this.infoPanelLabel8).Visible = ( (RadLabel)this.infoPanelLabel8Title).Visible = false;
 
-            ((RadLabel) this.infoPanelLabel2).Text = string.Empty;
+            ((RadLabel) this.infoPanelLabel3).Text = string.Empty;
             if (InstrumentReadings.ReadingsInstrumentSerial != null)
             {
-                ((RadLabel) this.infoPanelLabel2).Text = InstrumentReadings.ReadingsInstrumentSerial;
+                ((RadLabel) this.infoPanelLabel3).Text = InstrumentReadings.ReadingsInstrumentSerial;
             }
 
             this.InstrumentInfoTableLayoutPanel.Visible = false;
@@ -718,19 +718,19 @@ namespace TaltaTec
 
             ((RadLabel)this.infoPanelLabel6).Text = this.InstrumentReadings.Data.Count.ToString("#,##0");
             ((RadLabel)this.infoPanelLabel1).Text = this.InstrumentReadings.ReadingsInstrumentName ?? string.Empty;
-            ((RadLabel) this.infoPanelLabel3).Text = this.InstrumentReadings.ReadingsInstrumentDescription ?? string.Empty;
+            ((RadLabel) this.infoPanelLabel2).Text = this.InstrumentReadings.ReadingsInstrumentDescription ?? string.Empty;
 
             ((RadLabel) this.infoPanelLabel8).Visible = ((RadLabel) this.infoPanelLabel8Title).Visible = false;
 
-            ((RadLabel)this.infoPanelLabel2).Text = string.Empty;
+            ((RadLabel)this.infoPanelLabel3).Text = string.Empty;
             // A serial from the file header wins over the one stored with the readings.
             if (fileHeader != null && fileHeader.Serial != null)
             {
-                ((RadLabel) this.infoPanelLabel2).Text = fileHeader.Serial;
+                ((RadLabel) this.infoPanelLabel3).Text = fileHeader.Serial;
             }
             else if (this.InstrumentReadings.ReadingsInstrumentSerial != null)
             {
-                ((RadLabel)this.infoPanelLabel2).Text = this.InstrumentReadings.ReadingsInstrumentSerial;
+                ((RadLabel)this.infoPanelLabel3).Text = this.InstrumentReadings.ReadingsInstrumentSerial;
             }
             
             if (this.instrumentReadings.ReadingsInstrumentType == InstrumentType.Tms)
@@ -1483,8 +1483,9 @@ namespace TaltaTec
                 {
                     // Blocks until the request returns. It runs before NominalPhaseToGroundVoltage
                     // is copied into the readings below, so the readings take the setting as it
-                    // stands afterwards.
+                    // stands afterwards, as does the configuration that a saved file's header holds.
                     VoltageRequestForm.RequestNominalPhaseToGroundVoltage();
+                    ((VarcorderConfiguration)recorderInstrument.Configuration).NominalPhaseToGroundVoltage = TaltaTecConfiguration.NominalPhaseToGroundVoltage;
                 }
 
                 UpdateHeaderBinding(recorderInstrument);
@@ -1492,7 +1493,7 @@ namespace TaltaTec
                 InstrumentReadings.ReadingsInstrumentName = recorderInstrument.Configuration.InstrumentName;
                 InstrumentReadings.ReadingsInstrumentDescription = recorderInstrument.Configuration.InstrumentDescription;
                 InstrumentReadings.ReadingsInstrumentType = recorderInstrument.Configuration.InstrumentType;
-                InstrumentReadings.ReadingsNominalPhaseToGroundVoltage = TaltaTec.Properties.Settings.Default.NominalPhaseToGroundVoltage;
+                InstrumentReadings.ReadingsNominalPhaseToGroundVoltage = TaltaTecConfiguration.NominalPhaseToGroundVoltage;
                 InstrumentReadings.DownloadStartTime = DateTime.Now;
             }
             catch (Exception ex)

@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using DeviceStandIns;
 using TaltaTec.Protocol.SLAP;
+using Telerik.WinControls;
+using Telerik.WinControls.UI;
 using Xunit;
 
 namespace TaltaTec.Tests
@@ -115,6 +120,68 @@ namespace TaltaTec.Tests
                 var setup = recorder.Setup;
                 Assert.Equal(new object[] { "Feeder 8", "South", (ushort)300, (ushort)30, 0, (byte)1, 0, 0 },
                     new object[] { setup.Name, setup.Description, setup.LogInterval, setup.SampleInterval, setup.Amps.Count, setup.SyncStatus, setup.LogStart.Minute, setup.LogStart.Second });
+            }
+        }
+
+        [DllImport("libX11")] private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11")] private static extern int XSetInputFocus(IntPtr display, IntPtr window, int revertTo, IntPtr time);
+        [DllImport("libX11")] private static extern int XCloseDisplay(IntPtr display);
+
+        [Fact]
+        public void ConfigurationFormFromTheRowUploadsTheNewNameAndCloses()
+        {
+            var recorder = new SlapRecorderStandIn(Recorder(InstrumentType.Amcorder, 3));
+            using (var link = new IrLink(47, recorder))
+            {
+                link.Device.Discover(true);
+                RecorderConfigurationForm configuration = null;
+                string message = null;
+                bool stuck = false;
+                ChartUi.RunWithoutPorts(() =>
+                {
+                    using (var main = new InstrumentDisplayForm())
+                    using (var user = new System.Windows.Forms.Timer { Interval = 200 })
+                    {
+                        main.Show();
+                        WaitForm.StopWaiting();
+                        ChartUi.Field<InstrumentManager>(main, "instrumentManager").TransportManager.AddTransport(link.Device);
+                        main.InvokeUpdateInstrumentList();
+                        Application.DoEvents();
+                        Stopwatch watch = Stopwatch.StartNew();
+                        user.Tick += (s, e) =>
+                        {
+                            if (configuration == null && (configuration = Application.OpenForms.OfType<RecorderConfigurationForm>().SingleOrDefault()) != null)
+                            {
+                                // A window manager makes the form the user types in the active window; the tests run without one.
+                                IntPtr display = XOpenDisplay(IntPtr.Zero);
+                                XSetInputFocus(display, configuration.Handle, 1 /* RevertToPointerRoot */, IntPtr.Zero);
+                                XCloseDisplay(display);
+                                ChartUi.Field<RadTextBox>(configuration, "nameTextBox").Text = "IR Amps Two";
+                                ChartUi.Field<RadButton>(configuration, "uploadButton").PerformClick();
+                            }
+                            else if (RadMessageBox.Instance.Visible)
+                            {
+                                message = RadMessageBox.Instance.Controls[0].Controls[0].Controls.OfType<Label>().Single().Text;
+                                ((Button)RadMessageBox.Instance.AcceptButton).PerformClick();
+                            }
+                            else if (watch.Elapsed.TotalSeconds > 60 && configuration != null && configuration.Visible)
+                            {
+                                // Ended here so that the test fails instead of hanging.
+                                stuck = true;
+                                configuration.DialogResult = DialogResult.Abort;
+                            }
+                        };
+                        user.Start();
+                        TelerikJobsTests.All(main.InstrumentListView).OfType<Button>().ToArray()[2].PerformClick();
+                        user.Stop();
+
+                        Assert.False(stuck, "the configuration form stayed open");
+                        Assert.Equal("Configuration upload status: Success", message);
+                        Assert.Equal("IR Amps Two", recorder.Setup.Name);
+                        Assert.StartsWith("IR Amps Two", main.InstrumentListView.Items.Single().Text);
+                        main.Close();
+                    }
+                });
             }
         }
 

@@ -86,7 +86,7 @@ namespace TaltaTec.Tests
             });
         }
 
-        private static System.Collections.Generic.IEnumerable<Control> All(Control control)
+        internal static System.Collections.Generic.IEnumerable<Control> All(Control control)
         {
             yield return control;
             foreach (Control child in control.Controls)

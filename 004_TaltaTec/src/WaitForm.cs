@@ -95,7 +95,7 @@ namespace TaltaTec
 
                     // Clearing the singleton on close, including via the close box, lets IsWaiting
                     // report false and lets the next StartWaiting create a new window.
-                    instance.FormClosed += (sender, args) => instance = null;
+                    instance.Disposed += (sender, args) => instance = null;
 
                     Form owner = null;
 
@@ -116,7 +116,7 @@ namespace TaltaTec
                             // The parent is disabled only once the window is shown and is
                             // re-enabled when it closes.
                             instance.Shown += (o, args) => parentForm.Enabled = false;
-                            instance.FormClosed += (o, args) => parentForm.Enabled = true;
+                            instance.Disposed += (o, args) => parentForm.Enabled = true;
 
                             // Match the parent form width, at least to our minimum size.
                             instance.Width = parentForm.Width <= instance.MinimumSize.Width ? instance.MinimumSize.Width : parentForm.Width;
@@ -156,13 +156,15 @@ namespace TaltaTec
 
                 if (haveLock && (instance != null))
                 {
+                    // Disposed, not closed: Mono closes no form while another modal one, such as the
+                    // parent dialog, is the active window, so the window stayed and its parent disabled.
                     if (instance.InvokeRequired)
                     {
-                        instance.BeginInvoke((MethodInvoker) (instance.Close));
+                        instance.BeginInvoke((MethodInvoker) (instance.Dispose));
                     }
                     else
                     {
-                        instance.Close();
+                        instance.Dispose();
                     }
                 }
             }

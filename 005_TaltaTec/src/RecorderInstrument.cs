@@ -57,7 +57,7 @@ namespace TaltaTec
 
             to.Instrument = from.Instrument ?? to.Instrument;
             to.Status = from.Status;
-            to.TotalReadings = from.TotalReadings;
+            to.TotalReadings = from.TotalReadings > 0 ? from.TotalReadings : to.TotalReadings;
             to.DownloadStartTime = from.DownloadStartTime ?? to.DownloadStartTime;
             to.DownloadEndTime = from.DownloadEndTime ?? to.DownloadEndTime;
             to.ReadingsFileName = from.ReadingsFileName ?? to.ReadingsFileName;

@@ -1523,7 +1523,7 @@ namespace TaltaTec
                     // Save needs at least one reading. Resampling needs at least two readings and
                     // TMS data.
                     this.saveButton.Enabled = recorderReadings.Data.Count > 0;
-                    this.newTimeIntervalButton.Visible = recorderReadings.Data.Count > 1
+                    this.newTimeIntervalButton.Visible = this.newTimeIntervalButton.Enabled = recorderReadings.Data.Count > 1
                         && instrumentReadings.ReadingsInstrumentType == InstrumentType.Tms;
 
                     if (recorderStatusCode == RecorderStatusCode.Success || recorderStatusCode == RecorderStatusCode.Canceled)

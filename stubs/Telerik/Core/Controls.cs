@@ -89,6 +89,31 @@ namespace Telerik.WinControls.UI
             base.OnPaintBackground(e);
             panelElement.PanelFill.Paint(e.Graphics, ClientRectangle);
         }
+
+        private Size laidOutSize;
+
+        /// <summary>
+        /// Mono lays out only a panel's shown children, then (reckoning its scroll bars) takes the places all of them stand
+        /// in as their anchored places: a child hidden while the panel changed size came back where it was. Hidden children
+        /// follow the edges they are anchored to here, as in the control library.
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            if (Visible)
+            {
+                Size change = laidOutSize.IsEmpty ? Size.Empty : ClientSize - laidOutSize;
+                laidOutSize = ClientSize;
+                foreach (Control child in Controls)
+                {
+                    if (child.Visible || child.Dock != DockStyle.None) continue;
+                    bool left = (child.Anchor & AnchorStyles.Left) != 0, right = (child.Anchor & AnchorStyles.Right) != 0;
+                    bool top = (child.Anchor & AnchorStyles.Top) != 0, bottom = (child.Anchor & AnchorStyles.Bottom) != 0;
+                    child.SetBounds(child.Left + (right && !left ? change.Width : 0), child.Top + (bottom && !top ? change.Height : 0),
+                        child.Width + (right && left ? change.Width : 0), child.Height + (bottom && top ? change.Height : 0));
+                }
+            }
+            base.OnLayout(e);
+        }
     }
 
     public class TrackBarPrimitive : RadElement

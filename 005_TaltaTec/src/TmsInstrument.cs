@@ -1982,7 +1982,7 @@ namespace TaltaTec
 
                 set
                 {
-                    if (!value.Equals(tmsTimestamp))
+                    if (!Equals(value, tmsTimestamp))
                     {
                         tmsTimestamp = value;
                         OnPropertyChanged("TmsTimestamp");

@@ -28,7 +28,7 @@ namespace DALLEVIK.SCL
 
         private List<DALLEVIKSession> m_SessionList = new List<DALLEVIKSession>();
 
-        static private uint nextId = 0;
+        static private uint nextId = 1;
 
         private ChannelConnectStateEventDelegate m_ChannelConnectStateEvent;
 
@@ -423,14 +423,16 @@ namespace DALLEVIK.SCL
             return appl.FindChannel(id);
         }
         /// <summary>
-        /// A name that parses as an unsigned integer is looked up as an id. Only a non-numeric
-        /// string, or one that overflows uint, falls back to the name lookup. For example, "12"
-        /// finds the channel with Id 12, not one named "12".
+        /// A name that parses as an unsigned integer is looked up as an id first. A non-numeric
+        /// string, one that overflows uint, or a number that matches no id falls back to the name
+        /// lookup. For example, "12" finds the channel with Id 12, else one named "12".
         /// </summary>
         public static DALLEVIKChannel LookupChannel(string name)
         {
             try {
-                return LookupChannel(Convert.ToUInt32(name));
+                DALLEVIKChannel byId = LookupChannel(Convert.ToUInt32(name));
+                if(byId != null)
+                    return byId;
             }
             catch(Exception) { }
             DALLEVIKApplication appl = DALLEVIKApplicationBuilder.getAppl();
@@ -1421,7 +1423,7 @@ namespace DALLEVIK.SCL
         /// </summary>
         static internal void ResetNextID()
         {
-            nextId = 0;
+            nextId = 1;
         }
         
         /// <summary>

@@ -227,7 +227,7 @@ namespace DALLEVIK.SCL
                 {
                     if (m_authUsers[i].UserName == user.UserName)
                     {
-                        ushort userNumber = user.UserNumber;
+                        ushort userNumber = m_authUsers[i].UserNumber;
                         m_authUsers[i] = user;
                         m_authUsers[i].UserNumber = userNumber;
                         return new IntPtr(user.UserNameDbHandle);

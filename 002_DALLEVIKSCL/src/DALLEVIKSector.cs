@@ -112,7 +112,7 @@ namespace DALLEVIK.SCL
         /// Shared by all sectors so that ids stay unique across the application until ResetNextID
         /// is called.
         /// </summary>
-        private static uint nextId = 0u;
+        private static uint nextId = 1u;
 
         protected DALLEVIKSession m_dallevikSession;
         protected DALLEVIKSimDataBase m_SimDatabase;
@@ -186,8 +186,7 @@ namespace DALLEVIK.SCL
         }
 
         /// <summary>
-        /// Frees the native name buffer. pName is not cleared, so a second call frees the same
-        /// pointer again.
+        /// Frees the native name buffer. pName is cleared, so a second call does nothing.
         /// </summary>
         private unsafe void FreeName()
         {
@@ -195,6 +194,7 @@ namespace DALLEVIK.SCL
             if (name != null)
             {
                 Marshal.FreeHGlobal(new IntPtr(name));
+                pName = null;
             }
         }
 
@@ -319,7 +319,11 @@ namespace DALLEVIK.SCL
         {
             try
             {
-                return LookupSector(Convert.ToUInt32(str));
+                DALLEVIKSector byId = LookupSector(Convert.ToUInt32(str));
+                if (byId != null)
+                {
+                    return byId;
+                }
             }
             catch (Exception)
             {
@@ -606,7 +610,7 @@ namespace DALLEVIK.SCL
 
         internal static void ResetNextID()
         {
-            nextId = 0u;
+            nextId = 1u;
         }
 
         /// <summary>

@@ -189,6 +189,7 @@ namespace DALLEVIK.SCL.DNP
             if (this.m_allocated)
             {
                 Marshal.FreeHGlobal((IntPtr)(this.m_pAttrValue->StringValue));
+                this.m_allocated = false;
             }
 
             Module1.delete(this.m_pAttrValue);

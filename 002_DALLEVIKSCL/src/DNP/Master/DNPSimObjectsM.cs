@@ -134,13 +134,16 @@ namespace DALLEVIK.SCL.DNP.Master
                     // The descriptor's present value lives in a separate native record. The third
                     // int of the descriptor block is passed with the point number, cut to UInt16,
                     // to fetch that record. Point numbers above 65535 wrap under the cast.
-                    pPoint = mdnpsim_datasetGetPoint(((int*)pPoint)[2], (UInt16)n);
+                    void* pDataset = mdnpsim_datasetGetPoint(((int*)pPoint)[2], (UInt16)n);
                     MDNPSimDatasetDescr pDescr = (MDNPSimDatasetDescr)retPoint;
-                    pDescr.Dataset = new MDNPSimDataset(pPoint, pDB);
-                    // The present value wrapper gets its point value here because it is built
-                    // directly, not through CreateIt. The descriptor's own point value is created
-                    // after the switch.
-                    pDescr.Dataset.CreatePointValue(pDescr.Dataset);
+                    if (pDataset != null)
+                    {
+                        pDescr.Dataset = new MDNPSimDataset(pDataset, pDB);
+                        // The present value wrapper gets its point value here because it is built
+                        // directly, not through CreateIt. The descriptor's own point value is created
+                        // after the switch.
+                        pDescr.Dataset.CreatePointValue(pDescr.Dataset);
+                    }
                     break;
                 }
             case DNP_OBJECT_GROUP.DATASET_VALUE:

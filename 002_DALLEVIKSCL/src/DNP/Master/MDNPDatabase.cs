@@ -536,16 +536,16 @@ namespace DALLEVIK.SCL.DNP.Master
 											 ushort requestId, byte status,
 											 ushort nOptionalChars, sbyte* pOptionalChars)
 		{
-			if( m_useSimDatabase )
+			if( m_useSimFileDatabase )
 			{ 
 				return mdnpfsim_storeFileStatus(pHandle, handle, fileSize, maxBlockSize,
 											  requestId, status, nOptionalChars, pOptionalChars);
 			}
 
 			StoreFileStatusDelegate pEv = StoreFileStatusEvent;
-			// The optional characters are read up to the first zero byte, so the native buffer
-			// must be zero-terminated on this path.
-			string str = new String(pOptionalChars);
+			// The optional characters are read with their given count, so the native buffer
+			// need not be zero-terminated on this path.
+			string str = new String(pOptionalChars,0,nOptionalChars);
 			return pEv != null ? pEv(this,handle,fileSize,maxBlockSize,requestId,(DNP_FILE_CMD_STAT)status,str) : false;
 		}
 
@@ -573,14 +573,14 @@ namespace DALLEVIK.SCL.DNP.Master
 										 [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool lastBlockFlag,
 										 byte status, ushort nOptionalChars, sbyte* pOptionalChars)
 		{
-			if( m_useSimDatabase )
+			if( m_useSimFileDatabase )
 			{ 
 				return mdnpfsim_storeFileDataStatus(pHandle, handle, blockNumber, lastBlockFlag,
 										  status, nOptionalChars, pOptionalChars);
 			}
 
 			StoreFileDataStatusDelegate pEv = StoreFileDataStatusEvent;
-			string str = new String(pOptionalChars);
+			string str = new String(pOptionalChars,0,nOptionalChars);
 			return pEv != null ? pEv(this,handle,blockNumber,lastBlockFlag,(DNP_FILE_TFER_STAT)status,str) : false;
 		}
 
@@ -589,7 +589,7 @@ namespace DALLEVIK.SCL.DNP.Master
                                            ushort permissions, sbyte* pFileName, 
                                            ushort fileNameSize)
 		{
-			if( m_useSimDatabase )
+			if( m_useSimFileDatabase )
 			{ 
 				return mdnpfsim_storeFileInfo(pHandle,fileType,fileSize,pFileCreationTime,permissions,pFileName);
 			}

@@ -88,7 +88,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 if ( ParseApplicationHeader() )
                 {
                     // Points to total bytes in the response
-                    DALLEVIKSessionRxDataStruct* pRxData = (DALLEVIKSessionRxDataStruct*)((UInt32)m_pRxData + 8);
+                    DALLEVIKSessionRxDataStruct* pRxData = (DALLEVIKSessionRxDataStruct*)((byte*)m_pRxData + 8);
                     m_msgLength = *(UInt16*)pRxData;
                     m_objectIndex = 0;
 
@@ -116,7 +116,7 @@ namespace DALLEVIK.SCL.DNP.Master
                             else
                                 break;
                         }
-                        while ( m_offset < *(UInt16*)((UInt32)m_pRxData + 8));
+                        while ( m_offset < *(UInt16*)((byte*)m_pRxData + 8));
                     }
                 }
             }
@@ -1616,8 +1616,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
 
-                byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_doubleValues[point] = (UInt32)((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8 | (*((byte*)pTmp)));
+                m_currentObject.m_doubleValues[point] = GetFloat(m_pRecFragment + m_offset);
                 
                 m_offset += 4;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
@@ -1985,8 +1984,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
 
 
-                byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_doubleValues[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_doubleValues[point] = GetFloat(m_pRecFragment + m_offset);
                 m_offset += 4;
                 
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);

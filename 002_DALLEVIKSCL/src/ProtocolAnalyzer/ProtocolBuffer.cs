@@ -490,10 +490,11 @@ namespace DALLEVIK.SCL.ProtocolAnalyzer
                 // On a parse failure the file is read again line by line to point the user at
                 // ProtocolText lines with a bare '&'. Any '&' on a line that also holds "&lt" or
                 // "&gt" is not reported.
-                xmlFileStream.Seek(0, System.IO.SeekOrigin.Begin);
-                StreamReader theInputFileStreamReader = new System.IO.StreamReader(xmlFileStream);
+                if (xmlFileStream != null)
+                    xmlFileStream.Seek(0, System.IO.SeekOrigin.Begin);
+                StreamReader theInputFileStreamReader = (xmlFileStream != null) ? new System.IO.StreamReader(xmlFileStream) : null;
                 n = 0;
-                while (!theInputFileStreamReader.EndOfStream)
+                while (theInputFileStreamReader != null && !theInputFileStreamReader.EndOfStream)
                 {
                     n++;
                     strLine = theInputFileStreamReader.ReadLine();
@@ -597,7 +598,9 @@ namespace DALLEVIK.SCL.ProtocolAnalyzer
 						{
 							string strToWrite;
 							Monitor.Enter(m_protocolDataList);
-							for (int j = markIndexStart; j != markIndexEnd; j++) 
+							try
+							{
+							for (int j = markIndexStart; j < markIndexEnd; j++) 
 							{
 								ProtocolDataObject pdo = m_protocolDataList[j];
 								if (CheckFilter(pdo))
@@ -614,8 +617,12 @@ namespace DALLEVIK.SCL.ProtocolAnalyzer
 									outputFileStream.WriteLine(strToWrite);
 								}
 							}
-							Monitor.Exit(m_protocolDataList);
-							outputFileStream.Close();
+							}
+							finally
+							{
+								Monitor.Exit(m_protocolDataList);
+								outputFileStream.Close();
+							}
 							return true;
 						}
 						else 

@@ -599,14 +599,14 @@ namespace DALLEVIK.SCL
     }
     public partial class IntegratedTotalPointValue : DALLEVIKPointValue
     {
-        internal byte m_value;
+        internal UInt32 m_value;
 
         public UInt32 Value
         {
             get { GetOwnerValue(); return m_value; }
-            // The backing field is a byte, so only the low 8 bits survive; e.g. setting 300 reads
-            // back 44.
-            set {  m_value = (byte)value; SetOwnerValue(); }
+            // The backing field is a UInt32, so the full value is kept; e.g. setting 300 reads
+            // back 300.
+            set {  m_value = value; SetOwnerValue(); }
         }
 
         public override string ToString()

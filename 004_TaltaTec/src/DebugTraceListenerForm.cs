@@ -75,9 +75,9 @@ namespace TaltaTec
 					{
 						if (textBox.InvokeRequired)
 						{
-							// Invoke blocks the tracing thread until the UI thread has appended
-							// the text.
-							textBox.Invoke(new MethodInvoker(delegate
+							// BeginInvoke queues the append on the UI thread without blocking the
+							// tracing thread.
+							textBox.BeginInvoke(new MethodInvoker(delegate
 							{
 								textBox.AppendText(message);
 							}));

@@ -172,6 +172,8 @@ namespace TaltaTec
                 // new name.
                 upImage = downImage = null;
 
+                this.SetButtonState(false);
+
                 this.Invalidate();
             }
         }

@@ -343,29 +343,29 @@ namespace TaltaTec
             if (header == null) throw new ArgumentNullException("header");
 
             // The group must already exist in fileHeader, or the indexer throws. Header cells are
-            // always written to the group-0 named cells, whatever groupIndex is.
+            // written to the group-0 named cells shifted right by the group's column offset.
             fileHeader[groupIndex] = header;
 
-            SetCellValue(TemplateRangeName.INSTRUMENT_NAME, fileHeader[groupIndex].Name);
-            SetCellValue(TemplateRangeName.INSTRUMENT_SERIAL, fileHeader[groupIndex].Serial);
-            SetCellValue(TemplateRangeName.INSTRUMENT_DESCRIPTION, fileHeader[groupIndex].Description);
+            SetCellValue(TemplateRangeName.INSTRUMENT_NAME, fileHeader[groupIndex].Name, groupIndex);
+            SetCellValue(TemplateRangeName.INSTRUMENT_SERIAL, fileHeader[groupIndex].Serial, groupIndex);
+            SetCellValue(TemplateRangeName.INSTRUMENT_DESCRIPTION, fileHeader[groupIndex].Description, groupIndex);
             switch (DataFileProductType)
             {
                 case TaltaTecInstrument.TaltaTecProductType.Amcorder:
                 case TaltaTecInstrument.TaltaTecProductType.Varcorder:
-                    SetCellValue(TemplateRangeName.INSTRUMENT_CLOCK_STATUS, fileHeader[groupIndex].ClockStatus);
-                    SetCellValue(TemplateRangeName.INSTRUMENT_SAMPLE_INTERVAL, fileHeader[groupIndex].SampleInterval);
-                    SetCellValue(TemplateRangeName.INSTRUMENT_LOG_INTERVAL, fileHeader[groupIndex].LogInterval);
+                    SetCellValue(TemplateRangeName.INSTRUMENT_CLOCK_STATUS, fileHeader[groupIndex].ClockStatus, groupIndex);
+                    SetCellValue(TemplateRangeName.INSTRUMENT_SAMPLE_INTERVAL, fileHeader[groupIndex].SampleInterval, groupIndex);
+                    SetCellValue(TemplateRangeName.INSTRUMENT_LOG_INTERVAL, fileHeader[groupIndex].LogInterval, groupIndex);
                     if (DataFileProductType == TaltaTecInstrument.TaltaTecProductType.Varcorder)
-                        SetCellValue(TemplateRangeName.NOMINAL_PHASE_TO_GROUND_VOLTAGE, Utilities.DoubleOrNothing(fileHeader[groupIndex].NominalVoltageToGround));
+                        SetCellValue(TemplateRangeName.NOMINAL_PHASE_TO_GROUND_VOLTAGE, Utilities.DoubleOrNothing(fileHeader[groupIndex].NominalVoltageToGround), groupIndex);
                     break;
 
                 case TaltaTecInstrument.TaltaTecProductType.Tms:
-                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_BATTERY_CONDITION, fileHeader[groupIndex].BatteryCondition);
-                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_LINE_CONDITION, fileHeader[groupIndex].LineCondition);
-                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_POWER_RESTORED, fileHeader[groupIndex].PowerRestored);
-                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_KWH, fileHeader[groupIndex].TotalKwh);
-                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_KWH_TIMESTAMP, fileHeader[groupIndex].TotalKwhTimestamp);
+                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_BATTERY_CONDITION, fileHeader[groupIndex].BatteryCondition, groupIndex);
+                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_LINE_CONDITION, fileHeader[groupIndex].LineCondition, groupIndex);
+                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_POWER_RESTORED, fileHeader[groupIndex].PowerRestored, groupIndex);
+                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_KWH, fileHeader[groupIndex].TotalKwh, groupIndex);
+                    SetCellValue(TemplateRangeName.INSTRUMENT_TOTAL_KWH_TIMESTAMP, fileHeader[groupIndex].TotalKwhTimestamp, groupIndex);
                     break;
             }
         }
@@ -466,6 +466,19 @@ namespace TaltaTec
             if (namedRange == null)
                 throw new TaltaTecUnexpectedNullValueException("namedRange");
             DataFile.SetCellValue(namedRange, value);
+        }
+
+        private void SetCellValue(TemplateRangeName templateRangeName, object value, int groupIndex)
+        {
+            if (groupIndex == 0)
+            {
+                SetCellValue(templateRangeName, value);
+                return;
+            }
+            var namedRange = GetNamedRange(templateRangeName);
+            if (namedRange == null)
+                throw new TaltaTecUnexpectedNullValueException("namedRange");
+            DataFile.SetCellValue(namedRange.Top, GetZeroBasedColumnForGroup(groupIndex) + namedRange.Left, value);
         }
 
         private int GetZeroBasedColumnForGroup(int groupIndex)
@@ -625,9 +638,9 @@ namespace TaltaTec
             // across to the rightmost template column. It therefore takes in the header rows and
             // the first reading row, which brings along the reading cell formats.
             var sourceRange = new TXlsCellRange(1, 1, destinationRow, maxColumnToCopy);
-            // New cells are inserted at the destination column and existing rows are shifted down,
-            // not overwritten.
-            DataFile.XlsFile.InsertAndCopyRange(sourceRange, 1, destinationColumn, 1, TFlxInsertMode.ShiftRowDown);
+            // The block is copied into place at the destination column without shifting any
+            // existing cells.
+            DataFile.XlsFile.InsertAndCopyRange(sourceRange, 1, destinationColumn, 1, TFlxInsertMode.NoneDown);
         }
 
         /// <summary>

@@ -74,8 +74,8 @@ namespace FlexCel.Core
     /// <summary>How existing cells make room for inserted ones.</summary>
     public enum TFlxInsertMode
     {
-        /// <summary>Cells in the inserted columns move down.</summary>
-        ShiftRowDown
+        /// <summary>The copy is written over the destination; no cells move.</summary>
+        NoneDown
     }
 
     /// <summary>File format to save in.</summary>

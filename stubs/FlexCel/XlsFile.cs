@@ -135,33 +135,21 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Inserts count copies of the source block side by side from (destRow, destCol); the
-        /// cells already in those columns move down by the block's height.
+        /// Copies count copies of the source block side by side from (destRow, destCol), over the
+        /// cells already there (NoneDown, the one mode callers use).
         /// </summary>
         public void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode)
         {
             var height = sourceRange.Bottom - sourceRange.Top + 1;
             var width = sourceRange.Right - sourceRange.Left + 1;
-            var sheet = Sheet;
 
-            // Take the source first, as the shift may move it.
+            // Take the source first, as the copy may overlap it.
             var source = new CellCopy[height, width];
             for (var r = 0; r < height; r++)
                 for (var c = 0; c < width; c++)
                 {
-                    var cell = sheet.GetRow(sourceRange.Top - 1 + r)?.GetCell(sourceRange.Left - 1 + c);
+                    var cell = Sheet.GetRow(sourceRange.Top - 1 + r)?.GetCell(sourceRange.Left - 1 + c);
                     source[r, c] = cell == null ? null : new CellCopy(cell);
-                }
-
-            for (var r = sheet.LastRowNum; r >= destRow - 1; r--)
-                for (var c = destCol - 1; c < destCol - 1 + width * count; c++)
-                {
-                    var cell = sheet.GetRow(r)?.GetCell(c);
-                    if (cell == null)
-                        continue;
-                    var moved = new CellCopy(cell);
-                    cell.Row.RemoveCell(cell);
-                    moved.Put(GetOrCreateCell(r + 1 + height, c + 1), moved.Style);
                 }
 
             for (var n = 0; n < count; n++)

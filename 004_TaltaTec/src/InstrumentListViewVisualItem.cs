@@ -20,21 +20,29 @@ namespace TaltaTec
     {
         #region Public Properties
         /// <summary>
-        /// Resolved lazily from Data and then cached, so a row reassigned to different data keeps
-        /// the first item. Throws rather than returning null.
+        /// Resolved from Data and cached; re-resolved when the row is reassigned to a different
+        /// item. Throws rather than returning null.
         /// </summary>
         public InstrumentUiDataItem GetInstrumentUiDataItem
         {
             get
             {
+                var currentDataItem = Data as InstrumentUiDataItem;
+                if (currentDataItem != null && !ReferenceEquals(currentDataItem, instrumentUiDataItem))
+                {
+                    if (instrumentUiDataItem != null && notificationsEnabled)
+                    {
+                        instrumentUiDataItem.PropertyChanged -= InUsePropertyChanged;
+                        notificationsEnabled = false;
+                    }
+
+                    // Get
+                    instrumentUiDataItem = currentDataItem;
+                }
+
                 if (instrumentUiDataItem == null)
                 {
-                    // Get
-                    instrumentUiDataItem = Data as InstrumentUiDataItem;
-                    if (instrumentUiDataItem == null)
-                    {
-                        throw new TaltaTecUnexpectedNullValueException("instrumentUiDataItem");
-                    }
+                    throw new TaltaTecUnexpectedNullValueException("instrumentUiDataItem");
                 }
 
                 return instrumentUiDataItem;

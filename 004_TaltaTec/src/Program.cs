@@ -382,9 +382,16 @@ namespace TaltaTec
                 {
                     using(var mem = new MemoryStream(Convert.FromBase64String(base64Config)))
                     {
-                        var formatter = new BinaryFormatter();
-                        var radioConfiguration =
-                            formatter.Deserialize(mem) as RecorderInstrument.RecorderConfiguration;
+                        var formatter = new BinaryFormatter { Binder = new RadioInstrument.ConfigurationBinder() };
+                        RecorderInstrument.RecorderConfiguration radioConfiguration = null;
+                        try
+                        {
+                            radioConfiguration =
+                                formatter.Deserialize(mem) as RecorderInstrument.RecorderConfiguration;
+                        }
+                        catch(SerializationException)
+                        {
+                        }
                         if(!string.IsNullOrEmpty(radioConfiguration?.InstrumentName))
                         {
                             name = radioConfiguration.InstrumentName;

@@ -4,6 +4,8 @@ namespace TaltaTec
     using System.Collections.Specialized;
     using System.Drawing;
     using System.IO;
+    using System.Reflection;
+    using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
 
     using JetBrains.Annotations;
@@ -138,7 +140,7 @@ namespace TaltaTec
             {
                 using (var stream = new MemoryStream(Convert.FromBase64String(stored)))
                 {
-                    var configuration = new BinaryFormatter().Deserialize(stream) as RecorderInstrument.RecorderConfiguration;
+                    var configuration = new BinaryFormatter { Binder = new ConfigurationBinder() }.Deserialize(stream) as RecorderInstrument.RecorderConfiguration;
                     return FromConfiguration(transport, configuration);
                 }
             }
@@ -147,6 +149,22 @@ namespace TaltaTec
                 // A configuration that no longer reads is asked for again.
                 TaltaTecTrace.LogException(ex, TaltaTecTrace.TraceMessageLevel.DBG, false);
                 return null;
+            }
+        }
+
+        /// <summary>Lets a stored configuration bring only the types of the configurations and of the protocol values they hold.</summary>
+        internal sealed class ConfigurationBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Assembly configAssembly = Array.Find(new[] { typeof(RecorderInstrument.RecorderConfiguration).Assembly, typeof(Protocol.SLAP.InstrumentType).Assembly },
+                                                     assembly => assembly.GetName().Name == new AssemblyName(assemblyName).Name);
+                Type type = configAssembly?.GetType(typeName);
+                if (type == null)
+                {
+                    throw new SerializationException($"Unexpected type in radio configuration: {typeName}");
+                }
+                return type;
             }
         }
     }

@@ -141,6 +141,12 @@ namespace TaltaTec
             // The first connection attempt is deferred by the timer's 5000 ms interval rather than
             // made during Load.
             openConnectionTimer.Start();
+            this.FormClosing += (s, args) =>
+                                {
+                                    openConnectionTimer.Stop();
+                                    this.radioOhmStik.PropertyChanged -= this.radioOhmStik_PropertyChanged;
+                                    GpsDevice = null;
+                                };
         }
 
         /// <summary>
@@ -289,7 +295,7 @@ namespace TaltaTec
             {
                 try
                 {
-                    gpsPositionString = string.Format("{0},{1},{2},{3},{4},{5},{6}",
+                    gpsPositionString = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6}",
                                                       this.GpsDevice.UtcOfPosition,
                                                       this.GpsDevice.LatitudeFormattedString,
                                                       this.GpsDevice.LongitudeFormattedString,
@@ -392,8 +398,8 @@ namespace TaltaTec
                 string measurementIDString = measurementID.ToString(CultureInfo.InvariantCulture);
                 // "0.#####" keeps up to five decimals with no trailing zeros, e.g. 0.123456 ->
                 // "0.12346" and 2.5 -> "2.5". The grid column shows four.
-                string measurementAmpsString = measurement.AmpsMeasurement.ToString("0.#####");
-                string measurementUOhmsString = measurement.UOhmsMeasurement.ToString("0.#####");
+                string measurementAmpsString = measurement.AmpsMeasurement.ToString("0.#####", CultureInfo.InvariantCulture);
+                string measurementUOhmsString = measurement.UOhmsMeasurement.ToString("0.#####", CultureInfo.InvariantCulture);
                 string measurementDateString = measurement.Timestamp.ToShortDateString();
                 string measurementTimeString = measurement.Timestamp.ToLongTimeString();
                 // Trim runs before the replacements, so only outer whitespace is dropped. CR and

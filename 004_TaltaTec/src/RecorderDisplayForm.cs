@@ -1026,20 +1026,21 @@ namespace TaltaTec
 
         private void RecorderDisplayForm_Load(object sender, EventArgs e)
         {
-            // An empty Data is expected only from the download constructor (InstrumentUiInfo set)
-            // and from the debug menu's simulated download, which replays test readings.
+            // A worker fills an empty Data only for the download constructor (InstrumentUiInfo set)
+            // and for the debug menu's simulated download, which replays test readings; an opened
+            // file with no readings gets none.
             if (InstrumentUiInfo != null)
             {
                 workerThread = new System.Threading.Thread(DownloadReadings);
             }
-            else
+            else if (simulatedInstrumentType != InstrumentType.None)
             {
                 workerThread = new System.Threading.Thread(AddSimulatedRealTimeReadings);
             }
 
             SetTitle();
 
-            if (InstrumentReadings.Data.Count == 0)
+            if (InstrumentReadings.Data.Count == 0 && workerThread != null)
             {
                 // Spins until the worker is alive so that InUse, which checks IsAlive, reports the
                 // form busy as soon as Load returns.

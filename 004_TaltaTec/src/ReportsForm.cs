@@ -1265,7 +1265,7 @@ namespace TaltaTec
             }
 
             // Some series are not present in file types.
-            if (session.Series.ContainsKey(seriesName) && !instance.MainChartView.Series.Remove(session.Series[seriesName]))
+            if (session.Series.ContainsKey(seriesName) && instance.MainChartView.Series.Contains(session.Series[seriesName]) && !instance.MainChartView.Series.Remove(session.Series[seriesName]))
             {
                 throw new TaltaTecException($"Series remove failed for {seriesName}");
             }

@@ -150,9 +150,9 @@ namespace TaltaTec
 
             try
             {
-                // A zero timeout never blocks, so a stop that overlaps a start on another thread
-                // is dropped and the window stays open.
-                Monitor.TryEnter(LockThis, 0, ref haveLock);
+                // Wait for the lock, so a stop that overlaps a start on another thread closes
+                // the window once the start has shown it.
+                Monitor.Enter(LockThis, ref haveLock);
 
                 if (haveLock && (instance != null))
                 {

@@ -163,6 +163,7 @@ namespace TaltaTec
             TaltaTecTrace.TraceDebug("Open Session");
             if (!DnpMasterSession.OpenSession())
             {
+                DnpMasterChannel.CloseChannel();
                 throw new TaltaTecException("OpenSession failed");
             }
 

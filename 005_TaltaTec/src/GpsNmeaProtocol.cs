@@ -1,6 +1,7 @@
 namespace TaltaTec {
     using JetBrains.Annotations;
     using System;
+    using System.Globalization;
     using System.Text.RegularExpressions;
 
     internal static class GpsNmeaProtocol {
@@ -54,7 +55,7 @@ namespace TaltaTec {
 
                         // ddmm.mmmm becomes decimal degrees: "4807.038" is 48 + 7.038/60 =
                         // 48.1173.
-                        gpggaData.Latitude = Convert.ToDouble(latitude.Substring(0, 2)) + (Convert.ToDouble(latitude.Substring(2)) / 60);
+                        gpggaData.Latitude = Convert.ToDouble(latitude.Substring(0, 2), CultureInfo.InvariantCulture) + (Convert.ToDouble(latitude.Substring(2), CultureInfo.InvariantCulture) / 60);
 
                         // Any indicator other than exactly "S" is taken as north.
                         if (String.CompareOrdinal(northSouthIndicator, "S") == 0) {
@@ -65,7 +66,7 @@ namespace TaltaTec {
                         }
 
                         // Longitude has three degree digits: "01131.000" is 11 + 31/60 = 11.5167.
-                        gpggaData.Longitude = Convert.ToDouble(longitude.Substring(0, 3)) + (Convert.ToDouble(longitude.Substring(3)) / 60);
+                        gpggaData.Longitude = Convert.ToDouble(longitude.Substring(0, 3), CultureInfo.InvariantCulture) + (Convert.ToDouble(longitude.Substring(3), CultureInfo.InvariantCulture) / 60);
 
                         // Any indicator other than exactly "E" is taken as west and made negative.
                         if (String.CompareOrdinal(eastWestIndicator, "E") == 0) {
@@ -86,11 +87,11 @@ namespace TaltaTec {
                         }
 
                         if (!string.IsNullOrEmpty(hdop)) {
-                            gpggaData.Hdop = Convert.ToDouble(hdop);
+                            gpggaData.Hdop = Convert.ToDouble(hdop, CultureInfo.InvariantCulture);
                         }
 
                         if (!string.IsNullOrEmpty(altitude)) {
-                            gpggaData.Altitude = Convert.ToDouble(altitude);
+                            gpggaData.Altitude = Convert.ToDouble(altitude, CultureInfo.InvariantCulture);
                         }
 
                         gpggaData.AltitudeUnits = altitudeUnits;

@@ -74,7 +74,13 @@ namespace TaltaTec {
 
                         // Each device type needs a constructor taking the port name; it probes the
                         // port there.
-                        var newTransport = Activator.CreateInstance(deviceType, portName) as SerialPortDevice;
+                        SerialPortDevice newTransport;
+                        try {
+                            newTransport = Activator.CreateInstance(deviceType, portName) as SerialPortDevice;
+                        } catch (Exception ex) {
+                            TaltaTecTrace.LogException(ex);
+                            continue;
+                        }
 
                         if (newTransport == null) {
                             continue;

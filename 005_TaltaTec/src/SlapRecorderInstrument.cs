@@ -271,13 +271,14 @@ namespace TaltaTec
                 // If the Main lock is not obtained, nothing is attempted and Status remains Error.
                 if (Main.AcquireLock())
                 {
+                    Main slap = null;
                     try
                     {
                         // The cancel flag is cleared here so that a cancel left over from an
                         // earlier operation does not abort this one.
                         Transport.CancelOperation = false;
 
-                        var slap = new Main();
+                        slap = new Main();
 
                         TaltaTecTrace.TraceInformation("slap.initializeDocumentRequest");
                         slap.initializeDocumentRequest();
@@ -420,6 +421,14 @@ namespace TaltaTec
                     {
                         TaltaTecTrace.LogException(ex);
                         recorderReadings.Status = RecorderStatusCode.RecorderStatusError;
+                        try
+                        {
+                            slap?.closeSerial();
+                        }
+                        catch (Exception closeEx)
+                        {
+                            TaltaTecTrace.LogException(closeEx);
+                        }
                     }
                     finally
                     {

@@ -139,20 +139,25 @@ namespace TaltaTec
 
             var context = new TmsConfigurationContext(serialPortDevice);
             context.Open();
-            context.DownloadConfiguration();
-
-            // The wait ends on completion or on a cancel from another thread. No timeout is
-            // applied here.
-            while (!serialPortDevice.CancelOperation && !context.DnpDataFile.Done)
+            try
             {
-                Thread.Sleep(5);
-            }
+                context.DownloadConfiguration();
 
-            // A null return means the wait ended by cancel. When Done is true the configuration
-            // can still be null if either file failed to download.
-            var tmsConfiguration = context.DnpDataFile.Done ? context.Configuration : null;
-            context.Close();
-            return tmsConfiguration;
+                // The wait ends on completion or on a cancel from another thread. No timeout is
+                // applied here.
+                while (!serialPortDevice.CancelOperation && !context.DnpDataFile.Done)
+                {
+                    Thread.Sleep(5);
+                }
+
+                // A null return means the wait ended by cancel. When Done is true the configuration
+                // can still be null if either file failed to download.
+                return context.DnpDataFile.Done ? context.Configuration : null;
+            }
+            finally
+            {
+                context.Close();
+            }
         }
 
         /// <summary>
@@ -207,12 +212,12 @@ namespace TaltaTec
             {
                 Transport.CancelOperation = false;
 
-                // Wake-up call to get configuration from the TMS, even if we don't need it
-                var registeredConfig = DownloadConfiguration(Transport);
-                TaltaTecTrace.TraceWarning("DownloadReadings: Wake-up call to download configuration {0}", registeredConfig == null ? "failed" : "succeeded");
-
                 try
                 {
+                    // Wake-up call to get configuration from the TMS, even if we don't need it
+                    var registeredConfig = DownloadConfiguration(Transport);
+                    TaltaTecTrace.TraceWarning("DownloadReadings: Wake-up call to download configuration {0}", registeredConfig == null ? "failed" : "succeeded");
+
                     CallStatusChanged(this, new ReadingEventArgs(this, RecorderStatusCode.Idle, readings, 0, 0));
 
                     // The data context is given this instrument's configuration, so its
@@ -1082,10 +1087,12 @@ namespace TaltaTec
                 // Upload layout: the length byte itself, a date length byte + 7 date bytes, a name
                 // length byte + name, a location length byte + location, and one closing byte. For
                 // example, with name "A1" and location "Pole": 1 + 8 + 3 + 5 + 1 = 18.
+                var nameBytes = System.Text.Encoding.UTF8.GetBytes(InstrumentName);
+                var locationBytes = System.Text.Encoding.UTF8.GetBytes(InstrumentDescription);
                 var lengthOfByteArray = 1;
                 lengthOfByteArray += 1 + dateBytes.Length; // 1 + 7 = 8
-                lengthOfByteArray += 1 + InstrumentName.Length;
-                lengthOfByteArray += 1 + InstrumentDescription.Length;
+                lengthOfByteArray += 1 + nameBytes.Length;
+                lengthOfByteArray += 1 + locationBytes.Length;
                 lengthOfByteArray += 1; // Total Kwh
 
                 byte[] bytes;
@@ -1093,18 +1100,17 @@ namespace TaltaTec
                 using (var stream = new System.IO.MemoryStream())
                 {
                     // Unlike the downloaded file, the uploaded length byte counts itself, and it
-                    // is written as a single byte. With the 32 and 64 character limits the largest
+                    // is written as a single byte. With ASCII names at the 32 and 64 character limits the largest
                     // value is 1 + 8 + 33 + 65 + 1 = 108.
                     stream.WriteByte((byte)lengthOfByteArray);
                     stream.WriteByte((byte)dateBytes.Length);
                     stream.Write(dateBytes, 0, dateBytes.Length);
-                    stream.WriteByte((byte)InstrumentName.Length);
-                    // Name and location lengths are taken from the character count. The self-check
-                    // below therefore holds only while each character encodes to a single UTF-8
-                    // byte.
-                    stream.Write(System.Text.Encoding.UTF8.GetBytes(InstrumentName), 0, InstrumentName.Length);
-                    stream.WriteByte((byte)InstrumentDescription.Length);
-                    stream.Write(System.Text.Encoding.UTF8.GetBytes(InstrumentDescription), 0, InstrumentDescription.Length);
+                    stream.WriteByte((byte)nameBytes.Length);
+                    // Name and location lengths are the UTF-8 byte counts, matching the length
+                    // used by the self-check below.
+                    stream.Write(nameBytes, 0, nameBytes.Length);
+                    stream.WriteByte((byte)locationBytes.Length);
+                    stream.Write(locationBytes, 0, locationBytes.Length);
                     stream.WriteByte(0x05); // TotalKwh not configurable...
                     bytes = stream.ToArray();
                 }
@@ -1312,13 +1318,20 @@ namespace TaltaTec
                     }
                     else
                     {
-                        using (var fileStream = new System.IO.FileStream(localFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                        try
                         {
-                            var bytes = new byte[fileStream.Length];
-                            // A single Read call is used to fill the whole array with the file
-                            // contents.
-                            fileStream.Read(bytes, 0, (int)fileStream.Length);
-                            Configuration = new TmsConfiguration(CalibrationInformation, bytes);
+                            using (var fileStream = new System.IO.FileStream(localFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                            {
+                                var bytes = new byte[fileStream.Length];
+                                // A single Read call is used to fill the whole array with the file
+                                // contents.
+                                fileStream.Read(bytes, 0, (int)fileStream.Length);
+                                Configuration = new TmsConfiguration(CalibrationInformation, bytes);
+                            }
+                        }
+                        catch (Exception e)
+                        {
+                            TaltaTecTrace.LogException(e, TaltaTecTrace.TraceMessageLevel.ERR, true);
                         }
                     }
 
@@ -1359,17 +1372,25 @@ namespace TaltaTec
                         return;
                     }
 
-                    using (var fileStream = new System.IO.FileStream(localFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                    try
                     {
-                        var bytes = new byte[fileStream.Length];
-                        fileStream.Read(bytes, 0, (int)fileStream.Length);
-                        CalibrationInformation = new TmsCalibrationInformation(bytes);
-                    }
+                        using (var fileStream = new System.IO.FileStream(localFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+                        {
+                            var bytes = new byte[fileStream.Length];
+                            fileStream.Read(bytes, 0, (int)fileStream.Length);
+                            CalibrationInformation = new TmsCalibrationInformation(bytes);
+                        }
 
-                    // The finished request is released before DownloadDnpFile replaces it with the
-                    // configuration request.
-                    MDnpRequest = null;
-                    DownloadDnpFile(RemoteConfFileName, HandleDownloadConfigFileEvent);
+                        // The finished request is released before DownloadDnpFile replaces it with the
+                        // configuration request.
+                        MDnpRequest = null;
+                        DownloadDnpFile(RemoteConfFileName, HandleDownloadConfigFileEvent);
+                    }
+                    catch (Exception e)
+                    {
+                        TaltaTecTrace.LogException(e, TaltaTecTrace.TraceMessageLevel.ERR, true);
+                        DnpDataFile.TransferComplete(response.Status);
+                    }
                 }
             }
         }
@@ -2162,7 +2183,7 @@ namespace TaltaTec
                     // stored, and a change is raised, only when it differs from the current value.
                     PowerRestored = value.HasFlag(SystemInformationFlags.PowerRestore);
 
-                    var batteryGood = value.HasFlag(SystemInformationFlags.BatteryGood);
+                    var batteryGood = (value & SystemInformationFlags.BatteryLow) == SystemInformationFlags.BatteryGood;
                     var batteryLow = value.HasFlag(SystemInformationFlags.BatteryLow);
                     if (batteryGood && batteryLow)
                     {
@@ -2184,10 +2205,10 @@ namespace TaltaTec
                         throw new TaltaTecException("Unknown battery condition");
                     }
 
-                    var neutralToLine = value.HasFlag(SystemInformationFlags.NeutralToLinePowerSystem);
+                    var neutralToLine = value.HasFlag(SystemInformationFlags.NeutralToLinePowerSystem) && !value.HasFlag(SystemInformationFlags.LineToLinePowerSystem);
                     var lineToLine = value.HasFlag(SystemInformationFlags.LineToLinePowerSystem);
-                    // Both line bits together are rejected, and LineCondition is left at
-                    // Undefined.
+                    // A value matching both line conditions is rejected, and LineCondition is left
+                    // at Undefined.
                     if (neutralToLine && lineToLine)
                     {
                         LineCondition = LineConditionCode.Undefined;

@@ -96,11 +96,13 @@ namespace TaltaTec {
             TaltaTecTrace.TraceInformation("TransportManager:Discover");
 
             // Reset NewSinceLastScan
-            foreach (var transport in this.transports) {
-                // The list is walked without the lock; the check lets a cancel stop flag clearing
-                // early.
-                if (!this.cancelOperation) {
-                    transport.NewSinceLastScan = false;
+            lock (this.transports) {
+                foreach (var transport in this.transports) {
+                    // The list is walked under the lock; the check lets a cancel stop flag clearing
+                    // early.
+                    if (!this.cancelOperation) {
+                        transport.NewSinceLastScan = false;
+                    }
                 }
             }
 

@@ -15,7 +15,7 @@ namespace DALLEVIK.SCL
         /// <summary>
         /// The next available session id
         /// </summary>
-        private static uint nextId = 0;
+        private static uint nextId = 1;
 
         public delegate void SessionStatisticsEventDelegate(DALLEVIKSession session, DALLEVIKSessionStatData statData);
 
@@ -182,7 +182,10 @@ namespace DALLEVIK.SCL
         {
             // Free the session name
             if (pName != null)
+            {
                 Marshal.FreeHGlobal((IntPtr)pName);
+                pName = null;
+            }
         }
         /// <summary>
         /// Set the session name
@@ -239,9 +242,10 @@ namespace DALLEVIK.SCL
             try
             {
                 // A non-numeric string makes ToUInt32 throw, which is swallowed so the name lookup
-                // runs instead. A numeric string that matches no id returns null here and is never
-                // tried as a name, so a session named "12" cannot be found by name.
-                return DALLEVIKSession.LookupSession(System.Convert.ToUInt32(str));
+                // runs instead. A numeric string that matches no id is then tried as a name too.
+                DALLEVIKSession byId = DALLEVIKSession.LookupSession(System.Convert.ToUInt32(str));
+                if (byId != null)
+                    return byId;
             }
             catch (Exception)
             {
@@ -603,7 +607,7 @@ namespace DALLEVIK.SCL
 
         internal static void ResetNextID()
         {
-            nextId = 0;
+            nextId = 1;
         }
 
         /// <summary>

@@ -60,6 +60,27 @@ namespace TaltaTec.Tests
         }
 
         [Fact]
+        public void GgaParsesAlikeUnderACommaDecimalCulture()
+        {
+            var oldCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var data = GpsNmeaProtocol.ProcessGpgga("123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,");
+
+                Assert.NotNull(data);
+                Assert.Equal(48.1173, data.Value.Latitude, 4);
+                Assert.Equal(11.5167, data.Value.Longitude, 4);
+                Assert.Equal(0.9, data.Value.Hdop, 3);
+                Assert.Equal(545.4, data.Value.Altitude, 3);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = oldCulture;
+            }
+        }
+
+        [Fact]
         public void ProductNamesAndImagesComeFromTheResources()
         {
             Assert.Equal("Varcorder", TaltaTecInstrument.ProductNameFromProductType(TaltaTecInstrument.TaltaTecProductType.PowerLinkRecorder));

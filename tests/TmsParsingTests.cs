@@ -105,6 +105,32 @@ namespace TaltaTec.Tests
         }
 
         [Fact]
+        public void SystemInformationFlagsGiveBatteryAndLineCondition()
+        {
+            Assert.Equal(BatteryConditionCode.Good, new TmsSystemInformation(SystemInformationFlags.BatteryGood).BatteryCondition);
+            Assert.Equal(BatteryConditionCode.Low, new TmsSystemInformation(SystemInformationFlags.BatteryLow).BatteryCondition);
+            Assert.Equal(LineConditionCode.NeutralToLine, new TmsSystemInformation(SystemInformationFlags.NeutralToLinePowerSystem).LineCondition);
+            Assert.Equal(LineConditionCode.LineToLine, new TmsSystemInformation(SystemInformationFlags.LineToLinePowerSystem).LineCondition);
+        }
+
+        [Fact]
+        public void ANonAsciiNameAndLocationAreUploadedWhole()
+        {
+            var configuration = new TmsConfiguration(new TmsCalibrationInformation(Mcal()), Conf());
+            configuration.InstrumentName = "P\u00f4le 12";
+            configuration.InstrumentDescription = "Gr\u00fcne Str";
+
+            var bytes = configuration.ToBytes();
+
+            // Upload layout: length byte, 7 and the 7 date bytes, then name and location, each after its length byte.
+            Assert.Equal(bytes.Length, bytes[0]);
+            var at = 9;
+            Assert.Equal("P\u00f4le 12", Encoding.UTF8.GetString(bytes, at + 1, bytes[at]));
+            at += 1 + bytes[at];
+            Assert.Equal("Gr\u00fcne Str", Encoding.UTF8.GetString(bytes, at + 1, bytes[at]));
+        }
+
+        [Fact]
         public void AConfigurationWhoseLengthDoesNotMatchIsRejected()
         {
             var calibration = new TmsCalibrationInformation(Mcal());

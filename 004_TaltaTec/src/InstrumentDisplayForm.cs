@@ -1287,15 +1287,16 @@ namespace TaltaTec
                 int firstReadingRow = Array.FindIndex(dataRowsArray, row => row.Count > 1 && DateTime.TryParse(row[0].Value, out _));
                 if (firstReadingRow > 4)
                 {
-                    // Parsing uses the current culture, so dates and decimals must match the
+                    // The header's date and voltage are written in the invariant culture; the
+                    // readings come from the grid in the current culture, so they must match the
                     // user's regional settings.
-                    DateTime fileCreationDate = DateTime.Parse(dataRowsArray.ElementAt(0)[1].Value);
+                    DateTime fileCreationDate = DateTime.Parse(dataRowsArray.ElementAt(0)[1].Value, CultureInfo.InvariantCulture);
                     string instrumentType = dataRowsArray.ElementAt(1)[1].Value;
                     // Any type text without "Amcorder" is treated as Varcorder.
                     InstrumentType instrument = (instrumentType.Contains("Amcorder")) ? InstrumentType.Amcorder : InstrumentType.Varcorder;
                     string instrumentName = dataRowsArray.ElementAt(2)[1].Value;
                     string instrumentDescription = dataRowsArray.ElementAt(3)[1].Value;
-                    double? instrumentVoltage = instrument == InstrumentType.Varcorder ? double.Parse(dataRowsArray.ElementAt(4)[1].Value) : (double?)null;
+                    double? instrumentVoltage = instrument == InstrumentType.Varcorder ? double.Parse(dataRowsArray.ElementAt(4)[1].Value, CultureInfo.InvariantCulture) : (double?)null;
 
                     var readings = new RecorderInstrument.RecorderReadings();
 

@@ -2686,7 +2686,7 @@ namespace TaltaTec
                         AddCustomRow(exporter, csvTableElement, "TMS Connection Type:",
                             tmsInstrument.Configuration?.SystemInformation?.LineCondition.ToString());
                         AddCustomRow(exporter, csvTableElement, "Accumulated KWH:",
-                            tmsInstrument.Configuration?.TotalKwh.ToString("N1"));
+                            tmsInstrument.Configuration?.TotalKwh.ToString("N1", CultureInfo.InvariantCulture));
                     }
                 }
                 else if (InstrumentReadings?.ReadingsInstrumentType == InstrumentType.Varcorder9100)
@@ -2694,7 +2694,7 @@ namespace TaltaTec
                     // This voltage comes from the current configuration, not from the value stored
                     // with the readings.
                     AddCustomRow(exporter, csvTableElement, TaltaTec.Properties.Resources.RecorderDisplayForm_Csv_FileHeader_Voltage,
-                        TaltaTecConfiguration.NominalPhaseToGroundVoltage.ToString("N1"));
+                        TaltaTecConfiguration.NominalPhaseToGroundVoltage.ToString("N1", CultureInfo.InvariantCulture));
                 }
             }
             catch (Exception ex)

@@ -217,7 +217,10 @@ namespace TaltaTec.Tests
                 Assert.Contains(lines, line => line.Contains("VC reports") && line.EndsWith($": {0.8:N1}"));
                 Assert.True(ChartUi.ColouredPixels(ChartUi.Snapshot(chart)) > 100);
 
+                // Closing the recorder with a series hidden takes its session off Reports.
+                kwh.Checked = false;
                 recorder.Close();
+                Assert.DoesNotContain(tree.Nodes, n => n.Text == "VC reports");
             });
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -56,46 +57,58 @@ namespace TaltaTec.Tests
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void CsvExportOpensAgain(bool varcorder)
+        [InlineData(false, "en-US")]
+        [InlineData(true, "en-US")]
+        [InlineData(true, "de-DE")]
+        public void CsvExportOpensAgain(bool varcorder, string culture)
         {
             // Written by the recorder window's CSV export, opened as the main window's Open opens a .csv.
             var readings = varcorder ? TestData.VarcorderTestReadings : TestData.AmcorderTestReadings;
             var csv = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
             ChartUi.RunWithoutPorts(() =>
             {
-                using (var recorder = new RecorderDisplayForm(readings, (Header)null))
+                // Under a culture whose decimal separator is a comma the header keeps its voltage and date.
+                CultureInfo userCulture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo(culture);
+                try
                 {
-                    recorder.Show();
-                    Application.DoEvents();
-                    Call(recorder, "SaveDataToCsv", csv);
-                    recorder.Close();
-                }
-
-                using (var main = new InstrumentDisplayForm())
-                using (var closeMessages = new Timer { Interval = 200, Enabled = true })
-                {
-                    string message = null;
-                    closeMessages.Tick += (s, e) =>
+                    using (var recorder = new RecorderDisplayForm(readings, (Header)null))
                     {
-                        if (RadMessageBox.Instance.Visible)
-                        {
-                            message = RadMessageBox.Instance.Controls[0].Controls[0].Controls.OfType<Label>().Single().Text;
-                            RadMessageBox.Instance.Close();
-                        }
-                    };
-                    main.Show();
-                    WaitForm.StopWaiting();
-                    Call(main, "LoadCsvFile", csv);
-                    File.Delete(csv);
+                        recorder.Show();
+                        Application.DoEvents();
+                        Call(recorder, "SaveDataToCsv", csv);
+                        recorder.Close();
+                    }
 
-                    Assert.Null(message);
-                    var opened = main.MdiChildren.OfType<RecorderDisplayForm>().Single().InstrumentReadings;
-                    Assert.Equal(readings.ReadingsInstrumentType, opened.ReadingsInstrumentType);
-                    Assert.Equal(readings.ReadingsInstrumentName, opened.ReadingsInstrumentName);
-                    Assert.Equal(readings.Data.Select(CsvText), opened.Data.Select(CsvText));
-                    main.Close();
+                    using (var main = new InstrumentDisplayForm())
+                    using (var closeMessages = new Timer { Interval = 200, Enabled = true })
+                    {
+                        string message = null;
+                        closeMessages.Tick += (s, e) =>
+                        {
+                            if (RadMessageBox.Instance.Visible)
+                            {
+                                message = RadMessageBox.Instance.Controls[0].Controls[0].Controls.OfType<Label>().Single().Text;
+                                RadMessageBox.Instance.Close();
+                            }
+                        };
+                        main.Show();
+                        WaitForm.StopWaiting();
+                        Call(main, "LoadCsvFile", csv);
+                        File.Delete(csv);
+
+                        Assert.Null(message);
+                        var opened = main.MdiChildren.OfType<RecorderDisplayForm>().Single().InstrumentReadings;
+                        Assert.Equal(readings.ReadingsInstrumentType, opened.ReadingsInstrumentType);
+                        Assert.Equal(readings.ReadingsInstrumentName, opened.ReadingsInstrumentName);
+                        Assert.Equal(varcorder ? TaltaTecConfiguration.NominalPhaseToGroundVoltage : (double?)null, opened.ReadingsNominalPhaseToGroundVoltage);
+                        Assert.Equal(readings.Data.Select(CsvText), opened.Data.Select(CsvText));
+                        main.Close();
+                    }
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = userCulture;
                 }
             });
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -8,8 +9,10 @@ namespace TaltaTec.Tests
 {
     public class OhmstikTests
     {
-        [Fact]
-        public void FinalMeasurementsFromTheRadioBecomeCsvLines()
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("de-DE")]
+        public void FinalMeasurementsFromTheRadioBecomeCsvLines(string culture)
         {
             // On the tests' one UI thread: under Mono the first thread that makes a control receives every form's
             // posted calls (a BackgroundWorker's completion among them).
@@ -20,6 +23,9 @@ namespace TaltaTec.Tests
                 string path = Path.GetTempFileName();
                 var form = (RadioOhmstikForm)Activator.CreateInstance(
                     typeof(RadioOhmstikForm), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { ohmstik, path }, null);
+                // Under a culture whose decimal separator is a comma the numbers keep their points.
+                CultureInfo userCulture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo(culture);
                 try
                 {
                     // As the form subscribes once the connection is open.
@@ -37,6 +43,7 @@ namespace TaltaTec.Tests
                 }
                 finally
                 {
+                    CultureInfo.CurrentCulture = userCulture;
                     form.Dispose();
                     File.Delete(path);
                 }

@@ -153,8 +153,8 @@ namespace TaltaTec.Tests
                             WaitForm.StopWaiting();
                             ChartUi.Field<InstrumentManager>(main, "instrumentManager").TransportManager.AddTransport(stick);
                             main.InvokeUpdateInstrumentList();
-                            TelerikJobsTests.Pump();
-                            TelerikJobsTests.All(main.InstrumentListView).OfType<Button>().ToArray()[1].PerformClick();
+                            TelerikControlsTests.Pump();
+                            TelerikControlsTests.All(main.InstrumentListView).OfType<Button>().ToArray()[1].PerformClick();
                             var downloaded = main.MdiChildren.OfType<RecorderDisplayForm>().Single();
                             var worker = ChartUi.Field<System.Threading.Thread>(downloaded, "workerThread");
                             var watch = System.Diagnostics.Stopwatch.StartNew();

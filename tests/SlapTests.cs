@@ -172,7 +172,7 @@ namespace TaltaTec.Tests
                             }
                         };
                         user.Start();
-                        TelerikJobsTests.All(main.InstrumentListView).OfType<Button>().ToArray()[2].PerformClick();
+                        TelerikControlsTests.All(main.InstrumentListView).OfType<Button>().ToArray()[2].PerformClick();
                         user.Stop();
 
                         Assert.False(stuck, "the configuration form stayed open");

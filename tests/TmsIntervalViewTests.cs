@@ -71,7 +71,7 @@ namespace TaltaTec.Tests
                             Application.DoEvents();
 
                             // The row's Download button: refresh, download, configure.
-                            var download = NewWindow(main, TelerikJobsTests.All(main.InstrumentListView.Controls.Cast<Control>().Single()).OfType<Button>().ElementAt(1).PerformClick);
+                            var download = NewWindow(main, TelerikControlsTests.All(main.InstrumentListView.Controls.Cast<Control>().Single()).OfType<Button>().ElementAt(1).PerformClick);
                             var worker = ChartUi.Field<Thread>(download, "workerThread");
                             for (var watch = Stopwatch.StartNew(); worker.IsAlive && watch.Elapsed.TotalSeconds < 60; Thread.Sleep(10))
                             {

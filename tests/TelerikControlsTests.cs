@@ -10,8 +10,8 @@ using Xunit;
 
 namespace TaltaTec.Tests
 {
-    /// <summary>Jobs that the control-library stand-in carries, through the program's own forms and code.</summary>
-    public class TelerikJobsTests
+    /// <summary>What the control-library stand-in carries, through the program's own forms and code.</summary>
+    public class TelerikControlsTests
     {
         internal static void Pump()
         {
@@ -97,7 +97,7 @@ namespace TaltaTec.Tests
         [Fact]
         public void MainWindowRowShowsTheInstrumentAndItsDownloadButtonReachesTheDownloadAction()
         {
-            var gps = new GpsInstrument(new GpsSerialPortDevice("ttyTelerikJobsTest"));
+            var gps = new GpsInstrument(new GpsSerialPortDevice("ttyTelerikControlsTest"));
             var item = new InstrumentUiDataItem(gps) { Tag = gps };
             ChartUi.RunWithoutPorts(() =>
             {

@@ -1,4 +1,4 @@
-// Chart jobs through 004's forms: the recorder window's live chart, Reports (sessions, series on and off,
+// Charts through 004's forms: the recorder window's live chart, Reports (sessions, series on and off,
 // trackball, range, print preview), the Options example chart, and the log folder named with the version.
 using System;
 using System.Diagnostics;
@@ -146,7 +146,7 @@ namespace TaltaTec.Tests
         }
     }
 
-    public class ChartJobsTests
+    public class ChartTests
     {
         [Fact]
         public void RecorderWindowChartsTheReadingsItIsGiven()

@@ -1034,8 +1034,7 @@ namespace TaltaTec
                 // This is true when the interval is an exact multiple of 60. For example, 120
                 // gives true and 130 gives false.
                 var minutes = interval / 60;
-                var isMinutes = interval == (minutes * 60);
-                return isMinutes;
+                return interval == (minutes * 60);
             }
             //**********************************************************************
             #endregion

@@ -78,8 +78,7 @@ namespace TaltaTec {
                     var pfLag = this.PowerFactorLag ?? 0;
 
                     // pf is negative if measured amps are lagging. Otherwise, it's leading.
-                    var kvars = ((((((reading * voltage) / 1000) * Math.Sqrt(1 - Math.Pow(Math.Max(pfLead, pfLag), 2))) * (pfLead > 0 ? -1 : 1))));
-                    return kvars;
+                    return ((((((reading * voltage) / 1000) * Math.Sqrt(1 - Math.Pow(Math.Max(pfLead, pfLag), 2))) * (pfLead > 0 ? -1 : 1))));
                 }
             }
 

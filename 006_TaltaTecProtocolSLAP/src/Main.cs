@@ -696,8 +696,7 @@ namespace TaltaTec.Protocol.SLAP
         /// </summary>
         virtual public unsafe IntPtr getSegmentString(ushort index)
         {
-            IntPtr result = new IntPtr(Imp.Main.getSegmentString(index));
-            return result;
+            return new IntPtr(Imp.Main.getSegmentString(index));
         }
 
         virtual public void uploadConfigRequest(String name, String description, ushort log_interval, ushort sample_interval)

@@ -49,8 +49,7 @@ namespace TaltaTec.Common
         /// </summary>
         public static float ScaleReading(float rawReading, float slope, float intercept)
         {
-            float reading = rawReading * slope + intercept;
-            return reading;
+            return rawReading * slope + intercept;
         }
 
         /// <summary>

@@ -596,9 +596,9 @@ namespace TaltaTec.Protocol.SLAP
             return Imp.Main.timedOut(u_start, u_period);
         }
 
-        virtual public uint transpondPacket(byte __unnamed000, ushort manditoryHandle, ushort intertransmissionTimeout)
+        virtual public uint transpondPacket(byte command, ushort manditoryHandle, ushort intertransmissionTimeout)
         {
-            return Imp.Main.transpondPacket(__unnamed000, manditoryHandle, intertransmissionTimeout);
+            return Imp.Main.transpondPacket(command, manditoryHandle, intertransmissionTimeout);
         }
 
         /// <summary>

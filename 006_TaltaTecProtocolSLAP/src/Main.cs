@@ -682,9 +682,9 @@ namespace TaltaTec.Protocol.SLAP
             Imp.Main.waitTime(u_period);
         }
         
-        virtual public unsafe String getDescriptionRequest() { return Module1.fh(Imp.Main.getDescriptionRequest()); }
-        virtual public unsafe String getHandleRequest() { return Module1.fh(Imp.Main.getHandleRequest()); }
-        virtual public unsafe String getNameRequest() { return Module1.fh(Imp.Main.getNameRequest()); }
+        virtual public unsafe String getDescriptionRequest() { return Module1.StringFromCString(Imp.Main.getDescriptionRequest()); }
+        virtual public unsafe String getHandleRequest() { return Module1.StringFromCString(Imp.Main.getHandleRequest()); }
+        virtual public unsafe String getNameRequest() { return Module1.StringFromCString(Imp.Main.getNameRequest()); }
         virtual public String GetDateStampRequest() { return Imp.Main.GetDateStampRequest(); }
         virtual public String getErrorMessage(short index, short shortParameter) { return Imp.Main.getErrorMessage(index, shortParameter); }
         virtual public String getErrorMessage(short index) { return Imp.Main.getErrorMessage(index); }
@@ -704,7 +704,7 @@ namespace TaltaTec.Protocol.SLAP
             Imp.Main.uploadConfigRequest(name, description, log_interval, sample_interval);
         }
 
-        virtual public unsafe String VER_getInstrumentDescriptionRequest() { return Module1.fh(Imp.Main.VER_getInstrumentDescriptionRequest()); }
+        virtual public unsafe String VER_getInstrumentDescriptionRequest() { return Module1.StringFromCString(Imp.Main.VER_getInstrumentDescriptionRequest()); }
 
         /// <summary>
         /// A single static lock object covers all instances, matching the shared static state in

@@ -11,7 +11,7 @@ namespace TaltaTec.Protocol.SLAP
         /// <summary>
         /// Copies a C string of the engine into a String; a null pointer gives null.
         /// </summary>
-        public static unsafe String fh(sbyte* text)
+        public static unsafe String StringFromCString(sbyte* text)
         {
             return text == null ? null : Marshal.PtrToStringAnsi((IntPtr)text);
         }

@@ -160,13 +160,13 @@ namespace TaltaTec
 
             // Time
             var time = slap.getTimeRequest(readingIndex + 1);
-            DateTime time2;
+            DateTime timestamp;
             // A negative or non-finite time is treated as fatal for the reading and throws, unlike
             // amps or power factor, which fall back to 0. The value is interpreted as an OLE
             // Automation date.
             if(Utilities.ValidDouble(time, 0, Double.PositiveInfinity))
             {
-                time2 = DateTime.FromOADate(time);
+                timestamp = DateTime.FromOADate(time);
             }
             else
             {
@@ -193,9 +193,9 @@ namespace TaltaTec
                         pf = null;
                     }
 
-                    return new VarcorderInstrument.VarcorderReading(time2, Utilities.DoubleOrDefault(amps, 0), Utilities.DoubleOrDefault(pf, 0), null);
+                    return new VarcorderInstrument.VarcorderReading(timestamp, Utilities.DoubleOrDefault(amps, 0), Utilities.DoubleOrDefault(pf, 0), null);
                 case InstrumentType.InstrumentType_Amcorder:
-                    return new AmcorderInstrument.AmcorderReading(time2, Utilities.DoubleOrDefault(amps, 0));
+                    return new AmcorderInstrument.AmcorderReading(timestamp, Utilities.DoubleOrDefault(amps, 0));
             }
 
             // Any instrument type other than Varcorder or Amcorder ends up here, so adding a new

@@ -254,16 +254,16 @@ namespace TaltaTec
                 // logged with its fusion log when it is a missing-file error, to show which
                 // dependency failed to bind.
                 StringBuilder errorInformation = new StringBuilder();
-                foreach (Exception exception1 in exception.LoaderExceptions)
+                foreach (Exception loaderException in exception.LoaderExceptions)
                 {
-                    errorInformation.AppendLine(exception1.Message);
-                    FileNotFoundException exception2 = exception1 as FileNotFoundException;
-                    if (exception2 != null)
+                    errorInformation.AppendLine(loaderException.Message);
+                    FileNotFoundException fileNotFoundException = loaderException as FileNotFoundException;
+                    if (fileNotFoundException != null)
                     {
-                        if (!string.IsNullOrEmpty(exception2.FusionLog))
+                        if (!string.IsNullOrEmpty(fileNotFoundException.FusionLog))
                         {
                             errorInformation.AppendLine("Fusion Log:");
-                            errorInformation.AppendLine(exception2.FusionLog);
+                            errorInformation.AppendLine(fileNotFoundException.FusionLog);
                         }
                     }
 

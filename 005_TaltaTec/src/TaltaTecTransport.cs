@@ -42,9 +42,9 @@ namespace TaltaTec
                 do
                 {
                     original = this.instrumentAdded;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(original, value);
+                    EventHandler updated = (EventHandler)Delegate.Combine(original, value);
                     comparand = original;
-                    original = System.Threading.Interlocked.CompareExchange(ref this.instrumentAdded, value2, comparand);
+                    original = System.Threading.Interlocked.CompareExchange(ref this.instrumentAdded, updated, comparand);
                 }
                 while (original != comparand);
             }
@@ -59,9 +59,9 @@ namespace TaltaTec
                 do
                 {
                     original = this.instrumentAdded;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(original, value);
+                    EventHandler updated = (EventHandler)Delegate.Remove(original, value);
                     comparand = original;
-                    original = System.Threading.Interlocked.CompareExchange(ref this.instrumentAdded, value2, comparand);
+                    original = System.Threading.Interlocked.CompareExchange(ref this.instrumentAdded, updated, comparand);
                 }
                 while (original != comparand);
             }
@@ -82,9 +82,9 @@ namespace TaltaTec
                 do
                 {
                     original = this.instrumentRemoved;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(original, value);
+                    EventHandler updated = (EventHandler)Delegate.Combine(original, value);
                     comparand = original;
-                    original = System.Threading.Interlocked.CompareExchange(ref this.instrumentRemoved, value2, comparand);
+                    original = System.Threading.Interlocked.CompareExchange(ref this.instrumentRemoved, updated, comparand);
                 }
                 while (original != comparand);
             }
@@ -99,9 +99,9 @@ namespace TaltaTec
                 do
                 {
                     original = this.instrumentRemoved;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(original, value);
+                    EventHandler updated = (EventHandler)Delegate.Remove(original, value);
                     comparand = original;
-                    original = System.Threading.Interlocked.CompareExchange(ref this.instrumentRemoved, value2, comparand);
+                    original = System.Threading.Interlocked.CompareExchange(ref this.instrumentRemoved, updated, comparand);
                 }
                 while (original != comparand);
             }

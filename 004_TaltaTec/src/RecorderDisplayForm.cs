@@ -420,9 +420,9 @@ namespace TaltaTec
                 this.AddNewLiveChartReading(this.InstrumentReadings, (uint) InstrumentReadings.Data.Count, (uint) t);
             }
 
-            ((RadLabel) this.infoPanelLabel6).Text = InstrumentReadings.Data.Count.ToString("#,##0");
-            ((RadLabel) this.infoPanelLabel1).Text = InstrumentReadings.ReadingsInstrumentName ?? string.Empty;
-            ((RadLabel) this.infoPanelLabel2).Text = InstrumentReadings.ReadingsInstrumentDescription ?? string.Empty;
+            this.infoPanelLabel6.Text = InstrumentReadings.Data.Count.ToString("#,##0");
+            this.infoPanelLabel1.Text = InstrumentReadings.ReadingsInstrumentName ?? string.Empty;
+            this.infoPanelLabel2.Text = InstrumentReadings.ReadingsInstrumentDescription ?? string.Empty;
 
             string name = InstrumentReadings.ReadingsInstrumentName ?? string.Empty;
             string interval = Utilities.CreateIntervalString((int)newTimeInterval.TotalSeconds);
@@ -432,14 +432,14 @@ namespace TaltaTec
             InstrumentReadings.ReadingsFileName = $"{name}: {interval}";
             this.instrumentReadings.ReadingsInstrumentName = InstrumentReadings.ReadingsFileName;
 
-            ((RadLabel)this.infoPanelLabel1).Text = InstrumentReadings.ReadingsFileName;
+            this.infoPanelLabel1.Text = InstrumentReadings.ReadingsFileName;
 
-            ((RadLabel) this.infoPanelLabel8).Visible = ( (RadLabel)this.infoPanelLabel8Title).Visible = false;
+            this.infoPanelLabel8.Visible = this.infoPanelLabel8Title.Visible = false;
 
-            ((RadLabel) this.infoPanelLabel3).Text = string.Empty;
+            this.infoPanelLabel3.Text = string.Empty;
             if (InstrumentReadings.ReadingsInstrumentSerial != null)
             {
-                ((RadLabel) this.infoPanelLabel3).Text = InstrumentReadings.ReadingsInstrumentSerial;
+                this.infoPanelLabel3.Text = InstrumentReadings.ReadingsInstrumentSerial;
             }
 
             this.InstrumentInfoTableLayoutPanel.Visible = false;
@@ -451,15 +451,15 @@ namespace TaltaTec
                 var overallAverage 
                     = this.InstrumentReadings.Data.Select(r => (r as AmpereRecorderReading)?.Reading ?? 0.0).Average();
 
-                ((RadLabel) this.infoPanelLabel7).Text = overallAverage.ToString("N1");
+                this.infoPanelLabel7.Text = overallAverage.ToString("N1");
 
                 if (newReadings.Instrument != null)
                 {
                     SlapRecorderConfiguration configuration = newReadings.Instrument.Configuration as SlapRecorderConfiguration;
                     if (configuration != null)
                     {
-                        ((RadLabel) this.infoPanelLabel4).Text = configuration.LogIntervalString;
-                        ((RadLabel) this.infoPanelLabel5).Text = configuration.SampleIntervalString;
+                        this.infoPanelLabel4.Text = configuration.LogIntervalString;
+                        this.infoPanelLabel5.Text = configuration.SampleIntervalString;
                     }
                 }
             }
@@ -471,7 +471,7 @@ namespace TaltaTec
                 RecorderReading firstReading = InstrumentReadings.Data[0] as RecorderReading;
                 if (firstReading != null)
                 {
-                    ((RadLabel) this.infoPanelLabel9).Text =
+                    this.infoPanelLabel9.Text =
                         firstReading.Timestamp.ToString(CultureInfo.InvariantCulture);
                 }
 
@@ -479,7 +479,7 @@ namespace TaltaTec
 
                 if (lastReading != null)
                 {
-                    ((RadLabel) this.infoPanelLabel10).Text
+                    this.infoPanelLabel10.Text
                         = lastReading.Timestamp.ToString(CultureInfo.InvariantCulture);
                 }
 
@@ -534,8 +534,8 @@ namespace TaltaTec
                         }
                     }
 
-                    ((RadLabel) this.infoPanelLabel8).Visible = ((RadLabel) this.infoPanelLabel8Title).Visible = true;
-                    ((RadLabel) this.infoPanelLabel8).Text = overallKwhAverage.ToString("#,##0");
+                    this.infoPanelLabel8.Visible = this.infoPanelLabel8Title.Visible = true;
+                    this.infoPanelLabel8.Text = overallKwhAverage.ToString("#,##0");
                 }
             }
         }
@@ -716,21 +716,21 @@ namespace TaltaTec
                 this.AddNewLiveChartReading(this.InstrumentReadings, (uint)this.InstrumentReadings.Data.Count, (uint)t);
             }
 
-            ((RadLabel)this.infoPanelLabel6).Text = this.InstrumentReadings.Data.Count.ToString("#,##0");
-            ((RadLabel)this.infoPanelLabel1).Text = this.InstrumentReadings.ReadingsInstrumentName ?? string.Empty;
-            ((RadLabel) this.infoPanelLabel2).Text = this.InstrumentReadings.ReadingsInstrumentDescription ?? string.Empty;
+            this.infoPanelLabel6.Text = this.InstrumentReadings.Data.Count.ToString("#,##0");
+            this.infoPanelLabel1.Text = this.InstrumentReadings.ReadingsInstrumentName ?? string.Empty;
+            this.infoPanelLabel2.Text = this.InstrumentReadings.ReadingsInstrumentDescription ?? string.Empty;
 
-            ((RadLabel) this.infoPanelLabel8).Visible = ((RadLabel) this.infoPanelLabel8Title).Visible = false;
+            this.infoPanelLabel8.Visible = this.infoPanelLabel8Title.Visible = false;
 
-            ((RadLabel)this.infoPanelLabel3).Text = string.Empty;
+            this.infoPanelLabel3.Text = string.Empty;
             // A serial from the file header wins over the one stored with the readings.
             if (fileHeader != null && fileHeader.Serial != null)
             {
-                ((RadLabel) this.infoPanelLabel3).Text = fileHeader.Serial;
+                this.infoPanelLabel3.Text = fileHeader.Serial;
             }
             else if (this.InstrumentReadings.ReadingsInstrumentSerial != null)
             {
-                ((RadLabel)this.infoPanelLabel3).Text = this.InstrumentReadings.ReadingsInstrumentSerial;
+                this.infoPanelLabel3.Text = this.InstrumentReadings.ReadingsInstrumentSerial;
             }
             
             if (this.instrumentReadings.ReadingsInstrumentType == InstrumentType.Tms)
@@ -745,12 +745,12 @@ namespace TaltaTec
                 var overallAverage = this.InstrumentReadings.Data.Select(
                     r => (r as AmpereRecorderReading)?.Reading ?? 0.0).Average();
 
-                ((RadLabel) this.infoPanelLabel7).Text = overallAverage.ToString("N1");
+                this.infoPanelLabel7.Text = overallAverage.ToString("N1");
 
                 if (fileHeader != null)
                 {
-                    ((RadLabel)this.infoPanelLabel4).Text = fileHeader.LogInterval;
-                    ((RadLabel)this.infoPanelLabel5).Text = fileHeader.SampleInterval;
+                    this.infoPanelLabel4.Text = fileHeader.LogInterval;
+                    this.infoPanelLabel5.Text = fileHeader.SampleInterval;
                 }
 
                 InstrumentInfoTableLayoutPanel.Visible = true;
@@ -761,7 +761,7 @@ namespace TaltaTec
                 RecorderReading firstReading = this.InstrumentReadings.Data[0] as RecorderReading;
                 if (firstReading != null)
                 {
-                    ((RadLabel) this.infoPanelLabel9).Text =
+                    this.infoPanelLabel9.Text =
                         firstReading.Timestamp.ToString(CultureInfo.InvariantCulture);
                 }
 
@@ -769,7 +769,7 @@ namespace TaltaTec
 
                 if (lastReading != null)
                 {
-                    ((RadLabel) this.infoPanelLabel10).Text
+                    this.infoPanelLabel10.Text
                        = lastReading.Timestamp.ToString(CultureInfo.InvariantCulture);
                 }
 
@@ -830,18 +830,18 @@ namespace TaltaTec
                         }
                     }
 
-                    ((RadLabel)this.infoPanelLabel8).Visible = ((RadLabel)this.infoPanelLabel8Title).Visible = true;
-                    ((RadLabel)this.infoPanelLabel8).Text = overallKwhAverage.ToString("#,##0");
+                    this.infoPanelLabel8.Visible = this.infoPanelLabel8Title.Visible = true;
+                    this.infoPanelLabel8.Text = overallKwhAverage.ToString("#,##0");
 
                     if (this.instrumentReadings.ReadingsInstrumentType == InstrumentType.Varcorder9100
                         || this.instrumentReadings.ReadingsInstrumentType == InstrumentType.Amcorder9200)
                     {
-                        ((RadLabel) this.infoPanelLabel6Title).Visible = false;
-                        ((RadLabel) this.infoPanelLabel7Title).Visible = false;
-                        ((RadLabel) this.infoPanelLabel8Title).Visible = false;
-                        ((RadLabel) this.infoPanelLabel6).Visible = false;
-                        ((RadLabel) this.infoPanelLabel7).Visible = false;
-                        ((RadLabel) this.infoPanelLabel8).Visible = false;
+                        this.infoPanelLabel6Title.Visible = false;
+                        this.infoPanelLabel7Title.Visible = false;
+                        this.infoPanelLabel8Title.Visible = false;
+                        this.infoPanelLabel6.Visible = false;
+                        this.infoPanelLabel7.Visible = false;
+                        this.infoPanelLabel8.Visible = false;
                     }
                 }
             }

@@ -1037,7 +1037,7 @@ namespace TaltaTec
                 ConfigurationTimeStamp = TmsTimestamp.Timestamp;
                 TotalKwhTimestamp = TmsTimestamp.Timestamp;
 
-                actualTotalByteCount += 5;
+                actualTotalByteCount += TmsTimeInformation.TmsTimeRecordSize;
 
                 var converter = MiscUtil.Conversion.EndianBitConverter.Little;
 
@@ -2031,7 +2031,7 @@ namespace TaltaTec
                 // 1 = 20.
                 tmsReading.TmsTimestamp = new TmsTimeInformation(bytes, offset);
                 tmsReading.Timestamp = tmsReading.TmsTimestamp.Timestamp;
-                offset += 5;
+                offset += TmsTimeInformation.TmsTimeRecordSize;
 
                 tmsReading.ActiveEnergyChannelARaw = converter.ToUInt32(bytes, offset);
                 offset += 4;

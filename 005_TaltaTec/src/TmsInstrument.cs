@@ -1696,8 +1696,8 @@ namespace TaltaTec
             /// sizes the AddByte buffer.
             /// </summary>
             public const int TmsRecordSize = 20;
-            private const float CurrentLowerBounds = (float)0.8;
-            private const float EnergyLowerBounds = (float)0;
+            private const float CurrentLowerBounds = 0.8f;
+            private const float EnergyLowerBounds = 0f;
             private double activeEnergyChannelA;
             private uint activeEnergyChannelARaw;
             private double activeEnergyChannelB;

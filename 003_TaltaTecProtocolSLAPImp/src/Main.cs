@@ -231,7 +231,7 @@ namespace TaltaTec.Protocol.SLAP.Imp {
 		}
 
 		public static float getSegment12_4(ushort index) {
-			return (float)(getFloatFromFixed12_4((byte*)incomingPacket + index + *((byte*)incomingPacket + 257)));
+			return getFloatFromFixed12_4((byte*)incomingPacket + index + *((byte*)incomingPacket + 257));
 		}
 
 		/// <summary>get the status from an ack segment 1=ok, 8=fail</summary>
@@ -288,14 +288,14 @@ namespace TaltaTec.Protocol.SLAP.Imp {
 		}
 
 		public static uint getLong(byte* buf) {
-			return ((((((uint)*((byte*)buf + 3)) * 256) + ((uint)*((byte*)buf + 2))) * 256 + ((uint)*((byte*)buf + 1))) * 256 + (uint)*buf);
+			return ((((((uint)*(buf + 3)) * 256) + ((uint)*(buf + 2))) * 256 + ((uint)*(buf + 1))) * 256 + (uint)*buf);
 		}
 
 		public static void setLong(byte* buf, uint val) {
 			*buf = (byte)val;
-			*((byte*)buf + 1) = (byte)(val >> 8);
-			*((byte*)buf + 2) = (byte)(val >> 16);
-			*((byte*)buf + 3) = (byte)(val >> 24);
+			*(buf + 1) = (byte)(val >> 8);
+			*(buf + 2) = (byte)(val >> 16);
+			*(buf + 3) = (byte)(val >> 24);
 		}
 
 		public static ushort isPowerOf2(ushort length) {
@@ -309,12 +309,12 @@ namespace TaltaTec.Protocol.SLAP.Imp {
 		}
 
 		public static ushort getInt(byte* buf) {
-			return (ushort)(*((byte*)buf + 1) * 256 + *buf);
+			return (ushort)(*(buf + 1) * 256 + *buf);
 		}
 
 		public static void setInt(byte* buf, ushort val) {
 			*buf = (byte)val;
-			*((byte*)buf + 1) = (byte)((ushort)val >> 8);
+			*(buf + 1) = (byte)(val >> 8);
 		}
 
 		public static float getFloatFromFixed12_4(byte* buf) {
@@ -360,7 +360,7 @@ namespace TaltaTec.Protocol.SLAP.Imp {
 			ushort i = 0;
 			if (0 < listSize) {
 				do {
-					*((short*)portList + i) = 0;
+					*(portList + i) = 0;
 				} while (++i < listSize);
 			}
 			for (index = 0, port = 1; port < 255; port++) {
@@ -369,7 +369,7 @@ namespace TaltaTec.Protocol.SLAP.Imp {
 					break;
 				}
 				if (openSerialDos(port) == 1) {
-					*((ushort*)portList + index) = port;
+					*(portList + index) = port;
 					index++;
 					closeSerial();
 				}

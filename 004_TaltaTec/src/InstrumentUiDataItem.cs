@@ -277,8 +277,7 @@ namespace TaltaTec
             if (instrumentUiDataItem == null)
                 return false;
 
-            var asInstrumentIde = obj as InstrumentUiDataItem;
-            return asInstrumentIde != null && Equals(asInstrumentIde);
+            return Equals(instrumentUiDataItem);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -228,7 +228,7 @@ namespace TaltaTec.Protocol.SLAP
                 // String constructor.
                 if (null == ret)
                 {
-                    return (String)null;
+                    return null;
                 }
                 else
                 {

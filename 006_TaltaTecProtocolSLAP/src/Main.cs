@@ -212,9 +212,9 @@ namespace TaltaTec.Protocol.SLAP
 
         virtual public ushort FindActIr224Request(bool forcePortScan)
         {
-            // The native call takes a byte flag, so the bool is mapped to 1 for true and 0 for
+            // The native call takes an int flag, so the bool is mapped to 1 for true and 0 for
             // false.
-            return Imp.Main.FindActIr224Request(forcePortScan ? (byte)1 : (byte)0);
+            return Imp.Main.FindActIr224Request(forcePortScan ? 1 : 0);
         }
 
         virtual public String XBeeFindRadios()

@@ -1199,8 +1199,6 @@ namespace TaltaTec
                 throw new TaltaTecOutOfRangeException("sessonReadings.Readings.Count <= 0");
             }
 
-            //status TK5051 bug that prevented the TaltaTec from showing the report gui if this is the first thing done, but fixed when the live chart was the first thing done
-            //status: Does not appear to currently be fixed, but I do not wish to jepodize the stability of charting on the release build just to test this.
             lock (LockThis)
             {
                 // The form may be built here only to look the session up. A new form holds no

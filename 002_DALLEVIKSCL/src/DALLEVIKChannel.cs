@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using MarshalCtd = System.Runtime.InteropServices.MarshalAsAttribute;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml.Serialization;
-using CategoryCtd = System.ComponentModel.CategoryAttribute;
-using DescriptionCtd = System.ComponentModel.DescriptionAttribute;
-using ReadOnlyCtd = System.ComponentModel.ReadOnlyAttribute;
 
 namespace DALLEVIK.SCL
 {
@@ -90,7 +86,7 @@ namespace DALLEVIK.SCL
         /// class is disposed even if freeing throws.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalCtd(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             if (disposing)
             {
@@ -193,7 +189,7 @@ namespace DALLEVIK.SCL
             }
             return null;
         }
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public virtual unsafe bool OpenChannel()
         {
             AddToDictionary();
@@ -205,7 +201,7 @@ namespace DALLEVIK.SCL
 
             return true;
         }
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public virtual unsafe bool CloseChannel()
         {
             // A channel without a native channel pointer is treated as never opened, and nothing
@@ -249,7 +245,7 @@ namespace DALLEVIK.SCL
 		        m_ChannelConnectStateEvent = (ChannelConnectStateEventDelegate)System.Delegate.Remove(m_ChannelConnectStateEvent, value);
 	        }
         }
-        protected void raise_ChannelConnectStateEvent(DALLEVIKChannel value0, [MarshalCtd(UnmanagedType.U1)] bool value1)
+        protected void raise_ChannelConnectStateEvent(DALLEVIKChannel value0, [MarshalAs(UnmanagedType.U1)] bool value1)
         {
             var localChannelConnectStateEvent = m_ChannelConnectStateEvent;
 		    if (localChannelConnectStateEvent != null)
@@ -344,7 +340,7 @@ namespace DALLEVIK.SCL
 		        m_SslTlsCheckCertificateEvent = (SslTlsCheckCertificateEventDelegate)System.Delegate.Remove(m_SslTlsCheckCertificateEvent, value);
 	        }
         }
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         protected bool raise_SslTlsCheckCertificateEvent(DALLEVIKChannel value0, IntPtr value1, int value2)
         {
             var localSslTlsCheckCertificateEvent = m_SslTlsCheckCertificateEvent;
@@ -358,7 +354,7 @@ namespace DALLEVIK.SCL
         /// <summary>
         /// The name "???" asks for a generated default name instead of a literal one.
         /// </summary>
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool SetName(string name)
         {
             if(name == "???") {
@@ -408,7 +404,7 @@ namespace DALLEVIK.SCL
             }
             return "";
         }
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool ValidateProtocol(DALLEVIK_PROTOCOL protocol)
         {
             if(Protocol != protocol)
@@ -660,7 +656,7 @@ namespace DALLEVIK.SCL
                 registerTxCallbackWithWinioTarg();
             }
         }
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool raise_txPhysCallbackEvent(DALLEVIKChannel channel, TxCallbackData callbackData)
         {
             if( pTxPhysCallbackEvent != null ) {
@@ -677,7 +673,7 @@ namespace DALLEVIK.SCL
                 pTxApplCallbackEvent = (TxApplCallbackEventDelegate) System.Delegate.Remove(pTxApplCallbackEvent, value);
             }
         }
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool raise_txApplCallbackEvent(DALLEVIKChannel channel, TxCallbackData callbackData)
         {
             if( pTxApplCallbackEvent != null ) {
@@ -812,24 +808,24 @@ namespace DALLEVIK.SCL
             m_connectStateChanges = 0;
         }
         
-        [DescriptionCtd("Specify if channel should be active. If not active then this channel will not try to connect. ")]
-        [CategoryCtd("Configuration Settings")]
-        [ReadOnlyCtd(false)]
+        [Description("Specify if channel should be active. If not active then this channel will not try to connect. ")]
+        [Category("Configuration Settings")]
+        [ReadOnly(false)]
         public virtual unsafe bool Active
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_pPhysConfig->active != 0;
             }
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 m_pPhysConfig->active = (byte)(value ? 1 : 0);
             }
         }
 
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("Configuration Settings")]
-        [DescriptionCtd("Channel Type. Used to specify the type of target channel to create. Normally UDP_TCP, TCP or RS232")]
+        [ReadOnly(false)]
+        [Category("Configuration Settings")]
+        [Description("Channel Type. Used to specify the type of target channel to create. Normally UDP_TCP, TCP or RS232")]
         public unsafe WINIO_TYPE Type
         {
             get {
@@ -841,9 +837,9 @@ namespace DALLEVIK.SCL
             }
         }
 
-        [DescriptionCtd("The TCP/IP mode of the channel.\r\n Indicate CLIENT, SERVER, DUAL END POINT(for DNP), or UDP only(for DNP)\r\n (DUAL END POINT provides both CLIENT and SERVER functionality but \r\n  with only one connection at a time)\r\n")]
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
+        [Description("The TCP/IP mode of the channel.\r\n Indicate CLIENT, SERVER, DUAL END POINT(for DNP), or UDP only(for DNP)\r\n (DUAL END POINT provides both CLIENT and SERVER functionality but \r\n  with only one connection at a time)\r\n")]
+        [ReadOnly(false)]
+        [Category("TCP/IP Communications Configuration Settings")]
         public unsafe TCP_MODE WinTCPmode
         {
             get {
@@ -854,9 +850,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("The TCP/IP port of the channel.\r\n On client - \r\n      this is the port to connect to \r\n On server and Dual End Point Device - \r\n      this is the port to listen on \r\n")]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("The TCP/IP port of the channel.\r\n On client - \r\n      this is the port to connect to \r\n On server and Dual End Point Device - \r\n      this is the port to listen on \r\n")]
+        [Category("TCP/IP Communications Configuration Settings")]
         public unsafe ushort WinTCPipPort
         {
             get {
@@ -870,9 +866,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("The host name or IP Address for the TCP/IP remote device. On client - \r\n      this is the IP address to set up TCP connection to \r\n      Use the loopback IP address 127.0.0.1 to connect to an application running on the same computer. On server and Dual End Point Device - \r\n      this is the IP address to accept TCP connection from \r\n      May be *.*.*.* indicating accept connection from any client\r\n      May be a comma or semicolon separated list of names or addresses")]
+        [Category("TCP/IP Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("The host name or IP Address for the TCP/IP remote device. On client - \r\n      this is the IP address to set up TCP connection to \r\n      Use the loopback IP address 127.0.0.1 to connect to an application running on the same computer. On server and Dual End Point Device - \r\n      this is the IP address to accept TCP connection from \r\n      May be *.*.*.* indicating accept connection from any client\r\n      May be a comma or semicolon separated list of names or addresses")]
         public unsafe string WinTCPipAddress
         {
             get {
@@ -888,9 +884,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [DescriptionCtd("On client (master) the local IP Address to use as source address if multiple IP Addresses or Network Interfaces are supported,0.0.0.0 allows TCP/IP stack to choose the IP Address. On server (slave) this is not used. This is also used for a DNP3 Outstation if UDP ONLY is configured.")]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
+        [Description("On client (master) the local IP Address to use as source address if multiple IP Addresses or Network Interfaces are supported,0.0.0.0 allows TCP/IP stack to choose the IP Address. On server (slave) this is not used. This is also used for a DNP3 Outstation if UDP ONLY is configured.")]
+        [Category("TCP/IP Communications Configuration Settings")]
+        [ReadOnly(false)]
         public unsafe string WinTCPlocalIpAddress
         {
             get {
@@ -905,9 +901,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("Amount of time, in milliseconds, to wait for TCP connect to succeed or fail. This may need to be increased if there is significant delay in the network.\r\n")]
+        [Category("TCP/IP Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("Amount of time, in milliseconds, to wait for TCP connect to succeed or fail. This may need to be increased if there is significant delay in the network.\r\n")]
         public unsafe uint TCPConnectTimeout
         {
             // The value is stored as a signed int, so values above int.MaxValue read back as the
@@ -921,16 +917,16 @@ namespace DALLEVIK.SCL
                 m_pIoConfig->tcpConfig.tcpConnectTimeout = (int)value;
             }
         }
-        [DescriptionCtd("Whether or not to use SSL/TLS for security.")]
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
+        [Description("Whether or not to use SSL/TLS for security.")]
+        [ReadOnly(false)]
+        [Category("TCP/IP Communications Configuration Settings")]
         public unsafe bool SslTlsEnabled
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_pIoConfig->sslTlsConfig.enabled != 0;
             }
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 m_pIoConfig->sslTlsConfig.enabled = (byte)(value ? 1 : 0);
                 m_physConfigChanged = true;
@@ -940,39 +936,39 @@ namespace DALLEVIK.SCL
         /// This is kept only in managed memory and is never written to the native TLS
         /// configuration.
         /// </summary>
-        [DescriptionCtd("Whether or not to disconnect if SSL/TLS certificate fails to verify.")]
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
+        [Description("Whether or not to disconnect if SSL/TLS certificate fails to verify.")]
+        [ReadOnly(false)]
+        [Category("TCP/IP Communications Configuration Settings")]
         public bool SslTlsVerifyCert
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_sslTlsVerifyCert;
             }
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 //Note: managed-only
                 m_sslTlsVerifyCert = value;
             }
         }
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
-        [DescriptionCtd("Whether SSL/TLS server should require client credentials.")]
+        [ReadOnly(false)]
+        [Category("TCP/IP Communications Configuration Settings")]
+        [Description("Whether SSL/TLS server should require client credentials.")]
         public unsafe bool SslTlsVerifyClient
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_pIoConfig->sslTlsConfig.verifyClient != 0;
             }
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 m_pIoConfig->sslTlsConfig.verifyClient = (byte)(value ? 1 : 0);
                 m_physConfigChanged = true;
             }
         }
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("SSL/TLS Credentials file.")]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("SSL/TLS Credentials file.")]
+        [Category("TCP/IP Communications Configuration Settings")]
         public unsafe string SslTlsCredentialsFile
         {
             get {
@@ -987,9 +983,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [DescriptionCtd("SSL/TLS Password for encrypted key in credentials file, SslTlsCredentialsFile.")]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
+        [Description("SSL/TLS Password for encrypted key in credentials file, SslTlsCredentialsFile.")]
+        [Category("TCP/IP Communications Configuration Settings")]
+        [ReadOnly(false)]
         public unsafe string SslTlsPassword
         {
             get {
@@ -1002,9 +998,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [DescriptionCtd("SSL/TLS Certificate Authority List File.")]
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
+        [Description("SSL/TLS Certificate Authority List File.")]
+        [Category("TCP/IP Communications Configuration Settings")]
+        [ReadOnly(false)]
         public unsafe string SslTlsCertAuthFile
         {
             get {
@@ -1017,24 +1013,24 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [CategoryCtd("TCP/IP Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("Whether or not disconnect an existing connection when a new TCP connection request arrives. This is useful when a connection has failed, but the server is not yet aware of it. The master can reconnect and continue communicating. For IEC and Modbus, this defaults to true. For DNP3 this defaults to false. The DNP Spec IP Networking says to reject new connections except if configured as a dual end point outstation and the original connection was originated by outstation, but a new connection request is from master. If multiple IEC Channels are configured to listen on the same port, this should be set to false to prevent new connections from disconnecting existing connections.")]
+        [Category("TCP/IP Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("Whether or not disconnect an existing connection when a new TCP connection request arrives. This is useful when a connection has failed, but the server is not yet aware of it. The master can reconnect and continue communicating. For IEC and Modbus, this defaults to true. For DNP3 this defaults to false. The DNP Spec IP Networking says to reject new connections except if configured as a dual end point outstation and the original connection was originated by outstation, but a new connection request is from master. If multiple IEC Channels are configured to listen on the same port, this should be set to false to prevent new connections from disconnecting existing connections.")]
         public unsafe bool DisconnectOnNewSyn
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_pIoConfig->tcpConfig.disconnectOnNewSyn != 0;
             }
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 m_pIoConfig->tcpConfig.disconnectOnNewSyn = (byte)(value ? 1 : 0);
                 m_physConfigChanged = true;
             }
         }
-        [CategoryCtd("Configuration Settings")]
-        [DescriptionCtd(" Receive buffer size. A single buffer of this size is allocated per channel  at startup and reused as long as this channel is active. The physical layer transmits directly from the buffer passed down from the linklayer so no transmit buffer size is required.")]
-        [ReadOnlyCtd(false)]
+        [Category("Configuration Settings")]
+        [Description(" Receive buffer size. A single buffer of this size is allocated per channel  at startup and reused as long as this channel is active. The physical layer transmits directly from the buffer passed down from the linklayer so no transmit buffer size is required.")]
+        [ReadOnly(false)]
         public unsafe ushort RxBufferSize
         {
             get {
@@ -1044,9 +1040,9 @@ namespace DALLEVIK.SCL
                 m_pPhysConfig->rxBufSize = value;
             }
         }
-        [DescriptionCtd("Amount of time, in milliseconds, to delay before attempting to make a connection.\r\n")]
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("Configuration Settings")]
+        [Description("Amount of time, in milliseconds, to delay before attempting to make a connection.\r\n")]
+        [ReadOnly(false)]
+        [Category("Configuration Settings")]
         public unsafe uint ConnectDelay
         {
             get {
@@ -1056,9 +1052,9 @@ namespace DALLEVIK.SCL
                 m_pIoConfig->connectDelay = (int)value;
             }
         }
-        [CategoryCtd("Serial Communications Configuration Settings")]
-        [DescriptionCtd("Minimum time, in milliseconds, after receiving a character before we will attempt to transmit a character on this channel. This is generally useful when using a modem or some other communication device that requires a minimum time between receive and transmit.\r\n")]
-        [ReadOnlyCtd(false)]
+        [Category("Serial Communications Configuration Settings")]
+        [Description("Minimum time, in milliseconds, after receiving a character before we will attempt to transmit a character on this channel. This is generally useful when using a modem or some other communication device that requires a minimum time between receive and transmit.\r\n")]
+        [ReadOnly(false)]
         public unsafe ushort FirstCharWait
         {
             get {
@@ -1068,41 +1064,41 @@ namespace DALLEVIK.SCL
                 m_pPhysConfig->firstCharWait = value;
             }
         }
-        [CategoryCtd("Monitor Mode Configuration Settings")]
-        [ReadOnlyCtd(true)]
-        [DescriptionCtd("Add support for sniffer or protocol analyzer")]
+        [Category("Monitor Mode Configuration Settings")]
+        [ReadOnly(true)]
+        [Description("Add support for sniffer or protocol analyzer")]
         public unsafe bool MonitorMode
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_pPhysConfig->monitorMode != 0;
             }
             // Monitor mode is mirrored into both the physical config and the I/O config. Unlike
             // most setters, it does not mark the physical config as changed.
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 m_pPhysConfig->monitorMode = (byte)(value ? 1 : 0);
                 m_pIoConfig->winMONMode = (byte)(value ? 1 : 0);
             }
         }
-        [CategoryCtd("Monitor Mode Configuration Settings")]
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("Set channel up in monitor or listen only mode")]
+        [Category("Monitor Mode Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("Set channel up in monitor or listen only mode")]
         public unsafe bool WinMONcommandInput
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_pIoConfig->winMONCommandInput != 0;
             }
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 m_pIoConfig->winMONCommandInput = (byte)(value ? 1 : 0);
                 m_physConfigChanged = true;
             }
         }
-        [DescriptionCtd("TCP interface to monitor on, DEPRECATED")]
-        [CategoryCtd("Monitor Mode Configuration Settings")]
-        [ReadOnlyCtd(false)]
+        [Description("TCP interface to monitor on, DEPRECATED")]
+        [Category("Monitor Mode Configuration Settings")]
+        [ReadOnly(false)]
         public unsafe byte WinMONInterface
         {
             get {
@@ -1113,9 +1109,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [CategoryCtd("Monitor Mode Configuration Settings")]
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("Descriptive name of TCP interface to monitor on")]
+        [Category("Monitor Mode Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("Descriptive name of TCP interface to monitor on")]
         public unsafe string WinMONInterfaceDescr
         {
             get {
@@ -1134,8 +1130,8 @@ namespace DALLEVIK.SCL
         /// Setting the name writes the same string into the TCP, monitor and serial configurations,
         /// so all three stay in step. Each copy is truncated at 256 bytes by strncpy.
         /// </summary>
-        [CategoryCtd("Configuration Settings")]
-        [DescriptionCtd("The name of this channel.")]
+        [Category("Configuration Settings")]
+        [Description("The name of this channel.")]
         public unsafe string Name
         {
             get {
@@ -1152,9 +1148,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [CategoryCtd("Serial Communications Configuration Settings")]
-        [DescriptionCtd("Physical port name of COM port (i.e. COM1, COM2, ...)\r\n")]
-        [ReadOnlyCtd(false)]
+        [Category("Serial Communications Configuration Settings")]
+        [Description("Physical port name of COM port (i.e. COM1, COM2, ...)\r\n")]
+        [ReadOnly(false)]
         public unsafe string Win232comPortName
         {
             // An empty port name is reported as "none", not as an empty string.
@@ -1171,9 +1167,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [CategoryCtd("Serial Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("Specify the baud rate for the serial channel\r\n")]
+        [Category("Serial Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("Specify the baud rate for the serial channel\r\n")]
         public unsafe string Win232baudRate
         {
             get {
@@ -1188,9 +1184,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("Serial Communications Configuration Settings")]
-        [DescriptionCtd("Specify the number of data bits for the channel.\r\n  For MODBUS ASCII this would normally be 7.\r\n  For MODBUS RTU   this would normally be 8.\r\n")]
+        [ReadOnly(false)]
+        [Category("Serial Communications Configuration Settings")]
+        [Description("Specify the number of data bits for the channel.\r\n  For MODBUS ASCII this would normally be 7.\r\n  For MODBUS RTU   this would normally be 8.\r\n")]
         public unsafe RS232_DATA_BITS Win232numDataBits
         {
             get {
@@ -1201,9 +1197,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("Serial Communications Configuration Settings")]
-        [DescriptionCtd("Specify the number of stop bits for the channel.\r\nIf Parity is set to none this should be 2.\r\n")]
+        [ReadOnly(false)]
+        [Category("Serial Communications Configuration Settings")]
+        [Description("Specify the number of stop bits for the channel.\r\nIf Parity is set to none this should be 2.\r\n")]
         public unsafe RS232_STOP_BITS Win232numStopBits
         {
             get {
@@ -1214,9 +1210,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [DescriptionCtd("Specify the parity for the channel, must be even, odd, or none.\r\n")]
-        [CategoryCtd("Serial Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
+        [Description("Specify the parity for the channel, must be even, odd, or none.\r\n")]
+        [Category("Serial Communications Configuration Settings")]
+        [ReadOnly(false)]
         public unsafe RS232_PARITY Win232parity
         {
             get {
@@ -1227,9 +1223,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [CategoryCtd("Serial Communications Configuration Settings")]
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("Handshaking: hardware, software, windows\r\n")]
+        [Category("Serial Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("Handshaking: hardware, software, windows\r\n")]
         public unsafe RS232_PORT_MODE Win232portMode
         {
             get {
@@ -1240,9 +1236,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("If PortMode is HARDWARE, allows DTR to be enabled or disabled\r\n")]
-        [CategoryCtd("Serial Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("If PortMode is HARDWARE, allows DTR to be enabled or disabled\r\n")]
+        [Category("Serial Communications Configuration Settings")]
         public unsafe RS232_DTR_MODE Win232portDtrMode
         {
             get {
@@ -1253,9 +1249,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [ReadOnlyCtd(false)]
-        [DescriptionCtd("If PortMode is HARDWARE, allows RTS to be enabled or disabled\r\n")]
-        [CategoryCtd("Serial Communications Configuration Settings")]
+        [ReadOnly(false)]
+        [Description("If PortMode is HARDWARE, allows RTS to be enabled or disabled\r\n")]
+        [Category("Serial Communications Configuration Settings")]
         public unsafe RS232_RTS_MODE Win232portRtsMode
         {
             get {
@@ -1266,9 +1262,9 @@ namespace DALLEVIK.SCL
                 m_physConfigChanged = true;
             }
         }
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("Serial Communications Configuration Settings")]
-        [DescriptionCtd("Specifies the amount of time (in character times) to use to determine that a frame has been completed.  For modbus RTU this value is 3.5 (i.e. 4 will be used)")]
+        [ReadOnly(false)]
+        [Category("Serial Communications Configuration Settings")]
+        [Description("Specifies the amount of time (in character times) to use to determine that a frame has been completed.  For modbus RTU this value is 3.5 (i.e. 4 will be used)")]
         public unsafe ushort NumCharTimesBetweenFrames
         {
             get {
@@ -1281,59 +1277,59 @@ namespace DALLEVIK.SCL
         /// <summary>
         /// Read-only here. The value comes only from the native serial configuration.
         /// </summary>
-        [ReadOnlyCtd(false)]
-        [CategoryCtd("Configuration Settings")]
-        [DescriptionCtd("Enable/Disable protocol library from sending data over COM port. Data can still be sent (for example to a modem) using SendDataBytes()")]
+        [ReadOnly(false)]
+        [Category("Configuration Settings")]
+        [Description("Enable/Disable protocol library from sending data over COM port. Data can still be sent (for example to a modem) using SendDataBytes()")]
         public unsafe bool Win232Disabled
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return (&m_pIoConfig->serialIoConfig)->disabled != 0;
             }
         }
-        [DescriptionCtd("force this channel to be disconnected, for test purposes")]
-        [CategoryCtd("Configuration Settings")]
-        [ReadOnlyCtd(false)]
+        [Description("force this channel to be disconnected, for test purposes")]
+        [Category("Configuration Settings")]
+        [ReadOnly(false)]
         public unsafe bool ForceDisconnected
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_pIoConfig->forceDisconnected != 0;
             }
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 m_pIoConfig->forceDisconnected = (byte)(value ? 1 : 0);
                 m_physConfigChanged = true;
             }
         }
         [Browsable(false)]
-        [DescriptionCtd("include this channel in workspace")]
+        [Description("include this channel in workspace")]
         [XmlIgnore]
-        [CategoryCtd("Configuration Settings")]
-        [ReadOnlyCtd(false)]
+        [Category("Configuration Settings")]
+        [ReadOnly(false)]
         public bool InWorkSpace
         {
-            [return: MarshalCtd(UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 return m_inWorkSpace;
             }
-            [param: MarshalCtd(UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set {
                 m_inWorkSpace = value;
             }
         }
         [XmlIgnore]
-        [CategoryCtd("Status Values")]
-        [DescriptionCtd("Count of number of times channel has connected and disconnected\r\n")]
+        [Category("Status Values")]
+        [Description("Count of number of times channel has connected and disconnected\r\n")]
         public uint ConnectStateChanges
         {
             get {
                 return m_connectStateChanges;
             }
         }
-        [DescriptionCtd("Indicates if connection is established or not\r\n")]
+        [Description("Indicates if connection is established or not\r\n")]
         [XmlIgnore]
-        [CategoryCtd("Status Values")]
+        [Category("Status Values")]
         public uint ConnectState
         {
             // The boolean state is exposed as 0 or 1. It is updated only by connect and disconnect
@@ -1343,16 +1339,16 @@ namespace DALLEVIK.SCL
             }
         }
         [XmlIgnore]
-        [DescriptionCtd("Count of errors such as invalid CRC or checksum, invalid FCB or other link layer errors\r\n")]
-        [CategoryCtd("Status Values")]
+        [Description("Count of errors such as invalid CRC or checksum, invalid FCB or other link layer errors\r\n")]
+        [Category("Status Values")]
         public uint Errors
         {
             get {
                 return m_errors;
             }
         }
-        [CategoryCtd("Status Values")]
-        [DescriptionCtd("Number of Bytes sent by this channel\r\n")]
+        [Category("Status Values")]
+        [Description("Number of Bytes sent by this channel\r\n")]
         [XmlIgnore]
         public uint BytesSent
         {
@@ -1360,8 +1356,8 @@ namespace DALLEVIK.SCL
                 return m_bytesSent;
             }
         }
-        [CategoryCtd("Status Values")]
-        [DescriptionCtd("Number of bytes received by this channel\r\n")]
+        [Category("Status Values")]
+        [Description("Number of bytes received by this channel\r\n")]
         [XmlIgnore]
         public uint BytesReceived
         {
@@ -1370,16 +1366,16 @@ namespace DALLEVIK.SCL
             }
         }
         [XmlIgnore]
-        [CategoryCtd("Status Values")]
-        [DescriptionCtd("Number of frames sent by this channel\r\n")]
+        [Category("Status Values")]
+        [Description("Number of frames sent by this channel\r\n")]
         public uint FramesSent
         {
             get {
                 return m_framesSent;
             }
         }
-        [DescriptionCtd("Number of frames received by this channel\r\n")]
-        [CategoryCtd("Status Values")]
+        [Description("Number of frames received by this channel\r\n")]
+        [Category("Status Values")]
         [XmlIgnore]
         public uint FramesReceived
         {
@@ -1387,9 +1383,9 @@ namespace DALLEVIK.SCL
                 return m_framesReceived;
             }
         }
-        [CategoryCtd("Status Values")]
+        [Category("Status Values")]
         [XmlIgnore]
-        [DescriptionCtd("Number of fragments sent by this channel\r\n")]
+        [Description("Number of fragments sent by this channel\r\n")]
         public uint FragmentsSent
         {
             get {
@@ -1397,8 +1393,8 @@ namespace DALLEVIK.SCL
             }
         }
         [XmlIgnore]
-        [DescriptionCtd("Number of fragments received by this channel\r\n")]
-        [CategoryCtd("Status Values")]
+        [Description("Number of fragments received by this channel\r\n")]
+        [Category("Status Values")]
         public uint FragmentsReceived
         {
             get {
@@ -1431,7 +1427,7 @@ namespace DALLEVIK.SCL
         /// after the channel opened. The id is assigned before the open event, so handlers see the
         /// final Id.
         /// </summary>
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         internal bool FireOpenChannel()
         {
             m_physConfigChanged = false;
@@ -1443,7 +1439,7 @@ namespace DALLEVIK.SCL
         /// Called from the native TLS layer during a certificate check. With no subscriber, the
         /// result is false, which rejects the certificate.
         /// </summary>
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         internal unsafe bool FireSslTlsCheckCertificate(void* ssl, int error)
         {
             bool acceptable;
@@ -1460,10 +1456,10 @@ namespace DALLEVIK.SCL
             return acceptable;
         }
 
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public delegate bool TxPhysCallbackEventDelegate(DALLEVIKChannel channel, TxCallbackData callbackData);
 
-        [return: MarshalCtd(UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public delegate bool TxApplCallbackEventDelegate(DALLEVIKChannel channel, TxCallbackData callbackData);
 
         public delegate void RxPhysCallbackEventDelegate(DALLEVIKChannel channel, RxCallbackData callbackData);
@@ -1474,7 +1470,7 @@ namespace DALLEVIK.SCL
 
         public delegate void RxTransportCallbackEventDelegate(DALLEVIKChannel channel, RxCallbackData callbackData);
 
-        public delegate void ChannelConnectStateEventDelegate(DALLEVIKChannel channel, [MarshalCtd(UnmanagedType.U1)] bool state);
+        public delegate void ChannelConnectStateEventDelegate(DALLEVIKChannel channel, [MarshalAs(UnmanagedType.U1)] bool state);
 
         public delegate void ChannelStatisticsEventDelegate(DALLEVIKChannel channel, DALLEVIKChannelStatData statData);
 
@@ -1488,7 +1484,7 @@ namespace DALLEVIK.SCL
         
 		// An application implements this callback to verify the server name and/or certificate
 		//	when handling an SSL/TLS connection from a Client
-		[return: MarshalCtd(UnmanagedType.U1)]
+		[return: MarshalAs(UnmanagedType.U1)]
         public delegate bool SslTlsCheckCertificateEventDelegate(DALLEVIKChannel channel, IntPtr ssl, int error);
 
         public enum LINKCNFM_MODE : int

@@ -689,7 +689,7 @@ namespace DALLEVIK.SCL
         /// Backing delegate for PointEvent; add and remove are synchronized so concurrent
         /// subscribers do not lose each other's handlers.
         /// </summary>
-        private PointEventDelegate chb;
+        private PointEventDelegate m_pointEvent;
 
         /// <summary>
         /// Declaration of a delegate type that is called back to the client to notify
@@ -706,12 +706,12 @@ namespace DALLEVIK.SCL
               [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)] 
                     add
                     {
-                        this.chb = (PointEventDelegate)Delegate.Combine(this.chb, value);
+                        this.m_pointEvent = (PointEventDelegate)Delegate.Combine(this.m_pointEvent, value);
                     }
                     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)] 
                     remove
                     {
-                        this.chb = (PointEventDelegate)Delegate.Remove(this.chb, value);
+                        this.m_pointEvent = (PointEventDelegate)Delegate.Remove(this.m_pointEvent, value);
                     }
         }
 
@@ -737,7 +737,7 @@ namespace DALLEVIK.SCL
         {
             // Copy to a local first so a handler removed on another thread between the null check
             // and the call cannot cause a null invocation.
-            PointEventDelegate pointEvent = this.chb;
+            PointEventDelegate pointEvent = this.m_pointEvent;
             if (pointEvent != null)
                 pointEvent(value0);
         }
@@ -1041,7 +1041,7 @@ namespace DALLEVIK.SCL
         /// </summary>
         internal void firePointEvent(Object ob)
         {
-            PointEventDelegate pointEvent = this.chb;
+            PointEventDelegate pointEvent = this.m_pointEvent;
             if (pointEvent != null)
                 pointEvent(ob);
         }

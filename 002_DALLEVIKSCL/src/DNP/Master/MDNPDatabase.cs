@@ -248,7 +248,7 @@ namespace DALLEVIK.SCL.DNP.Master
 			pSim = (MDNPSimDatabaseStruct *)mdnpsim_init(pSession);
 			pSim->pUserHandle = pUserHandle;
 			m_pSclDataBase = pSim;
-			pSim->maxTotalAIs = gn;
+			pSim->maxTotalAIs = m_maxTotalAIs;
 			pSim->dbHandle = (int)getHandle();
 			if( !m_useSimDatabase )
 			{

@@ -12,7 +12,7 @@ namespace DALLEVIK.SCL.DNP.Master
         /// <summary>
         /// Most analog inputs the native database keeps (0: no limit).
         /// </summary>
-        protected ushort gn;
+        protected ushort m_maxTotalAIs;
 
         private readonly Dictionary<short, IntPtr> m_tables = new Dictionary<short, IntPtr>();
 

@@ -236,14 +236,14 @@ namespace DALLEVIK.SCL
             {
                 DALLEVIKDateTime *timePtr = this.m_pTime;
                 ushort uTime = *(ushort*)timePtr;
-                ushort value7 = (ushort)((ushort)uTime % 1000);
-                ushort value4 = (ushort)((ushort)uTime / 1000);
-                byte value3 = (byte)*(byte*)((long)timePtr + 2L);
-                byte value2 = (byte)*(byte*)((long)timePtr + 3L);
-                byte value6 = (byte)*(byte*)((long)timePtr + 5L);
-                byte value5 = (byte)*(byte*)((long)timePtr + 6L);
-                ushort value1 = (ushort)*(ushort*)((long)timePtr + 8L);
-                return new DateTime((int)value1, (int)value5, (int)value6, (int)value2, (int)value3, (int)value4, (int)value7);
+                ushort millisecond = (ushort)((ushort)uTime % 1000);
+                ushort second = (ushort)((ushort)uTime / 1000);
+                byte minute = (byte)*(byte*)((long)timePtr + 2L);
+                byte hour = (byte)*(byte*)((long)timePtr + 3L);
+                byte day = (byte)*(byte*)((long)timePtr + 5L);
+                byte month = (byte)*(byte*)((long)timePtr + 6L);
+                ushort year = (ushort)*(ushort*)((long)timePtr + 8L);
+                return new DateTime((int)year, (int)month, (int)day, (int)hour, (int)minute, (int)second, (int)millisecond);
             }
             catch (Exception)
             {
@@ -266,8 +266,8 @@ namespace DALLEVIK.SCL
         unsafe private void InitToNow(DALLEVIKDateTime* pTime)
         {
             System.DateTime now = System.DateTime.Now;
-            int value4 = (int)now.Second * 1000;
-            *(short*)pTime = (short)((now.Millisecond + value4));
+            int secondsInMilliseconds = (int)now.Second * 1000;
+            *(short*)pTime = (short)((now.Millisecond + secondsInMilliseconds));
             *(sbyte*)((long)pTime + 2L) = (sbyte)now.Minute;
             *(sbyte*)((long)pTime + 3L) = (sbyte)now.Hour;
             // The native field counts Monday 1 to Sunday 7, whereas System.DayOfWeek has Sunday 0;

@@ -236,14 +236,14 @@ namespace DALLEVIK.SCL
             {
                 DALLEVIKDateTime *timePtr = this.m_pTime;
                 ushort uTime = *(ushort*)timePtr;
-                ushort millisecond = (ushort)((ushort)uTime % 1000);
-                ushort second = (ushort)((ushort)uTime / 1000);
-                byte minute = (byte)*(byte*)((long)timePtr + 2L);
-                byte hour = (byte)*(byte*)((long)timePtr + 3L);
-                byte day = (byte)*(byte*)((long)timePtr + 5L);
-                byte month = (byte)*(byte*)((long)timePtr + 6L);
-                ushort year = (ushort)*(ushort*)((long)timePtr + 8L);
-                return new DateTime((int)year, (int)month, (int)day, (int)hour, (int)minute, (int)second, (int)millisecond);
+                ushort millisecond = (ushort)(uTime % 1000);
+                ushort second = (ushort)(uTime / 1000);
+                byte minute = *(byte*)((long)timePtr + 2L);
+                byte hour = *(byte*)((long)timePtr + 3L);
+                byte day = *(byte*)((long)timePtr + 5L);
+                byte month = *(byte*)((long)timePtr + 6L);
+                ushort year = *(ushort*)((long)timePtr + 8L);
+                return new DateTime(year, month, day, hour, minute, second, millisecond);
             }
             catch (Exception)
             {
@@ -266,7 +266,7 @@ namespace DALLEVIK.SCL
         unsafe private void InitToNow(DALLEVIKDateTime* pTime)
         {
             System.DateTime now = System.DateTime.Now;
-            int secondsInMilliseconds = (int)now.Second * 1000;
+            int secondsInMilliseconds = now.Second * 1000;
             *(short*)pTime = (short)((now.Millisecond + secondsInMilliseconds));
             *(sbyte*)((long)pTime + 2L) = (sbyte)now.Minute;
             *(sbyte*)((long)pTime + 3L) = (sbyte)now.Hour;

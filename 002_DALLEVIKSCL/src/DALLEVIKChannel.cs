@@ -245,12 +245,12 @@ namespace DALLEVIK.SCL
 		        m_ChannelConnectStateEvent = (ChannelConnectStateEventDelegate)System.Delegate.Remove(m_ChannelConnectStateEvent, value);
 	        }
         }
-        protected void raise_ChannelConnectStateEvent(DALLEVIKChannel value0, [MarshalAs(UnmanagedType.U1)] bool value1)
+        protected void raise_ChannelConnectStateEvent(DALLEVIKChannel channel, [MarshalAs(UnmanagedType.U1)] bool state)
         {
             var localChannelConnectStateEvent = m_ChannelConnectStateEvent;
 		    if (localChannelConnectStateEvent != null)
 		    {
-			    localChannelConnectStateEvent(value0, value1);
+			    localChannelConnectStateEvent(channel, state);
 		    }
         }
         public event SessionOpenEventDelegate SessionOpenEvent
@@ -271,12 +271,12 @@ namespace DALLEVIK.SCL
         /// With no subscriber the result is 0. With several subscribers, only the last handler's
         /// return value is returned.
         /// </summary>
-        protected int raise_SessionOpenEvent(DALLEVIKSession value0)
+        protected int raise_SessionOpenEvent(DALLEVIKSession session)
         {
             var localSessionOpenEvent = m_SessionOpenEvent;
 		    if (localSessionOpenEvent != null)
 		    {
-			    return localSessionOpenEvent(value0);
+			    return localSessionOpenEvent(session);
 		    }
             return 0;
         }
@@ -294,12 +294,12 @@ namespace DALLEVIK.SCL
 		        m_SessionModifyEvent = (SessionModifyEventDelegate)System.Delegate.Remove(m_SessionModifyEvent, value);
 	        }
         }
-        protected int raise_SessionModifyEvent(DALLEVIKSession value0)
+        protected int raise_SessionModifyEvent(DALLEVIKSession session)
         {
             var localSessionModifyEvent = m_SessionModifyEvent;
 		    if (localSessionModifyEvent != null)
 		    {
-			    return localSessionModifyEvent(value0);
+			    return localSessionModifyEvent(session);
 		    }
             return 0;
         }
@@ -317,12 +317,12 @@ namespace DALLEVIK.SCL
 		        m_SessionCloseEvent = (SessionCloseEventDelegate)System.Delegate.Remove(m_SessionCloseEvent, value);
 	        }
         }
-        protected int raise_SessionCloseEvent(DALLEVIKSession value0)
+        protected int raise_SessionCloseEvent(DALLEVIKSession session)
         {
             var localSessionCloseEvent = m_SessionCloseEvent;
 		    if (localSessionCloseEvent != null)
 		    {
-			    return localSessionCloseEvent(value0);
+			    return localSessionCloseEvent(session);
 		    }
             return 0;
         }
@@ -341,12 +341,12 @@ namespace DALLEVIK.SCL
 	        }
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        protected bool raise_SslTlsCheckCertificateEvent(DALLEVIKChannel value0, IntPtr value1, int value2)
+        protected bool raise_SslTlsCheckCertificateEvent(DALLEVIKChannel channel, IntPtr ssl, int error)
         {
             var localSslTlsCheckCertificateEvent = m_SslTlsCheckCertificateEvent;
 		    if (localSslTlsCheckCertificateEvent != null)
 		    {
-			    return localSslTlsCheckCertificateEvent(value0, value1, value2);
+			    return localSslTlsCheckCertificateEvent(channel, ssl, error);
             }
             // No subscriber means the certificate is reported as not acceptable.
             return false;
@@ -763,12 +763,12 @@ namespace DALLEVIK.SCL
 		        m_ChannelStatisticsEvent = (ChannelStatisticsEventDelegate)System.Delegate.Remove(m_ChannelStatisticsEvent, value);
 	        }
         }
-        protected void raise_ChannelStatisticsEvent(DALLEVIKChannel value0, DALLEVIKChannelStatData value1)
+        protected void raise_ChannelStatisticsEvent(DALLEVIKChannel channel, DALLEVIKChannelStatData statData)
         {
             var localChannelStatisticsEvent = m_ChannelStatisticsEvent;
 		    if (localChannelStatisticsEvent != null)
 		    {
-			    localChannelStatisticsEvent(value0, value1);
+			    localChannelStatisticsEvent(channel, statData);
 		    }
         }
         public event UnknownSessionCallbackEventDelegate unknownSessionCallbackEvent
@@ -785,12 +785,12 @@ namespace DALLEVIK.SCL
 		        m_UnknownSessionCallbackEvent = (UnknownSessionCallbackEventDelegate)System.Delegate.Remove(m_UnknownSessionCallbackEvent, value);
 	        }
         }
-        protected void raise_unknownSessionCallbackEvent(DALLEVIKChannel value0, byte value1, ushort value2, ushort value3)
+        protected void raise_unknownSessionCallbackEvent(DALLEVIKChannel channel, byte sessionType, ushort linkAddress, ushort destAddress)
         {
             var localUnknownSessionCallbackEvent = m_UnknownSessionCallbackEvent;
 		    if (localUnknownSessionCallbackEvent != null)
 		    {
-			    localUnknownSessionCallbackEvent(value0, value1, value2, value3);
+			    localUnknownSessionCallbackEvent(channel, sessionType, linkAddress, destAddress);
 		    }
         }
         /// <summary>

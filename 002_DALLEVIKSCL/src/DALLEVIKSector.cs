@@ -140,23 +140,23 @@ namespace DALLEVIK.SCL
             return "";
         }
 
-        protected void raise_DataBaseOpenEvent(DALLEVIKBaseObject value0)
+        protected void raise_DataBaseOpenEvent(DALLEVIKBaseObject dbObject)
         {
             // Copying the delegate first keeps a handler removed on another thread from making the
             // call hit null.
             DataBaseOpenEventDelegate handler = DataBaseOpenEvent;
             if (handler != null)
             {
-                handler(value0);
+                handler(dbObject);
             }
         }
 
-        protected void raise_SectorStatisticsEvent(DALLEVIKSector value0, DALLEVIKSectorStatData value1)
+        protected void raise_SectorStatisticsEvent(DALLEVIKSector sector, DALLEVIKSectorStatData statData)
         {
             SectorStatisticsEventDelegate handler = SectorStatisticsEvent;
             if (handler != null)
             {
-                handler(value0, value1);
+                handler(sector, statData);
             }
         }
 

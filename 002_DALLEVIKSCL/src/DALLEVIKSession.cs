@@ -32,52 +32,52 @@ namespace DALLEVIK.SCL
         public delegate void UnknownSectorCallbackEventDelegate(DALLEVIKSession sesn, UInt16 address);
 
         public event SessionStatisticsEventDelegate SessionStatisticsEvent;
-        protected void raise_SessionStatisticsEvent(DALLEVIKSession value0, DALLEVIKSessionStatData value1)
+        protected void raise_SessionStatisticsEvent(DALLEVIKSession session, DALLEVIKSessionStatData statData)
         {
             if (SessionStatisticsEvent != null)
-                SessionStatisticsEvent(value0, value1);
+                SessionStatisticsEvent(session, statData);
         }
 
         public event SessionOnlineStateEventDelegate SessionOnlineStateEvent;
-        protected void raise_SessionOnlineStateEvent(DALLEVIKSession value0, [MarshalAs(UnmanagedType.U1)] bool value1)
+        protected void raise_SessionOnlineStateEvent(DALLEVIKSession session, [MarshalAs(UnmanagedType.U1)] bool state)
         {
             if (SessionOnlineStateEvent != null)
-                SessionOnlineStateEvent(value0, value1);
+                SessionOnlineStateEvent(session, state);
         }
 
         public event DataBaseOpenEventDelegate DataBaseOpenEvent;
-        protected void raise_DataBaseOpenEvent(DALLEVIKBaseObject value0)
+        protected void raise_DataBaseOpenEvent(DALLEVIKBaseObject dbObject)
         {
             if (DataBaseOpenEvent != null)
-                DataBaseOpenEvent(value0);
+                DataBaseOpenEvent(dbObject);
         }
 
         public event SectorOpenEventDelegate SectorOpenEvent;
-        protected void raise_SectorOpenEvent(DALLEVIKSector value0)
+        protected void raise_SectorOpenEvent(DALLEVIKSector sector)
         {
             if (SectorOpenEvent != null)
-                SectorOpenEvent(value0);
+                SectorOpenEvent(sector);
         }
 
         public event SectorModifyEventDelegate SectorModifyEvent;
-        protected void raise_SectorModifyEvent(DALLEVIKSector value0)
+        protected void raise_SectorModifyEvent(DALLEVIKSector sector)
         {
             if (SectorModifyEvent != null)
-                SectorModifyEvent(value0);
+                SectorModifyEvent(sector);
         }
 
         public event SectorCloseEventDelegate SectorCloseEvent;
-        protected void raise_SectorCloseEvent(DALLEVIKSector value0)
+        protected void raise_SectorCloseEvent(DALLEVIKSector sector)
         {
             if (SectorCloseEvent != null)
-                SectorCloseEvent(value0);
+                SectorCloseEvent(sector);
         }
 
         public event UnknownSectorCallbackEventDelegate unknownSectorCallbackEvent;
-        protected void raise_unknownSectorCallbackEvent(DALLEVIKSession value0, UInt16 value1)
+        protected void raise_unknownSectorCallbackEvent(DALLEVIKSession sesn, UInt16 address)
         {
             if (unknownSectorCallbackEvent != null)
-                unknownSectorCallbackEvent(value0, value1);
+                unknownSectorCallbackEvent(sesn, address);
         }
 
         public abstract String GetDefaultName();

@@ -53,14 +53,14 @@ namespace DALLEVIK.SCL
             }
         }
         [SpecialName]
-        protected void raise_CloseEvent(DALLEVIKSimDataBase value0, object value1)
+        protected void raise_CloseEvent(DALLEVIKSimDataBase db, object tag)
         {
            // Copies the handler into a local first, so an unsubscribe between the null check and
            // the call cannot cause a null invocation.
            CloseDelegate eventHandler = this.m_closeEvent;
           if (eventHandler != null)
           {
-               eventHandler(value0, value1);
+               eventHandler(db, tag);
           }
         }
         public event UpdateDBEventDelegate UpdateDBEvent
@@ -77,12 +77,12 @@ namespace DALLEVIK.SCL
             }
         }
         [SpecialName]
-        protected void raise_UpdateDBEvent(DALLEVIKSimPoint value0)
+        protected void raise_UpdateDBEvent(DALLEVIKSimPoint simPoint)
         {
            UpdateDBEventDelegate eventHandler = this.m_updateDBEvent;
           if (eventHandler != null)
           {
-               eventHandler(value0);
+               eventHandler(simPoint);
           }
         }
         public event AddPointEventDelegate AddPointEvent
@@ -99,12 +99,12 @@ namespace DALLEVIK.SCL
             }
         }
         [SpecialName]
-        protected void raise_AddPointEvent(DALLEVIKSimPoint value0)
+        protected void raise_AddPointEvent(DALLEVIKSimPoint simPoint)
         {
            AddPointEventDelegate eventHandler = this.m_addPointEvent;
           if (eventHandler != null)
           {
-               eventHandler(value0);
+               eventHandler(simPoint);
           }
         }
         public event DeletePointEventDelegate DeletePointEvent
@@ -121,12 +121,12 @@ namespace DALLEVIK.SCL
             }
         }
         [SpecialName]
-        protected void raise_DeletePointEvent(DALLEVIKSimPoint value0)
+        protected void raise_DeletePointEvent(DALLEVIKSimPoint simPoint)
         {
            DeletePointEventDelegate eventHandler = this.m_deletePointEvent;
           if (eventHandler != null)
           {
-               eventHandler(value0);
+               eventHandler(simPoint);
           }
         }
         public event ClearDBEventDelegate ClearDBEvent
@@ -143,12 +143,12 @@ namespace DALLEVIK.SCL
             }
         }
         [SpecialName]
-        protected void raise_ClearDBEvent(DALLEVIKBaseObject value0)
+        protected void raise_ClearDBEvent(DALLEVIKBaseObject dallevikObject)
         {
            ClearDBEventDelegate eventHandler = this.m_clearDBEvent;
           if (eventHandler != null)
           {
-               eventHandler(value0);
+               eventHandler(dallevikObject);
           }
         }
 

@@ -733,13 +733,13 @@ namespace DALLEVIK.SCL
         private protected abstract UInt32 GetPointNumber();
 
         [System.Runtime.CompilerServices.SpecialName()]
-        protected void raise_PointEvent(Object value0)
+        protected void raise_PointEvent(Object ob)
         {
             // Copy to a local first so a handler removed on another thread between the null check
             // and the call cannot cause a null invocation.
             PointEventDelegate pointEvent = this.m_pointEvent;
             if (pointEvent != null)
-                pointEvent(value0);
+                pointEvent(ob);
         }
 
         /// <summary>

@@ -1443,11 +1443,11 @@ namespace DALLEVIK.SCL
         internal unsafe bool FireSslTlsCheckCertificate(void* ssl, int error)
         {
             bool acceptable;
-            IntPtr value0 = (IntPtr)ssl;
+            IntPtr sslHandle = (IntPtr)ssl;
             SslTlsCheckCertificateEventDelegate localSslTlsCheckCertificateEvent = m_SslTlsCheckCertificateEvent;
 		    if (localSslTlsCheckCertificateEvent != null)
 		    {
-                acceptable = localSslTlsCheckCertificateEvent(this, value0, (int) error);
+                acceptable = localSslTlsCheckCertificateEvent(this, sslHandle, (int) error);
 		    }
             else
             {

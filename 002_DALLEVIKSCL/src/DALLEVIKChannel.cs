@@ -1447,7 +1447,7 @@ namespace DALLEVIK.SCL
             SslTlsCheckCertificateEventDelegate localSslTlsCheckCertificateEvent = m_SslTlsCheckCertificateEvent;
 		    if (localSslTlsCheckCertificateEvent != null)
 		    {
-                acceptable = localSslTlsCheckCertificateEvent(this, sslHandle, (int) error);
+                acceptable = localSslTlsCheckCertificateEvent(this, sslHandle, error);
 		    }
             else
             {

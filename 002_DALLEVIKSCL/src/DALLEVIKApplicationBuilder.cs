@@ -62,9 +62,9 @@ namespace DALLEVIK.SCL
             g_pAppl = null;
             g_pProtocolBuffer = null;
         }
-        protected void Dispose(bool A_0)
+        protected void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 Destroy();
             }

@@ -84,9 +84,9 @@ namespace DALLEVIK.SCL
             }
         }
 
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0 == true)
+            if (disposing == true)
             {
                 this.RemoveFromDictionary(this.handle);
             }

@@ -314,10 +314,10 @@ namespace DALLEVIK.SCL
 
 
         [HandleProcessCorruptedStateExceptions()]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // Both paths free the native block, Destroy by way of FreeTime.
-            if (A_0 == true)
+            if (disposing == true)
             {
                 this.Destroy();
             }

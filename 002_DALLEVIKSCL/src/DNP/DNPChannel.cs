@@ -467,9 +467,9 @@ namespace DALLEVIK.SCL.DNP
         /// make sure the base class is disposed even when freeing native memory throws.
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
-        protected sealed override void Dispose(bool A_0)
+        protected sealed override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

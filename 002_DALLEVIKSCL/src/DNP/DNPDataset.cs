@@ -152,9 +152,9 @@ namespace DALLEVIK.SCL.DNP
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
-        protected void Dispose([MarshalAs(UnmanagedType.I1)] bool A_0)
+        protected void Dispose([MarshalAs(UnmanagedType.I1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 cleanup();
             }
@@ -365,9 +365,9 @@ namespace DALLEVIK.SCL.DNP
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
-        protected void Dispose([MarshalAs(UnmanagedType.I1)] bool A_0)
+        protected void Dispose([MarshalAs(UnmanagedType.I1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 cleanup();
             }

@@ -84,7 +84,7 @@ namespace DALLEVIK.SCL.DNP.Master
             throw new NotSupportedException("Simulated database XML is not part of this build");
         }
 
-        protected override unsafe void Dispose(bool A_0)
+        protected override unsafe void Dispose(bool disposing)
         {
             lock (m_tables)
             {
@@ -92,7 +92,7 @@ namespace DALLEVIK.SCL.DNP.Master
                     Module1.delete((void*)table);
                 m_tables.Clear();
             }
-            base.Dispose(A_0);
+            base.Dispose(disposing);
         }
     }
 }

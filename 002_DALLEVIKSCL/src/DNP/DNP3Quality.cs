@@ -15,39 +15,39 @@ namespace DALLEVIK.SCL.DNP
 
         public override string ToString()
         {
-            string text1 = "";
+            string text = "";
             byte b = Flags;
             if ((b & 1) != 0)
             {
-                text1 = text1 + "Online";
+                text = text + "Online";
             }
             else
             {
-                text1 = text1 + "Offline";
+                text = text + "Offline";
             }
             if ((b & 2) != 0)
             {
-                text1 = text1 + ", Restart";
+                text = text + ", Restart";
             }
             if ((b & 4) != 0)
             {
-                text1 = text1 + ", Comm Lost";
+                text = text + ", Comm Lost";
             }
             if ((b & 8) != 0)
             {
-                text1 = text1 + ", Remote";
+                text = text + ", Remote";
             }
             if ((b & 16) != 0)
             {
-                text1 = text1 + ", Local";
+                text = text + ", Local";
             }
             if ((b & 32) != 0)
             {
                 // Bit 5 is Chatter here; the counter and analog subclasses give that bit their own
                 // meaning.
-                text1 = text1 + ", Chatter";
+                text = text + ", Chatter";
             }
-            return text1;
+            return text;
         }
 
 

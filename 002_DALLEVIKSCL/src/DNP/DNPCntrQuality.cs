@@ -15,42 +15,42 @@ namespace DALLEVIK.SCL.DNP
 
         public override sealed string ToString()
         {
-            string text1 = "";
+            string text = "";
             // For example, flags 0x21 give "Online, Roll Over", and 0x00 gives "Offline".
             byte b = Flags;
             if ((b & 1) != 0)
             {
-                text1 = text1 + "Online";
+                text = text + "Online";
             }
             else
             {
-                text1 = text1 + "Offline";
+                text = text + "Offline";
             }
             if ((b & 2) != 0)
             {
-                text1 = text1 + ", Restart";
+                text = text + ", Restart";
             }
             if ((b & 4) != 0)
             {
-                text1 = text1 + ", Comm Lost";
+                text = text + ", Comm Lost";
             }
             if ((b & 8) != 0)
             {
-                text1 = text1 + ", Remote";
+                text = text + ", Remote";
             }
             if ((b & 16) != 0)
             {
-                text1 = text1 + ", Local";
+                text = text + ", Local";
             }
             if ((b & 32) != 0)
             {
-                text1 = text1 + ", Roll Over";
+                text = text + ", Roll Over";
             }
             if ((b & 64) != 0)
             {
-                text1 = text1 + ", Discontinuity";
+                text = text + ", Discontinuity";
             }
-            return text1;
+            return text;
         }
 
 

@@ -31,7 +31,7 @@ namespace DALLEVIK.SCL.DNP
             GetOwnerValue();
 
             // Values outside the four known states fall back to their plain numeric text.
-            string text1 = m_value.ToString();
+            string text = m_value.ToString();
             switch (m_value)
             {
                 case (int)DNP_DOUBLEPOINT_STATE.dnp_DoublePoint_Intermediate:
@@ -44,7 +44,7 @@ namespace DALLEVIK.SCL.DNP
                     // The Undefined state is shown as "indeterminate".
                     return "indeterminate";
             }
-            return text1;
+            return text;
         }
 
 

@@ -27,7 +27,7 @@ namespace DALLEVIK.SCL
 
         public DALLEVIKApplChanSesnSctrBase()
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 m_simDataBaseXml = "";
@@ -35,13 +35,13 @@ namespace DALLEVIK.SCL
                 m_tempChanID = 0;
                 m_tempSesnID = 0;
                 m_logDisplay = true;
-                // flag stays false only if an assignment above threw; the finally then removes
+                // constructed stays false only if an assignment above threw; the finally then removes
                 // this handle from the lookup dictionary before the exception propagates.
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
         }

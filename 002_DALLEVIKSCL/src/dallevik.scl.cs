@@ -1056,7 +1056,7 @@ namespace DALLEVIK.SCL
         /// </summary>
         protected unsafe DALLEVIKSimPoint(TMWSIMPointStruct* p, DALLEVIKSimDataBase dataBase)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 this.m_pDALLEVIKSimPoint = p;
@@ -1065,11 +1065,11 @@ namespace DALLEVIK.SCL
                 this.m_dataBase = dataBase;
                 this.m_objectTag = null;
                 this.AddToDictionary();
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -1084,7 +1084,7 @@ namespace DALLEVIK.SCL
         /// </summary>
         protected unsafe DALLEVIKSimPoint()
         {            
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 this.m_pDALLEVIKSimPoint = (TMWSIMPointStruct*)0;
@@ -1092,11 +1092,11 @@ namespace DALLEVIK.SCL
                 this.m_pointValue = null;
                 this.m_dataBase = null;
                 this.m_objectTag = null;
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

@@ -15,7 +15,7 @@ namespace DALLEVIK.SCL.DNP
 
         public DNPTime(uint mostSignificant, ushort leastSignificant)
         {
-            bool flag1 = false;
+            bool constructed = false;
             try
             {
                 unsafe
@@ -27,13 +27,13 @@ namespace DALLEVIK.SCL.DNP
                     ((DALLEVIKTypesMsSince70*)this.m_pMSSince70Time)->LeastSignificant = leastSignificant;
                 }
                 this.m_converted = false;
-                flag1 = true;
+                constructed = true;
             }
             finally
             {
                 // If allocation or setup throws, the base class resources are released before the
                 // exception leaves the constructor.
-                if (!flag1)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

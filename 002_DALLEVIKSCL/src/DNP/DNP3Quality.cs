@@ -17,7 +17,7 @@ namespace DALLEVIK.SCL.DNP
         {
             string text = "";
             byte b = Flags;
-            if ((b & 1) != 0)
+            if ((b & DNPDatabaseFlags.ON_LINE) != 0)
             {
                 text = text + "Online";
             }
@@ -25,23 +25,23 @@ namespace DALLEVIK.SCL.DNP
             {
                 text = text + "Offline";
             }
-            if ((b & 2) != 0)
+            if ((b & DNPDatabaseFlags.RESTART) != 0)
             {
                 text = text + ", Restart";
             }
-            if ((b & 4) != 0)
+            if ((b & DNPDatabaseFlags.COMM_LOST) != 0)
             {
                 text = text + ", Comm Lost";
             }
-            if ((b & 8) != 0)
+            if ((b & DNPDatabaseFlags.REMOTE_FORCED) != 0)
             {
                 text = text + ", Remote";
             }
-            if ((b & 16) != 0)
+            if ((b & DNPDatabaseFlags.LOCAL_FORCED) != 0)
             {
                 text = text + ", Local";
             }
-            if ((b & 32) != 0)
+            if ((b & DNPDatabaseFlags.CHATTER) != 0)
             {
                 // Bit 5 is Chatter here; the counter and analog subclasses give that bit their own
                 // meaning.

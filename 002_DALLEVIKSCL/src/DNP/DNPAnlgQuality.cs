@@ -18,7 +18,7 @@ namespace DALLEVIK.SCL.DNP
             string text = "";
             // For example, flags 0x23 give "Online, Restart, Over Range".
             byte b = Flags;
-            if ((b & 1) != 0)
+            if ((b & DNPDatabaseFlags.ON_LINE) != 0)
             {
                 text = text + "Online";
             }
@@ -26,27 +26,27 @@ namespace DALLEVIK.SCL.DNP
             {
                 text = text + "Offline";
             }
-            if ((b & 2) != 0)
+            if ((b & DNPDatabaseFlags.RESTART) != 0)
             {
                 text = text + ", Restart";
             }
-            if ((b & 4) != 0)
+            if ((b & DNPDatabaseFlags.COMM_LOST) != 0)
             {
                 text = text + ", Comm Lost";
             }
-            if ((b & 8) != 0)
+            if ((b & DNPDatabaseFlags.REMOTE_FORCED) != 0)
             {
                 text = text + ", Remote";
             }
-            if ((b & 16) != 0)
+            if ((b & DNPDatabaseFlags.LOCAL_FORCED) != 0)
             {
                 text = text + ", Local";
             }
-            if ((b & 32) != 0)
+            if ((b & DNPDatabaseFlags.OVER_RANGE) != 0)
             {
                 text = text + ", Over Range";
             }
-            if ((b & 64) != 0)
+            if ((b & DNPDatabaseFlags.REFERENCE_CHK) != 0)
             {
                 text = text + ", Reference Check";
             }

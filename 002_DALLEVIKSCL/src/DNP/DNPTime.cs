@@ -23,8 +23,8 @@ namespace DALLEVIK.SCL.DNP
                     // Eight bytes are allocated for the 32-bit high part and the 16-bit low part
                     // together.
                     this.m_pMSSince70Time = (DALLEVIKTypesMsSince70*)(Module1.@new(((uint)8)));
-                    ((DALLEVIKTypesMsSince70*)this.m_pMSSince70Time)->MostSignificant = mostSignificant;
-                    ((DALLEVIKTypesMsSince70*)this.m_pMSSince70Time)->LeastSignificant = leastSignificant;
+                    this.m_pMSSince70Time->MostSignificant = mostSignificant;
+                    this.m_pMSSince70Time->LeastSignificant = leastSignificant;
                 }
                 this.m_converted = false;
                 constructed = true;
@@ -51,7 +51,7 @@ namespace DALLEVIK.SCL.DNP
             // is not reflected in m_pTime.
             if (!m_converted)
             {
-                Module1.dnpdtime_msSince70ToDateTime(m_pTime, (DALLEVIKTypesMsSince70*)m_pMSSince70Time);
+                Module1.dnpdtime_msSince70ToDateTime(m_pTime, m_pMSSince70Time);
                 m_converted = true;
             }
         }
@@ -60,11 +60,11 @@ namespace DALLEVIK.SCL.DNP
         {
             get
             {
-                return ((DALLEVIKTypesMsSince70*)this.m_pMSSince70Time)->MostSignificant;
+                return this.m_pMSSince70Time->MostSignificant;
             }
             set
             {
-                ((DALLEVIKTypesMsSince70*)this.m_pMSSince70Time)->MostSignificant = value;
+                this.m_pMSSince70Time->MostSignificant = value;
             }
         }
 
@@ -72,11 +72,11 @@ namespace DALLEVIK.SCL.DNP
         {
             get
             {
-                return ((DALLEVIKTypesMsSince70*)this.m_pMSSince70Time)->LeastSignificant;
+                return this.m_pMSSince70Time->LeastSignificant;
             }
             set
             {
-                ((DALLEVIKTypesMsSince70*)this.m_pMSSince70Time)->LeastSignificant = value;
+                this.m_pMSSince70Time->LeastSignificant = value;
             }
         }
 

@@ -19,7 +19,7 @@ namespace DALLEVIK.SCL.DNP
             unsafe
             {
                 DNPDATA_ATTRIBUTE_VALUE* pAttrValue;
-                pAttrValue = (DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue;
+                pAttrValue = m_pAttrValue;
 
                 // Only a VisibleString attribute can take text; other types are left untouched and
                 // false is returned.
@@ -52,7 +52,7 @@ namespace DALLEVIK.SCL.DNP
             unsafe
             {
                 DNPDATA_ATTRIBUTE_VALUE* pAttrValue;
-                pAttrValue = (DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue;
+                pAttrValue = m_pAttrValue;
 
                 // The value is converted to whatever type the native record already declares; the
                 // call never changes DataType.
@@ -97,7 +97,7 @@ namespace DALLEVIK.SCL.DNP
             unsafe
             {
                 DNPDATA_ATTRIBUTE_VALUE* pAttrValue;
-                pAttrValue = (DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue;
+                pAttrValue = m_pAttrValue;
 
                 switch (pAttrValue->DataType)
                 {
@@ -134,7 +134,7 @@ namespace DALLEVIK.SCL.DNP
         {
             get
             {
-                return (DNP_DEVICE_ATTR_TYPE)(((DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue)->DataType);
+                return (DNP_DEVICE_ATTR_TYPE)(m_pAttrValue->DataType);
             }
         }
 
@@ -142,11 +142,11 @@ namespace DALLEVIK.SCL.DNP
         {
             get
             {
-                return ((DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue)->Length;
+                return m_pAttrValue->Length;
             }
             set
             {
-                ((DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue)->Length = value;
+                m_pAttrValue->Length = value;
             }
         }
 
@@ -168,15 +168,15 @@ namespace DALLEVIK.SCL.DNP
             {
                 // Reading the pointer of a non-string attribute throws instead of handing back
                 // union bytes as a pointer.
-                if(((DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue)->DataType != (int)DALLEVIK.SCL.DNP.DNP_DEVICE_ATTR_TYPE.VisibleString)
+                if(m_pAttrValue->DataType != (int)DALLEVIK.SCL.DNP.DNP_DEVICE_ATTR_TYPE.VisibleString)
                 {
                     throw new Exception("Attribute value can't be set to string");
                 }
-                return ((DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue)->StringValue;
+                return m_pAttrValue->StringValue;
             }
             set
             {
-                ((DNPDATA_ATTRIBUTE_VALUE*)m_pAttrValue)->StringValue = value;
+                m_pAttrValue->StringValue = value;
                 // Setting the pointer hands ownership to this object, which will later free it
                 // with FreeHGlobal, so it must come from the global heap.
                 m_allocated = true;

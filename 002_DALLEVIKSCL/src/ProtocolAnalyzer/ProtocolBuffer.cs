@@ -301,7 +301,7 @@ namespace DALLEVIK.SCL.ProtocolAnalyzer
 			if(pdoIndex == -1) // Input is flag to fail conversion
 				return (-1);
 			Monitor.Enter(m_protocolDataList);
-            for (int i = 0; i < (int)m_protocolDataList.Count; i++)
+            for (int i = 0; i < m_protocolDataList.Count; i++)
             {
                 ProtocolDataObject pdo = m_protocolDataList[i];
                 if (CheckFilter(pdo))
@@ -324,7 +324,7 @@ namespace DALLEVIK.SCL.ProtocolAnalyzer
 			int  scrollCount = 0;
 			int i;
 			Monitor.Enter(m_protocolDataList);
-            for (i = 0; i < (int)m_protocolDataList.Count; i++)
+            for (i = 0; i < m_protocolDataList.Count; i++)
             {
                 ProtocolDataObject pdo = m_protocolDataList[i];
                 if (CheckFilter(pdo))

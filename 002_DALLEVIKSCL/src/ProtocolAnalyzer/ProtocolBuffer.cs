@@ -886,10 +886,9 @@ namespace DALLEVIK.SCL.ProtocolAnalyzer
 		//---------------------------------------------------------------------
 		public void Add(SCLDIAG_ID sourceId, DALLEVIKChannel _channel, DALLEVIKSession _session, DALLEVIKSector _sector, DALLEVIKTime _time, string text) 
 		{
-			bool myIsTrue = true;  // work around compiler warning 162
 			// Data that arrives while the buffer is paused, silenced or being cleared is
 			// discarded, not queued.
-			if (m_bPauseBuffer == myIsTrue || m_bClearInProgress == myIsTrue || m_bSilentBuffer == myIsTrue )
+			if (m_bPauseBuffer || m_bClearInProgress || m_bSilentBuffer )
 			{
 				return;
 			}

@@ -192,11 +192,9 @@ namespace DALLEVIK.SCL
         {
             get
             {
-                DALLEVIK_CLASS_MASK temp;
                 // The stored byte is widened back to the mask type unchanged, so a value set as
                 // 0x05 reads back as the same two flags, 0x01 and 0x04.
-                temp = (DALLEVIK_CLASS_MASK)m_eventClass;
-                return temp;
+                return (DALLEVIK_CLASS_MASK)m_eventClass;
             }
             set
             {

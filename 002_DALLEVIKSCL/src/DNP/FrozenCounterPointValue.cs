@@ -30,8 +30,7 @@ namespace DALLEVIK.SCL.DNP
             GetOwnerValue();
             // Refreshed from the owner first, so the text shows the current value rather than a
             // cached one.
-            uint text1 = m_value;
-            return text1.ToString();
+            return m_value.ToString();
         }
 
 

@@ -266,13 +266,11 @@ namespace DALLEVIK.SCL
                 {
                     while (i < (usersArray.Length - 1))
                     {
-                        int num2 = i + 1;
-                        usersArray[i] = usersArray[num2];
-                        i = num2;
+                        usersArray[i] = usersArray[i + 1];
+                        i++;
                     }
                 }
-                DALLEVIKAuthUser[] userArray2 = new DALLEVIKAuthUser[usersArray.Length - 1];
-                m_authUsers = userArray2;
+                m_authUsers = new DALLEVIKAuthUser[usersArray.Length - 1];
                 for (int j = 0; j < m_authUsers.Length; j++)
                 {
                     m_authUsers[j] = usersArray[j];

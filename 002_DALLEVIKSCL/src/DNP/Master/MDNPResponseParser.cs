@@ -149,9 +149,9 @@ namespace DALLEVIK.SCL.DNP.Master
         private bool ParseApplicationHeader()
         {
             byte* pRecFragment = m_pRecFragment;
-            m_ac = (byte)*((byte *)pRecFragment + 0);
-            m_fc = (byte)*((byte *)pRecFragment + 1);
-            m_iin = (UInt16)(((*((byte *)pRecFragment + 2)) << 8) |  ((*((byte *)pRecFragment + 3))));
+            m_ac = *(pRecFragment + 0);
+            m_fc = *(pRecFragment + 1);
+            m_iin = (UInt16)(((*(pRecFragment + 2)) << 8) |  ((*(pRecFragment + 3))));
             m_offset = 4;
             return true;
         }
@@ -159,11 +159,11 @@ namespace DALLEVIK.SCL.DNP.Master
         [return: MarshalAs(UnmanagedType.U1)] 
         private bool ParseObjectHeader()
         {
-            m_currentObject.m_group = (byte)*((byte*)(m_pRecFragment + m_offset));
+            m_currentObject.m_group = *(m_pRecFragment + m_offset);
             m_offset += 1;
-            m_currentObject.m_variation = (byte)*((byte*)(m_pRecFragment + m_offset));
+            m_currentObject.m_variation = *(m_pRecFragment + m_offset);
             m_offset += 1;
-            m_currentObject.m_qualifier = (byte)*((byte *)(m_pRecFragment + m_offset));
+            m_currentObject.m_qualifier = *(m_pRecFragment + m_offset);
             m_offset += 1;
             
             MDNPResponseObject thisOne =m_currentObject;
@@ -172,9 +172,9 @@ namespace DALLEVIK.SCL.DNP.Master
             {
                 case 0x00: // Start-Stop 8 bit indices 
                 {
-                    thisOne.m_firstPointNumber = (byte)*((byte*)(m_pRecFragment + m_offset));
+                    thisOne.m_firstPointNumber = *(m_pRecFragment + m_offset);
                     m_offset += 1;
-                    m_currentObject.m_stop = (byte)*((byte*)(m_pRecFragment + m_offset));
+                    m_currentObject.m_stop = *(m_pRecFragment + m_offset);
                     m_offset += 1;
                     thisOne = m_currentObject;
                     thisOne.m_numberOfPoints = (UInt16)(thisOne.m_stop - thisOne.m_firstPointNumber + 1); 
@@ -183,11 +183,11 @@ namespace DALLEVIK.SCL.DNP.Master
 
                 case 0x01: // Start-Stop 16 bit indices 
                 {
-                    byte* pTmp = ((byte*)(m_pRecFragment + m_offset));
-                    thisOne.m_firstPointNumber = (UInt16)(((*((byte*)pTmp + 1)) << 8) | (*((byte*)pTmp)));
+                    byte* pTmp = m_pRecFragment + m_offset;
+                    thisOne.m_firstPointNumber = (UInt16)(((*(pTmp + 1)) << 8) | (*pTmp));
                     m_offset += 2;
-                    byte* pTmp2 = ((byte*)(m_pRecFragment + m_offset));
-                    m_currentObject.m_stop = (UInt16)(((*((byte*)pTmp2 + 1)) << 8) | (*((byte*)pTmp2)));
+                    byte* pTmp2 = m_pRecFragment + m_offset;
+                    m_currentObject.m_stop = (UInt16)(((*(pTmp2 + 1)) << 8) | (*pTmp2));
                     m_offset += 2;
                     thisOne = m_currentObject;
                     thisOne.m_numberOfPoints = (UInt16)(thisOne.m_stop - thisOne.m_firstPointNumber + 1); 
@@ -197,7 +197,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 case 0x07: // Limit = 1 byte 
                 {
                     thisOne.m_firstPointNumber = 0;
-                    m_currentObject.m_numberOfPoints = (byte)*((byte*)(m_pRecFragment+m_offset));
+                    m_currentObject.m_numberOfPoints = *(m_pRecFragment+m_offset);
                     m_offset += 1;
                 }
                 break;
@@ -205,15 +205,15 @@ namespace DALLEVIK.SCL.DNP.Master
                 case 0x08: // Limit = 2 bytes 
                 {
                     thisOne.m_firstPointNumber = 0;
-                    byte* pTmp = ((byte*)(m_pRecFragment + m_offset));
-                    m_currentObject.m_numberOfPoints = (UInt16)(((*((byte*)pTmp + 1)) << 8) | (*((byte*)pTmp)));
+                    byte* pTmp = m_pRecFragment + m_offset;
+                    m_currentObject.m_numberOfPoints = (UInt16)(((*(pTmp + 1)) << 8) | (*pTmp));
                     m_offset += 2;
                 }
                 break;
 
                 case 0x17: // Limit = 1 byte 
                 {
-                    thisOne.m_numberOfPoints = (byte)*((byte*)(m_pRecFragment+m_offset));
+                    thisOne.m_numberOfPoints = *(m_pRecFragment+m_offset);
                     m_offset += 1;
                 }
                 break;
@@ -221,15 +221,15 @@ namespace DALLEVIK.SCL.DNP.Master
                 case 0x1B: 
                 case 0x5B: 
                 {
-                    thisOne.m_numberOfPoints = (byte)*((byte*)(m_pRecFragment+m_offset));
+                    thisOne.m_numberOfPoints = *(m_pRecFragment+m_offset);
                     m_offset += 1;
                 }
                 break;
                 
                 case 0x28: // Limit = 2 bytes 
                 {
-                    byte* pTmp = ((byte*)(m_pRecFragment + m_offset));
-                    thisOne.m_numberOfPoints = (UInt16)(((*((byte*)pTmp + 1)) << 8) | (*((byte*)pTmp)));
+                    byte* pTmp = m_pRecFragment + m_offset;
+                    thisOne.m_numberOfPoints = (UInt16)(((*(pTmp + 1)) << 8) | (*pTmp));
                     m_offset += 2;
                 }
                 break;
@@ -560,7 +560,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)(m_pRecFragment[m_offset] & 0x7f);
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_relativeTimes[point] = (UInt16)(((*((byte*)pTmp + 1)) << 8) | (*((byte*)pTmp + 0)));
+                m_currentObject.m_relativeTimes[point] = (UInt16)(((*(pTmp + 1)) << 8) | (*(pTmp + 0)));
                 m_offset += 2;
             }
             return true;
@@ -711,7 +711,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)(m_pRecFragment[m_offset] & 0x3f);
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_relativeTimes[point] = (UInt16)((*((byte*)pTmp + 1)) << 8 | *((byte*)pTmp + 0)); 
+                m_currentObject.m_relativeTimes[point] = (UInt16)((*(pTmp + 1)) << 8 | *(pTmp + 0)); 
                 m_offset += 2;
             }
             return true;
@@ -880,10 +880,10 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_counts[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_onTimes[point] = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+                m_currentObject.m_onTimes[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
                 byte* pTmp2 = m_pRecFragment + m_offset;
-                m_currentObject.m_offTimes[point] = (UInt32)(((((*((byte*)pTmp2 + 3)) << 8 | (*((byte*)pTmp2 + 2))) << 8 | (*((byte*)pTmp2 + 1))) << 8) | (*((byte*)pTmp2)));
+                m_currentObject.m_offTimes[point] = (UInt32)(((((*(pTmp2 + 3)) << 8 | (*(pTmp2 + 2))) << 8 | (*(pTmp2 + 1))) << 8) | (*pTmp2));
                 m_offset += 4;
                 m_currentObject.m_statuses[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
@@ -906,10 +906,10 @@ namespace DALLEVIK.SCL.DNP.Master
             m_currentObject.m_counts[0] = (Byte)m_pRecFragment[m_offset];
             m_offset += 1;
             byte* pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_onTimes[0] = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+            m_currentObject.m_onTimes[0] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
             m_offset += 4;
             byte* pTmp2 = m_pRecFragment + m_offset;
-            m_currentObject.m_offTimes[0] = (UInt32)(((((*((byte*)pTmp2 + 3)) << 8 | (*((byte*)pTmp2 + 2))) << 8 | (*((byte*)pTmp2 + 1))) << 8) | (*((byte*)pTmp2)));
+            m_currentObject.m_offTimes[0] = (UInt32)(((((*(pTmp2 + 3)) << 8 | (*(pTmp2 + 2))) << 8 | (*(pTmp2 + 1))) << 8) | (*pTmp2));
             m_offset += 4;
             m_currentObject.m_statuses[0] = (Byte)m_pRecFragment[m_offset];
             m_offset += 1;
@@ -1002,7 +1002,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1018,7 +1018,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt16)((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0)));
+                m_currentObject.m_values[point] = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
                 m_offset += 2;
             }
             return true;
@@ -1033,7 +1033,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
 
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1047,7 +1047,7 @@ namespace DALLEVIK.SCL.DNP.Master
             {
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt16)((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0)));
+                m_currentObject.m_values[point] = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
                 m_offset += 2;
             }
             return true;
@@ -1086,7 +1086,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1102,7 +1102,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt16)((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0)));
+                m_currentObject.m_values[point] = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
                 m_offset += 2;
             }
             return true;
@@ -1121,7 +1121,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
                 m_offset += 6;
@@ -1141,7 +1141,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+                m_currentObject.m_values[point] = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
                 m_offset += 2;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
                 m_offset += 6;
@@ -1158,7 +1158,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
 
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp))) ;
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp)) ;
                 m_offset += 4;
             }
             return true;
@@ -1172,7 +1172,7 @@ namespace DALLEVIK.SCL.DNP.Master
             {
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt16)((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0)));
+                m_currentObject.m_values[point] = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
                 m_offset += 2;
             }
             return true;
@@ -1210,7 +1210,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1226,7 +1226,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] =  ((UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte *)pTmp + 0))));
+                m_currentObject.m_values[point] =  ((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 m_offset += 2;
             }
             return true;
@@ -1245,7 +1245,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 
                 m_offset += 4;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
@@ -1267,7 +1267,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
                 
                 byte* pTmp = m_pRecFragment + m_offset;
-                 m_currentObject.m_values[point] =  ((UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0))));
+                 m_currentObject.m_values[point] =  ((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 
                 m_offset += 2;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
@@ -1306,7 +1306,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1323,7 +1323,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
 
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] =  (UInt16)(((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0))));
+                m_currentObject.m_values[point] =  (UInt16)(((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 
                 m_offset += 2;
             }
@@ -1343,7 +1343,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
                 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
                 m_offset += 6;
@@ -1364,7 +1364,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] =  ((UInt16)(((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)))));
+                m_currentObject.m_values[point] =  ((UInt16)(((*(pTmp + 1)) << 8 | (*(pTmp + 0)))));
                 
                 m_offset += 2;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
@@ -1407,7 +1407,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1424,7 +1424,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
                
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)((UInt16)((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0))));
+                m_currentObject.m_values[point] = (UInt32)((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 
                 m_offset += 2;
             }
@@ -1439,7 +1439,7 @@ namespace DALLEVIK.SCL.DNP.Master
             {
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1453,7 +1453,7 @@ namespace DALLEVIK.SCL.DNP.Master
             {
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
                 byte *pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)((UInt16)((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0))));
+                m_currentObject.m_values[point] = (UInt32)((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 m_offset += 2;
             }
             return true;
@@ -1518,7 +1518,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1534,7 +1534,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] =  ((UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0))));
+                m_currentObject.m_values[point] =  ((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 m_offset += 2;
             }
             return true;
@@ -1553,7 +1553,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8 | (*((byte*)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8 | (*pTmp));
                 
                 m_offset += 4;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
@@ -1575,7 +1575,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
                 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] =  ((UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0))));
+                m_currentObject.m_values[point] =  ((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 
                 m_offset += 2;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
@@ -1675,7 +1675,7 @@ namespace DALLEVIK.SCL.DNP.Master
             {
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)((UInt16)((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0))));
+                m_currentObject.m_values[point] = (UInt32)((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 m_offset += 2;
             }
             return true;
@@ -1690,7 +1690,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] =  (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] =  (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
 
                 m_offset += 4;
             }
@@ -1727,7 +1727,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1742,7 +1742,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] =  (UInt32)((UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0))));
+                m_currentObject.m_values[point] =  (UInt32)((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 m_offset += 2;
             }
             return true;
@@ -1794,7 +1794,7 @@ namespace DALLEVIK.SCL.DNP.Master
             {
                 m_currentObject.m_points[point] = GetPointNumber((ushort)point);
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
@@ -1812,7 +1812,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 UInt16 tmp;
 
                 byte* pTmp = m_pRecFragment + m_offset;
-                tmp = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+                tmp = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
                 m_offset += 2;
                 m_currentObject.m_values[point] = (UInt32)tmp;
                 m_currentObject.m_flags[point] = (Byte)m_pRecFragment[m_offset];
@@ -1878,7 +1878,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_currentObject.m_statuses[point] = (Byte)m_pRecFragment[m_offset];
                 m_offset += 1;
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
             }
             return true;
@@ -1897,7 +1897,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
        
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)((UInt16)((*((byte *)pTmp + 1)) << 8 | (*((byte *)pTmp + 0))));
+                m_currentObject.m_values[point] = (UInt32)((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 m_offset += 2;
             }
             return true;
@@ -1917,7 +1917,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] = (UInt32)(((((*((byte *)pTmp + 3)) << 8 | (*((byte *)pTmp + 2))) << 8 | (*((byte *)pTmp + 1))) << 8) | (*((byte *)pTmp)));
+                m_currentObject.m_values[point] = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
                 m_offset += 4;
                 
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
@@ -1940,7 +1940,7 @@ namespace DALLEVIK.SCL.DNP.Master
                 m_offset += 1;
                 
                 byte* pTmp = m_pRecFragment + m_offset;
-                m_currentObject.m_values[point] =  ((UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0))));
+                m_currentObject.m_values[point] =  ((UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0))));
                 
                 m_offset += 2;
                 m_currentObject.m_times[point] = GetTime(m_pRecFragment + m_offset);
@@ -2086,7 +2086,7 @@ namespace DALLEVIK.SCL.DNP.Master
         bool ParseObj52Var1_2()
         {
             byte *pTmp = m_pRecFragment + m_offset; 
-            m_currentObject.m_delay = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_delay = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             return true;
         }
@@ -2120,22 +2120,22 @@ namespace DALLEVIK.SCL.DNP.Master
         bool ParseObj70Var2()
         {
             byte* pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_bytesInObject = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_bytesInObject = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_userNameOffset = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_userNameOffset = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_userNameSize = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_userNameSize = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_passwordOffset = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_passwordOffset = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_passwordSize = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_passwordSize = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_authKey = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+            m_currentObject.m_authKey = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
             m_offset += 4;
             m_offset += m_currentObject.m_userNameSize;
             m_offset += m_currentObject.m_passwordSize;
@@ -2154,19 +2154,19 @@ namespace DALLEVIK.SCL.DNP.Master
         bool ParseObj70Var4()
         {
             byte* pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_bytesInObject = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_bytesInObject = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_handle = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+            m_currentObject.m_handle = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
             m_offset += 4;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_size = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+            m_currentObject.m_size = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
             m_offset += 4;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_maxBlockSize = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_maxBlockSize = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_requestId = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_requestId = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             m_currentObject.m_status = (Byte)m_pRecFragment[m_offset];
             m_offset += 1;
@@ -2178,13 +2178,13 @@ namespace DALLEVIK.SCL.DNP.Master
         bool ParseObj70Var6()
         {
             byte* pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_bytesInObject = (UInt16)((*((byte*)pTmp + 1)) << 8 | (*((byte*)pTmp + 0)));
+            m_currentObject.m_bytesInObject = (UInt16)((*(pTmp + 1)) << 8 | (*(pTmp + 0)));
             m_offset += 2;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_handle = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+            m_currentObject.m_handle = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
             m_offset += 4;
             pTmp = m_pRecFragment + m_offset;
-            m_currentObject.m_block = (UInt32)(((((*((byte*)pTmp + 3)) << 8 | (*((byte*)pTmp + 2))) << 8 | (*((byte*)pTmp + 1))) << 8) | (*((byte*)pTmp)));
+            m_currentObject.m_block = (UInt32)(((((*(pTmp + 3)) << 8 | (*(pTmp + 2))) << 8 | (*(pTmp + 1))) << 8) | (*pTmp));
             m_offset += 4;
             m_currentObject.m_status = (Byte)m_pRecFragment[m_offset];
             m_offset += 1;
@@ -2224,20 +2224,20 @@ namespace DALLEVIK.SCL.DNP.Master
          *****************************************************************************/
         private UInt16 Get16(byte *pSource)
     {
-        return (UInt16)((*((byte *)pSource + 1)) << 8 | (*((byte *)pSource + 0)));
+        return (UInt16)((*(pSource + 1)) << 8 | (*(pSource + 0)));
     }
 
     private UInt32 Get32(byte *pSource)
     {
-        return (UInt32)(((((*((byte *)pSource + 3)) << 8 | (*((byte *)pSource + 2))) << 8 | (*((byte *)pSource + 1))) << 8) | (*((byte *)pSource)));
+        return (UInt32)(((((*(pSource + 3)) << 8 | (*(pSource + 2))) << 8 | (*(pSource + 1))) << 8) | (*pSource));
     }
 
     private DNPTime GetTime(byte *pSource)
     {
-        UInt16 msHighBytes = (UInt16)((*((byte *)pSource + 1)) << 8 | (*((byte *)pSource + 0)));
+        UInt16 msHighBytes = (UInt16)((*(pSource + 1)) << 8 | (*(pSource + 0)));
 
         return new DNPTime(
-            (UInt32)(((((*((byte *)pSource + 2 + 3)) << 8 | (*((byte *)pSource + 2 + 2))) << 8 | (*((byte *)pSource + 2 + 1))) << 8) | (*((byte *)pSource + 2)))
+            (UInt32)(((((*(pSource + 2 + 3)) << 8 | (*(pSource + 2 + 2))) << 8 | (*(pSource + 2 + 1))) << 8) | (*(pSource + 2)))
             , msHighBytes );
     }
 

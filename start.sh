@@ -2,7 +2,7 @@
 # Starts the program (TaltaTec.exe) under Mono with the device stand-ins; under Xvfb when there is no display.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build -v q -nologo 004_TaltaTec/TaltaTec.csproj
+dotnet build -v q -nologo TaltaTec/TaltaTec.csproj
 dotnet build -v q -nologo stubs/DeviceStandIns/DeviceStandIns.csproj
 mkdir -p stubs/ptyshim/bin
 gcc -shared -fPIC -O2 -o stubs/ptyshim/bin/ptyshim.so stubs/ptyshim/ptyshim.c -ldl
@@ -20,7 +20,7 @@ standins=$!
 # A killed stand-in leaves its /dev/ttyUSB<N> links pointing at closed ptys: those broken links are removed.
 trap 'set +e; kill $standins 2>/dev/null; wait $standins 2>/dev/null; find /dev -maxdepth 1 -name "ttyUSB*" -xtype l -delete' EXIT
 
-cd 004_TaltaTec/bin/Debug/net48
+cd TaltaTec/bin/Debug/net48
 if [ -n "${DISPLAY:-}" ]; then
     mono TaltaTec.exe "$@"
 else

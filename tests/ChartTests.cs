@@ -1,4 +1,4 @@
-// Charts through 004's forms: the recorder window's live chart, Reports (sessions, series on and off,
+// Charts through TaltaTec's forms: the recorder window's live chart, Reports (sessions, series on and off,
 // trackball, range, print preview), the Options example chart, and the log folder named with the version.
 using System;
 using System.Diagnostics;

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace TaltaTec.Tests
 {
-    /// <summary>Trace, resources, formatting helpers and the audit files of the core library (005).</summary>
+    /// <summary>Trace, resources, formatting helpers and the audit files of the core library (TaltaTec.Core).</summary>
     public class CoreTests
     {
         private sealed class LineCatcher : TraceListener

@@ -11,7 +11,7 @@ using static TaltaTec.TmsInstrument;
 namespace TaltaTec.Tests
 {
     /// <summary>
-    /// The TMS recorder's download and configuration through TmsInstrument, DnpContext and the DNP3 library (002) over the
+    /// The TMS recorder's download and configuration through TmsInstrument, DnpContext and the DNP3 library (DALLEVIK.SCL) over the
     /// native stand-in, which serves the outstation's files from its folder for the port.
     /// </summary>
     public class DnpTests : IDisposable

@@ -34,7 +34,7 @@ namespace TaltaTec.Tests
         [Fact]
         public void EveryResourceTheProgramAndItsLibraryAskForIsThere()
         {
-            // Each Resources.Designer.cs property reads its key from its own .resx (004's and 005's).
+            // Each Resources.Designer.cs property reads its key from its own .resx (TaltaTec's and TaltaTec.Core's).
             foreach (Assembly assembly in new[] { typeof(Program).Assembly, typeof(TaltaTecInstrument).Assembly })
             {
                 foreach (PropertyInfo resource in assembly.GetType("TaltaTec.Properties.Resources").GetProperties(BindingFlags.NonPublic | BindingFlags.Static)

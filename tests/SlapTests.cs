@@ -14,7 +14,7 @@ using Xunit;
 
 namespace TaltaTec.Tests
 {
-    /// <summary>SLAP recorders through 005's IR transport and the engine, against the recorder stand-in behind an IR adapter on a pty.</summary>
+    /// <summary>SLAP recorders through TaltaTec.Core's IR transport and the engine, against the recorder stand-in behind an IR adapter on a pty.</summary>
     public class SlapTests
     {
         /// <summary>The IR adapter for these tests: answers the handshake, passes everything else to the recorder (if any), slowly if asked.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the native master simulated database (mdnpsim_*) and simulated file store (mdnpfsim_*) that 002's MDNPDatabase calls.
+// Stand-in for the native master simulated database (mdnpsim_*) and simulated file store (mdnpfsim_*) that DALLEVIK.SCL's MDNPDatabase calls.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -15,7 +15,7 @@ namespace DALLEVIK.SCL
     public unsafe delegate bool CloseLocalFileCallback(void* pHandle);
     public unsafe delegate void ResponseCallback(DNPChannelResponseStruct* pResponse);
 
-    /// <summary>The session's database entry points, which the stand-in calls as the native layer calls 002's MDNPDatabase.</summary>
+    /// <summary>The session's database entry points, which the stand-in calls as the native layer calls DALLEVIK.SCL's MDNPDatabase.</summary>
     public sealed class MDNPDataCallbacks
     {
         public InitDBCallback InitDB;

@@ -1,4 +1,4 @@
-// Stand-in for the native layer's statistics event enums (values line up with 002's STAT_TYPE casts).
+// Stand-in for the native layer's statistics event enums (values line up with DALLEVIK.SCL's STAT_TYPE casts).
 namespace DALLEVIK.SCL
 {
     public enum TMWCHNL_STAT_EVENT_ENUM : int
@@ -49,7 +49,7 @@ namespace DALLEVIK.SCL
         TMWSCTR_STAT_EVENT_NOT_FULL = 5
     }
 
-    /// <summary>Why a simulated point changed (the native name of 002's DALLEVIK_CHANGE_REASON, plus SELF).</summary>
+    /// <summary>Why a simulated point changed (the native name of DALLEVIK.SCL's DALLEVIK_CHANGE_REASON, plus SELF).</summary>
     public enum DALLEVIKDefsChangeReason : int
     {
         NONE = 0,

@@ -1,4 +1,4 @@
-// Stand-in for the native DNP3 layer's structs: only the fields that built 002 files read or write.
+// Stand-in for the native DNP3 layer's structs: only the fields that built DALLEVIK.SCL files read or write.
 using System.Runtime.InteropServices;
 
 namespace DALLEVIK.SCL

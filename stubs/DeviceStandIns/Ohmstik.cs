@@ -8,7 +8,7 @@ namespace DeviceStandIns
     using System.Threading;
 
     /// <summary>
-    /// Sends lines of the Ohmstik radio format (see RadioOhmstikUi in 005):
+    /// Sends lines of the Ohmstik radio format (see RadioOhmstikUi in TaltaTec.Core):
     /// "M,amps,micro-ohms,yyyyMMddHHmmss,F|P" and "L,width,height,hex of the rows packed MSB-first, 1 = dark".
     /// </summary>
     internal sealed class Ohmstik : RadioNode

@@ -71,7 +71,7 @@ namespace DeviceStandIns
 
     /// <summary>
     /// The recorder's byte stream: Receive takes the bytes that reach the recorder and returns its reply bytes.
-    /// Frames are as the SLAP engine writes them (003 MainEngine.cs): 0xF5, a 16-byte header with command, sequence,
+    /// Frames are as the SLAP engine writes them (TaltaTec.Protocol.SLAP.Imp MainEngine.cs): 0xF5, a 16-byte header with command, sequence,
     /// body length, handles and two 16-bit sums, then segments. Bytes outside frames (wake-up bytes) are dropped.
     /// Upload and start-logging change the setup it holds.
     /// </summary>

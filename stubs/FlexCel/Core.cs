@@ -1,4 +1,4 @@
-// Stand-in for FlexCel.Core: the value, range and option types that 004 uses with XlsFile.
+// Stand-in for FlexCel.Core: the value, range and option types that TaltaTec uses with XlsFile.
 using System;
 
 namespace FlexCel.Core

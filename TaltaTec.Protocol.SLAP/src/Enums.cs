@@ -13,7 +13,7 @@ namespace TaltaTec.Protocol.SLAP
         OlderVarcorder1 = 4,
         OlderVarcorder2 = 5,
 
-        // The names 005 and 004 use for the same states.
+        // The names TaltaTec.Core and TaltaTec use for the same states.
         Synchronized = LoggingClockSynchronized,
         Set = LoggingClockSet,
         Unset = LoggingClockUnset,
@@ -34,7 +34,7 @@ namespace TaltaTec.Protocol.SLAP
         Voltcorder = 930,
         TMS = 1000,
 
-        // The names 005 and 004 use for the same products.
+        // The names TaltaTec.Core and TaltaTec use for the same products.
         Unknown = None,
         InstrumentType_Varcorder = Varcorder,
         Varcorder9100 = Varcorder,
@@ -90,7 +90,7 @@ namespace TaltaTec.Protocol.SLAP
         WrongSpreadsheet = 14,
         NoCurrent = 15,
 
-        // The names 005 and 004 use for the same states (003 reports 0 and 9 while a job runs).
+        // The names TaltaTec.Core and TaltaTec use for the same states (TaltaTec.Protocol.SLAP.Imp reports 0 and 9 while a job runs).
         RecorderStatusReady = Success,
         RECORDER_SUCCESS = Success,
         RecorderStatusPreparingData = Working,

@@ -20,7 +20,7 @@ namespace TaltaTec
         }
 
         /// <summary>
-        /// The products. 004 and 005 spell some of them differently; the aliases carry the same
+        /// The products. TaltaTec and TaltaTec.Core spell some of them differently; the aliases carry the same
         /// values.
         /// </summary>
         public enum TaltaTecProductType

@@ -459,26 +459,16 @@ namespace TaltaTec
             return GetCellValue(namedRange, groupIndex);
         }
 
-        private void SetCellValue(TemplateRangeName templateRangeName, object value)
+        private void SetCellValue(TemplateRangeName templateRangeName, object value, int groupIndex = 0)
         {
             var namedRange = GetNamedRange(templateRangeName);
 
             if (namedRange == null)
                 throw new TaltaTecUnexpectedNullValueException("namedRange");
-            DataFile.SetCellValue(namedRange, value);
-        }
-
-        private void SetCellValue(TemplateRangeName templateRangeName, object value, int groupIndex)
-        {
             if (groupIndex == 0)
-            {
-                SetCellValue(templateRangeName, value);
-                return;
-            }
-            var namedRange = GetNamedRange(templateRangeName);
-            if (namedRange == null)
-                throw new TaltaTecUnexpectedNullValueException("namedRange");
-            DataFile.SetCellValue(namedRange.Top, GetZeroBasedColumnForGroup(groupIndex) + namedRange.Left, value);
+                DataFile.SetCellValue(namedRange, value);
+            else
+                DataFile.SetCellValue(namedRange.Top, GetZeroBasedColumnForGroup(groupIndex) + namedRange.Left, value);
         }
 
         private int GetZeroBasedColumnForGroup(int groupIndex)

@@ -2207,14 +2207,6 @@ namespace TaltaTec
 
                     var neutralToLine = value.HasFlag(SystemInformationFlags.NeutralToLinePowerSystem) && !value.HasFlag(SystemInformationFlags.LineToLinePowerSystem);
                     var lineToLine = value.HasFlag(SystemInformationFlags.LineToLinePowerSystem);
-                    // A value matching both line conditions is rejected, and LineCondition is left
-                    // at Undefined.
-                    if (neutralToLine && lineToLine)
-                    {
-                        LineCondition = LineConditionCode.Undefined;
-                        throw new TaltaTecException("Invalid line condition");
-                    }
-
                     if (neutralToLine)
                     {
                         LineCondition = LineConditionCode.NeutralToLine;

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using DALLEVIK.SCL;
+using DALLEVIK.SCL.DNP.Master;
 using TaltaTec;
 using TaltaTec.Protocol.SLAP;
 using Xunit;
@@ -155,6 +157,36 @@ namespace TaltaTec.Tests
 
             Assert.Equal(RecorderStatusCode.Cancelled, readings.Status);
             Assert.InRange(readings.Data.Count, 1, 1999);
+        }
+
+        private sealed class ResponseObjects : MDNPResponseParser
+        {
+            public List<MDNPResponseObject> Objects => m_ObjectList;
+        }
+
+        /// <summary>An analog input range (group 30 variation 2: flag, 16-bit value) of which two points are sent, in memory that goes on past the fragment.</summary>
+        [Theory]
+        [InlineData(0, 199)]
+        [InlineData(5, 3)]
+        public unsafe void ResponseObjectsAreReadFromTheReceivedFragmentOnly(byte start, byte stop)
+        {
+            byte[] memory = Enumerable.Repeat((byte)0xEE, 0x30000).ToArray();
+            byte[] fragment = { 0xC0, 0x81, 0, 0, 30, 2, 0x00, start, stop, 0x01, 0x00, 0x10, 0x01, 0x00, 0x20 };
+            fragment.CopyTo(memory, 0);
+            var rxData = new byte[32];
+            var parser = new ResponseObjects();
+            fixed (byte* pMemory = memory)
+            fixed (byte* pRxData = rxData)
+            {
+                *(ushort*)(pRxData + 8) = (ushort)fragment.Length;
+                ((DALLEVIKSessionRxDataStruct*)pRxData)->pApplicationData = pMemory;
+                var response = new DNPChannelResponseStruct { pRxData = (DALLEVIKSessionRxDataStruct*)pRxData };
+                parser.ParseResponse(&response);
+            }
+
+            uint[] values = parser.Objects[0].m_values ?? new uint[0];
+            Assert.DoesNotContain(0xEEEEu, values);
+            Assert.Equal(stop > start ? 0x2000u : 0, values.ElementAtOrDefault(1));
         }
     }
 }

@@ -11,10 +11,13 @@ namespace DALLEVIK.SCL.DNP.Master
     {
         /// <summary>
         /// The point number of the index-th object: taken from its index prefix (qualifiers 0x17
-        /// and 0x28, which the read moves past), else counted from the range start.
+        /// and 0x28, which the read moves past), else counted from the range start. A point that
+        /// starts past the received fragment is the object's last: the parse then refuses it.
         /// </summary>
         private UInt16 GetPointNumber(UInt16 index)
         {
+            if (m_offset >= m_msgLength)
+                m_currentObject.m_numberOfPoints = index;
             switch (m_currentObject.m_qualifier)
             {
                 case 0x17:

@@ -92,6 +92,15 @@ namespace DALLEVIK.SCL.DNP.Master
                     m_msgLength = *(UInt16*)pRxData;
                     m_objectIndex = 0;
 
+                    // The objects are read from a copy of the fragment followed by zeros, room for two
+                    // of the largest points (a device attribute list takes up to 512 bytes): a point
+                    // that starts past the end stops its object (GetPointNumber), and an object that
+                    // ran past the end is refused below, so no count or range reads beyond the copy.
+                    byte[] fragment = new byte[m_msgLength + 0x400];
+                    Marshal.Copy((IntPtr)m_pRecFragment, fragment, 0, m_msgLength);
+                    GCHandle pinnedFragment = GCHandle.Alloc(fragment, GCHandleType.Pinned);
+                    m_pRecFragment = (byte*)pinnedFragment.AddrOfPinnedObject();
+
                     // go through the objects read
                     // *pRecFragment currently points to the first octet in the first object
                     if ( m_offset < *(UInt16*)pRxData )
@@ -105,7 +114,7 @@ namespace DALLEVIK.SCL.DNP.Master
                             if(ParseObjectHeader())
                             {
                                 // Next Parse the object itself
-                                if(ParseObjectData())
+                                if(ParseObjectData() && m_offset <= m_msgLength)
                                 {
                                     // Setup for next Object
                                     m_objectIndex++;
@@ -118,6 +127,7 @@ namespace DALLEVIK.SCL.DNP.Master
                         }
                         while ( m_offset < *(UInt16*)((byte*)m_pRxData + 8));
                     }
+                    pinnedFragment.Free();
                 }
             }
         }
@@ -176,6 +186,8 @@ namespace DALLEVIK.SCL.DNP.Master
                     m_offset += 1;
                     m_currentObject.m_stop = *(m_pRecFragment + m_offset);
                     m_offset += 1;
+                    if (m_currentObject.m_stop < thisOne.m_firstPointNumber)
+                        return false;
                     thisOne = m_currentObject;
                     thisOne.m_numberOfPoints = (UInt16)(thisOne.m_stop - thisOne.m_firstPointNumber + 1); 
                 }
@@ -189,6 +201,8 @@ namespace DALLEVIK.SCL.DNP.Master
                     byte* pTmp2 = m_pRecFragment + m_offset;
                     m_currentObject.m_stop = (UInt16)(((*(pTmp2 + 1)) << 8) | (*pTmp2));
                     m_offset += 2;
+                    if (m_currentObject.m_stop < thisOne.m_firstPointNumber)
+                        return false;
                     thisOne = m_currentObject;
                     thisOne.m_numberOfPoints = (UInt16)(thisOne.m_stop - thisOne.m_firstPointNumber + 1); 
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -203,6 +204,14 @@ namespace TaltaTec.Tests
                 Assert.Equal(answered, recorder.RequestsAnswered);
                 Assert.True(answered < 2000 * 8 / 192, "pages asked for after the cancel: " + answered);
             }
+        }
+
+        [Fact]
+        public void SpreadsheetTimeBecomesText()
+        {
+            new Main().TIM_convertExcelTimeToString(46082.5, out string text);
+
+            Assert.Equal(new DateTime(2026, 3, 1, 12, 0, 0).ToString(CultureInfo.CurrentCulture), text);
         }
 
         [Fact]

@@ -1019,7 +1019,7 @@ namespace TaltaTec.Protocol.SLAP.Imp {
 			return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 
-		public static void TIM_convertExcelTimeToString(double excelTime, string strTime) {
+		public static void TIM_convertExcelTimeToString(double excelTime, out string strTime) {
 			strTime = DateTime.FromOADate(excelTime).ToString(CultureInfo.CurrentCulture);
 		}
 

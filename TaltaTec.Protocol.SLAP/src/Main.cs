@@ -688,7 +688,7 @@ namespace TaltaTec.Protocol.SLAP
         virtual public String GetDateStampRequest() { return Imp.Main.GetDateStampRequest(); }
         virtual public String getErrorMessage(short index, short shortParameter) { return Imp.Main.getErrorMessage(index, shortParameter); }
         virtual public String getErrorMessage(short index) { return Imp.Main.getErrorMessage(index); }
-        virtual public void TIM_convertExcelTimeToString(double excelTime, String strTime) { Imp.Main.TIM_convertExcelTimeToString(excelTime, strTime); }
+        virtual public void TIM_convertExcelTimeToString(double excelTime, out String strTime) { Imp.Main.TIM_convertExcelTimeToString(excelTime, out strTime); }
 
         /// <summary>
         /// The raw pointer is wrapped as it is and nothing is copied. The IntPtr is only as valid
